@@ -1,0 +1,15 @@
+namespace Game
+{
+  /// <summary>
+  /// Marker event with no payload; its type alone carries the meaning.
+  /// </summary>
+  public class EventWorkerBuilt : GameEvent
+  {
+
+    public EventWorkerBuilt()
+    {
+    }
+
+  }
+
+}

@@ -1,0 +1,17 @@
+using Loading;
+using Util;
+
+namespace Game
+{
+/// <summary>
+/// How several effects of the same type combine on one unit.
+/// </summary>
+public class StatEffectCombineRule : CustomEnum<StatEffectCombineRule>
+{
+  public StatEffectCombineRule(string name) : base(name) {}
+  public static readonly StatEffectCombineRule MAX = new StatEffectCombineRule("max");
+  public static readonly StatEffectCombineRule STACK = new StatEffectCombineRule("stack");
+  public static readonly StatEffectCombineRule STACK_3 = new StatEffectCombineRule("stack_3");
+}
+
+}

@@ -1,0 +1,8 @@
+namespace Glitch {
+  /// <summary>
+  /// Which kind of pointer input the engine is reading.
+  /// </summary>
+  public enum EngineInputMode {
+    MOUSE, TOUCH
+  }
+}
