@@ -653,7 +653,7 @@ public class LoadingLoop : MonoBehaviour
             SteamWrapper.Instance.init(true);
         }
 
-        Camera cam = camera_.GetComponent<Camera>();
+        UnityEngine.Camera cam = camera_.GetComponent<UnityEngine.Camera>();
 
         cam.enabled = false;
         cam.enabled = true;

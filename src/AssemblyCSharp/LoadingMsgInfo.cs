@@ -3,6 +3,7 @@ using System;
 
 using Game;
 using Math;
+using Range = Math.Range;
 
 namespace AssemblyCSharp {
   /// <summary>

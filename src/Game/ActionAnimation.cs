@@ -6,6 +6,7 @@ using Gfx;
 using Collision;
 using Util;
 using Math;
+using Range = Math.Range;
 
 namespace Game
 {

@@ -5,7 +5,6 @@ using Gfx;
 using Math;
 using Util;
 using Input;
-using Vectrosity;
 using Collision;
 using Scene;
 using Sound;

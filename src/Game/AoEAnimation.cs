@@ -1,6 +1,7 @@
 using UnityEngine;
 using GameUtil;
 using Scene;
+using Gfx;
 using Collision;
 using Util;
 using Math;

@@ -4,7 +4,6 @@ using System;
 using Gfx;
 using Scene;
 using Input;
-using DataStructs;
 using Loading;
 using GameUtil;
 using Math;

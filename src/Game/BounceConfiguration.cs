@@ -1,7 +1,6 @@
 using UnityEngine;
 using Gfx;
 using Scene;
-using DataStructs;
 using System;
 using Loading;
 using GameUtil;

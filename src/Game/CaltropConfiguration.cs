@@ -47,8 +47,8 @@ namespace Game
             HitHandlers.Add(new HitHandlerDmg(dmg));
 
             DeathHandlers.Add(new DeathHandlerGfx(
-              art, destroyGraphic: true, stickTime: 0.5f,
-              zGroup: ZGroup.PARTICLES, destroyAfterStickTime: true));
+              art, fadeOut: true, fadeOutTime: 0.5f,
+              zGroup: ZGroup.PARTICLES, yOrdered: true));
 
             projFactory_ = new CombatProjectileFactory(shape, behav,
                 HitHandlers, DeathHandlers);
@@ -101,8 +101,8 @@ namespace Game
             HitHandlers.Add(new HitHandlerDmg(val));
 
             DeathHandlers.Add(new DeathHandlerGfx(
-              art, destroyGraphic: true, stickTime: 0.5f,
-              zGroup: ZGroup.PARTICLES, destroyAfterStickTime: true));
+              art, fadeOut: true, fadeOutTime: 0.5f,
+              zGroup: ZGroup.PARTICLES, yOrdered: true));
 
             obj.projFactory_ = new CombatProjectileFactory(shape, behav,
                 HitHandlers, DeathHandlers);
@@ -115,14 +115,14 @@ namespace Game
         }
 
         /// <summary>
-        /// The targeter covers the tower's own cell and starts disabled.
+        /// The targeter covers the tower's own cell, not scaled by the range stat.
         /// </summary>
         public override void configure(Tower tower, Tower prevTower)
         {
             Vector2 pos = tower.getPosition();
             CollisionShape collisionShape = tower.getCollisionShape();
             TargeterArea targeter = new TargeterArea(collisionShape,
-              Team.ENEMY.flag_, startEnabled: false);
+              Team.ENEMY.flag_, scale: false);
             TargetShooter shooter = new TargetShooter(targeter,
               pos, projFactory_, delay_, null, 0f);
             addTowerTargeter(tower, targeter);

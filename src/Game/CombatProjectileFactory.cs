@@ -1,11 +1,8 @@
 using System.Collections.Generic;
 using Collision;
-using Game.Gfx;
-using Game.Limbo;
-using Game.Loading;
-using Game.Math;
-using Game.Scene;
-using Game.Util;
+using Gfx;
+using Loading;
+using Util;
 using UnityEngine;
 
 namespace Game

@@ -355,7 +355,7 @@ namespace Game
             }
         }
 
-        private static void ApplyDuplicate(Creature creature)
+        internal static void ApplyDuplicate(Creature creature)
         {
             if(creature.type_.subType_ == CreatureSubType.MINION)
             {

@@ -1,10 +1,8 @@
 using UnityEngine;
 using System.Collections.Generic;
 
-using Ui;
 using Gfx;
 using Math;
-using Part;
 using Game;
 using Util;
 using Sound;

@@ -7,8 +7,6 @@ using Gfx;
 using Input;
 using Math;
 using Scene;
-using Part;
-using Ui;
 using Util;
 
 namespace Game {
@@ -75,13 +73,13 @@ namespace Game {
 			
 			// descBounds_ sets the window size, and the text is later shifted so its top-left
 			// lands inside the border.
-			Graphic descGfx = CreateCreatureDescriptionGfx(descriptions, out descBounds_);
+			Graphic descGfx = CreateCreatureDescriptionGfx(descriptions, ref descBounds_);
 			
 			// place the window above the anchor
 			AABBox aBounds = new AABBox();
 			Vector2 anchorOffset = new Vector2();
 			WindowUtil.GetWindowBounds(anchorBounds_, descBounds_.width_, descBounds_.height_,
-				bounds,   WindowPositions.TOP, out anchorOffset, out aBounds);
+				bounds,   WindowPositions.TOP, ref anchorOffset, ref aBounds);
 			VectorArt wndArt = WindowUtil.CreateAnchoredWindowBgArt(anchorOffset, aBounds);
 			
 			// Moves the text's own top-left corner onto the window's inner top-left, allowing for
@@ -125,13 +123,13 @@ namespace Game {
 			anchorBounds_ = creatureBtn.getBounds();
 			
 			List<Description> descriptions = creatureBtn.getDescriptions();
-			Graphic descGfx = CreateCreatureDescriptionGfx(descriptions, out descBounds_);
+			Graphic descGfx = CreateCreatureDescriptionGfx(descriptions, ref descBounds_);
 			
 			// place the window below the creature button
 			AABBox aBounds = new AABBox();
 			Vector2 anchorOffset = new Vector2();
 			WindowUtil.GetWindowBounds(anchorBounds_, descBounds_.width_, descBounds_.height_,
-				bounds,   WindowPositions.BOTTOM, out anchorOffset, out aBounds);
+				bounds,   WindowPositions.BOTTOM, ref anchorOffset, ref aBounds);
 			VectorArt wndArt = WindowUtil.CreateAnchoredWindowBgArt(anchorOffset, aBounds);
 			
 			Vector2 pos = new Vector2(aBounds.l_ - descBounds_.l_ + WindowUtil.BORDER, aBounds.t_ - descBounds_.t_ + WindowUtil.TOP_BORDER);
@@ -181,7 +179,7 @@ namespace Game {
 		/// Description pre-processing method.
 		/// Pads the label area and the width so the name fits.
 		/// </summary>
-		private static Graphic CreateCreatureDescriptionGfx(List<Description> descriptions, out AABBox outBounds) {
+		private static Graphic CreateCreatureDescriptionGfx(List<Description> descriptions, ref AABBox outBounds) {
 			float nameWidth = 0;
 			float labelWidth = 30;
 			float valueWidth = 60;
@@ -204,7 +202,7 @@ namespace Game {
 					AABBox bounds = new AABBox();
 					String text = desc.getDescription();
 					// The name text is built only to measure it, then freed.
-					Text name = UiMgr.CreateNameText(text, desc.getColor(), out bounds);
+					Text name = UiMgr.CreateNameText(text, desc.getColor(), ref bounds);
 					name.free();
 					nameWidth = bounds.width_;
 				}
@@ -220,7 +218,7 @@ namespace Game {
 				descWidth = nameWidth;
 			}
 			
-			Graphic descGfx = UiMgr.CreateDescriptionGfx(descriptions, labelWidth, descWidth-labelWidth, out outBounds);
+			Graphic descGfx = UiMgr.CreateDescriptionGfx(descriptions, labelWidth, descWidth-labelWidth, ref outBounds);
 			return descGfx;
 		}
 		
@@ -273,7 +271,7 @@ namespace Game {
 				AABBox aBounds = new AABBox();
 				Vector2 anchorOffset = new Vector2();
 				WindowUtil.GetWindowBounds(anchorBounds_, descBounds_.width_, descBounds_.height_,
-					bounds_,   WindowPositions.BOTTOM, out anchorOffset, out aBounds);
+					bounds_,   WindowPositions.BOTTOM, ref anchorOffset, ref aBounds);
 				VectorArt wndArt = WindowUtil.CreateAnchoredWindowBgArt(anchorOffset, aBounds);
 				Vector2 pos = new Vector2(aBounds.l_ - descBounds_.l_ + WindowUtil.BORDER, aBounds.t_ - descBounds_.t_ + WindowUtil.TOP_BORDER);
 				descObj_.moveTo(pos);

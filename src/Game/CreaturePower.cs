@@ -1,4 +1,3 @@
-using Actor;
 
 namespace Game {
 	/// <summary>

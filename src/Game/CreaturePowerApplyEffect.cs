@@ -2,14 +2,12 @@ using System;
 using System.Collections.Generic;
 using UnityEngine;
 
-using Part;
 
 using Collision;
 using GameUtil;
 using Gfx;
 using Limbo;
 using Math;
-using Occlusion;
 using Ragdoll;
 
 using Scene;

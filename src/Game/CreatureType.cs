@@ -3,9 +3,7 @@ namespace Game {
     using System.Collections.Generic;
     using Gfx;
     using Math;
-    using UI;
     using Loading;
-    using Geom;
     using UnityEngine;
     using Util;
 

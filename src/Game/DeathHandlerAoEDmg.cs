@@ -1,11 +1,10 @@
 using System.Collections.Generic;
 using Collision;
-using Game.Gfx;
-using Game.Loading;
-using Game.Math;
-using Game.Scene;
+using Gfx;
+using Loading;
+using Math;
 using UnityEngine;
-using Game.Util;
+using Util;
 
 namespace Game
 {

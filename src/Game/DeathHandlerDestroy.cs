@@ -1,8 +1,7 @@
 using System.Collections.Generic;
 using Collision;
-using Game.Gfx;
-using Game.Loading;
-using Game.Math;
+using Gfx;
+using Loading;
 
 namespace Game
 {

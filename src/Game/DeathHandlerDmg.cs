@@ -1,7 +1,7 @@
 using System.Collections.Generic;
 using Collision;
-using Game.Loading;
-using Game.Math;
+using Loading;
+using Math;
 
 namespace Game
 {

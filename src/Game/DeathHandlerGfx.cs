@@ -1,9 +1,8 @@
 using System.Collections.Generic;
-using Game.Gfx;
-using Game.Limbo;
-using Game.Loading;
-using Game.Math;
-using Game.Scene;
+using Gfx;
+using Limbo;
+using Loading;
+using Scene;
 using UnityEngine;
 
 namespace Game

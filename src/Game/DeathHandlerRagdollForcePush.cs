@@ -1,5 +1,5 @@
 using System.Collections.Generic;
-using Game.Loading;
+using Loading;
 
 namespace Game
 {

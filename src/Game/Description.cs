@@ -4,14 +4,9 @@ using System.Collections.Generic;
 using Gfx;
 using Input;
 using Loading;
-using Level.Solution;
 using Scene;
 using Math;
-using Modifier;
-using UI;
-using Ship;
 using Util;
-using Upgrade;
 
 using UnityEngine;
 

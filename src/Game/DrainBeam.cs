@@ -6,13 +6,14 @@ using Scene;
 using Math;
 using Gfx;
 using Util;
+using Range = Math.Range;
 
 namespace Game
 { 
 	/// <summary>
 	/// The drain beam shows the suction of a couple's energies to each other.
 	/// </summary>
-	public class DrainBeam : SceneObject, Limbo.IFinishableObject, Limbo.IFadableObject
+	public class DrainBeam : SceneObject, Limbo.IFinishableObject, Limbo.IFadableObject, IUpdatedConditional
 	{
 		// Instance vars:
 		private float emissionRate_;

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 
 using Game;
-using UI;
 using Collision;
 using Gfx;
 using Input;

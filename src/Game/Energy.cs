@@ -3,7 +3,6 @@
 using System;
 using System.Collections.Generic;
 
-using Assets;
 using Collision;
 using Gfx;
 using Input;

@@ -8,10 +8,7 @@ using Ragdoll;
 using Collision;
 using Input;
 using Sound;
-using Ease;
-using Event;
 using Util;
-using Value;
 using Limbo;
 
 namespace Game {

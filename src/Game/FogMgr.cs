@@ -302,6 +302,11 @@ namespace Game
             }
         }
 
+        public override object Clone()
+        {
+            throw new System.Exception("Can't clone the fog, it owns its mask and mesh");
+        }
+
         public override void free()
         {
             base.free();

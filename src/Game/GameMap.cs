@@ -189,7 +189,7 @@ namespace Game
                             noWallObj = previewGrid_.createNoWallObject(spawnPoint);
                             noWallObjs_.Add(noWallObj);
 
-                            var path = previewGrid_.createPath(spawnPoint);
+                            var path = previewGrid_.createPath(spawnPoint, 0, true, 0.0f);
                             navPaths_.Add(path);
                             var cell = previewGrid_.getCell(spawnPoint);
                             spawnCells_.Add(cell);
@@ -346,7 +346,7 @@ namespace Game
                             noWallObj = previewGrid_.createNoWallObject(spawnPoint);
                             noWallObjs_.Add(noWallObj);
 
-                            var path = previewGrid_.createPath(spawnPoint);
+                            var path = previewGrid_.createPath(spawnPoint, 0, true, 0.0f);
                             navPaths_.Add(path);
                             var cell = previewGrid_.getCell(spawnPoint);
                             spawnCells_.Add(cell);

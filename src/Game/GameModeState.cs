@@ -10,6 +10,7 @@ using Input;
 using Math;
 using Ragdoll;
 using Scene;
+using Sound;
 using Util;
 
 using Color = UnityEngine.Color;

@@ -1,5 +1,4 @@
 using UnityEngine;
-using CombatUtil;
 using Gfx;
 using Limbo;
 using Loading;

@@ -5,6 +5,7 @@ using Math;
 using Collision;
 using Loading;
 using Util;
+using Range = Math.Range;
 
 namespace Game
 {

@@ -36,7 +36,7 @@ namespace Game
 
         private static readonly Color TEXT_COLOR = Base.SHIELD_GREEN;
 
-        private Game.Limbo.LimboMgr limboMgrRef_ = null;
+        private Limbo.LimboMgr limboMgrRef_ = null;
 
         private Math.AABBox dims_;
         private Math.AABBox infoBounds_;
@@ -78,11 +78,11 @@ namespace Game
         /// lock icons, prompt text and click blocker. Per-level content is created later in
         /// displayMapInfo and thrown away in clearInfoBar.
         /// </summary>
-        public MapInfoBar(Math.AABBox dims, Game.Limbo.LimboMgr limboMgrRef)
+        public MapInfoBar(Math.AABBox dims, Limbo.LimboMgr limboMgrRef)
         {
             // The background spans the whole HUD viewport horizontally but only the bar's own
             // top-to-bottom range, so it stays full width even when dims is narrower.
-            infoBounds_ = Game.Scene.ViewportType.WORLD_MAP_HUD.getDims();
+            infoBounds_ = Scene.ViewportType.WORLD_MAP_HUD.getDims();
             limboMgrRef_ = limboMgrRef;
 
             dims_ = dims;
@@ -162,10 +162,10 @@ namespace Game
             nextTrophyPos_.x = dims_.center_.x;
             nextTrophyPos_.y = dims_.b_ - fakeHeight/3f + 2f;
 
-            Game.Collision.CollisionPoly poly = new Game.Collision.CollisionPoly(this.dims_);
+            Collision.CollisionPoly poly = new Collision.CollisionPoly(this.dims_);
             // The blocker is priority -1000 and covers the whole bar. It catches clicks that hit
             // no other bar control and closes any open creature pop-up.
-            clickBlocker_ = new Game.Input.InteractiveObject(poly,
+            clickBlocker_ = new Input.InteractiveObject(poly,
                                                              Scene.SceneType.WORLD_MAP_HUD,
                                                              Scene.ZGroup.DEFAULT,
                                                              -1000,
@@ -190,7 +190,7 @@ namespace Game
             Gfx.Text selectText = new Gfx.Text("SELECT A SERVER", Gfx.FontMgr.RECKENER, HIGHSCORE_SIZE, TEXT_COLOR, TextAlignment.Center);
             // This prompt is visible only until the first displayMapInfo call, because
             // clearInfoBar hides it and nothing here shows it again.
-            selectTxt_ = new Gfx.GraphicSceneObject(selectText, Game.Scene.SceneType.WORLD_MAP_HUD, dims.center_, Scene.ZGroup.DEFAULT);
+            selectTxt_ = new Gfx.GraphicSceneObject(selectText, Scene.SceneType.WORLD_MAP_HUD, dims.center_, Scene.ZGroup.DEFAULT);
             selectTxt_.move(Math.Vector2Util.UNIT_Y * 2);
             Scene.SceneMgr.Instance.addSceneObject(selectTxt_);
             selectText.free();
@@ -245,7 +245,7 @@ namespace Game
         /// This handles both the on-screen back button and the BACK input action, and plays the
         /// click sound after signalling the main menu.
         /// </summary>
-        private bool onBack(Game.Input.InputAction inputAction, Game.Input.InputState inputState)
+        private bool onBack(Input.InputAction inputAction, Input.InputState inputState)
         {
             WorldMapState.Instance.signalMainMenu();
             Sound.SoundObj snd = GameMgr.GetButtonClickSnd();

@@ -1,12 +1,12 @@
 using UnityEngine;
 using System.Collections.Generic;
 
-using Game.Collision;
-using Game.Math;
-using Game.Scene;
-using Game.Gfx;
-using Game.Input;
-using Game.Util;
+using Collision;
+using Math;
+using Scene;
+using Gfx;
+using Input;
+using Util;
 
 namespace Game
 {
@@ -128,8 +128,8 @@ namespace Game
             {
                 btnGfx = UiButton.CreateAdStartBtnGfx();
                 btnGfx.move(Vector2Util.UNIT_Y * -4);
-                Game.Gfx.Text costText = new Text(cost.ToString(), FontMgr.RECKENER, 10, Base.SHIELD_GREEN);
-                Game.Gfx.Graphic wifiGfx = UiButton.GetWifiGfx();
+                Gfx.Text costText = new Text(cost.ToString(), FontMgr.RECKENER, 10, Base.SHIELD_GREEN);
+                Gfx.Graphic wifiGfx = UiButton.GetWifiGfx();
                 wifiGfx.setScale(0.5f);
                 costText.moveTo(new Vector2(wifiGfx.width_ * 0.5f - 0.5f, 9.5f));
                 wifiGfx.moveTo(new Vector2(-costText.width_ * 0.5f -2f, 8.75f));

@@ -7,7 +7,6 @@ using Ragdoll;
 using Scene;
 using System;
 using System.Collections.Generic;
-using UI;
 using UnityEngine;
 using Util;
 

@@ -4,7 +4,6 @@ using Math;
 using Nav;
 using Ragdoll;
 using Scene;
-using StatusEffect;
 using UnityEngine;
 using Util;
 

@@ -14,6 +14,7 @@ using Scene;
 using Sound;
 using Util;
 using UnityEngine;
+using Range = Math.Range;
 
 namespace Game {
 

@@ -9,6 +9,7 @@ using Scene;
 using Sound;
 using Util;
 using UnityEngine;
+using Range = Math.Range;
 
 namespace Game
 {
@@ -426,7 +427,7 @@ namespace Game
         {
             // Hover tooltips apply only to non-touch input, and a button that already owns the
             // tooltip does not rebuild it.
-            if (EngineConstants.Instance.INPUT_MODE == InputMode.NON_TOUCH_DEVICE && CurrClickedBtn != this)
+            if (EngineConstants.Instance.INPUT_MODE == EngineInputMode.MOUSE && CurrClickedBtn != this)
             {
                 closeWindow();
 
@@ -452,7 +453,7 @@ namespace Game
         /// </summary>
         private void onOut()
         {
-            if (EngineConstants.Instance.INPUT_MODE == InputMode.NON_TOUCH_DEVICE)
+            if (EngineConstants.Instance.INPUT_MODE == EngineInputMode.MOUSE)
             {
                 closeWindow();
             }

@@ -1,10 +1,10 @@
 using System;
 using System.Collections.Generic;
-using Game.Gfx;
-using Game.Input;
-using Game.Scene;
-using Game.Sound;
-using Game.Util;
+using Gfx;
+using Input;
+using Scene;
+using Sound;
+using Util;
 using UnityEngine;
 
 namespace Game
@@ -139,7 +139,7 @@ namespace Game
             // in step.
             InputMgr.Instance.addInputActionListener(InputAction.BACK, InputState.PRESSED, InputGroup.RESEARCH.flag_, onBackPressed);
 
-            text = new Game.Gfx.Text("TEST", FontMgr.RECKENER, LOCKED_FONT_SIZE, Base.SHIELD_GREEN);
+            text = new Gfx.Text("TEST", FontMgr.RECKENER, LOCKED_FONT_SIZE, Base.SHIELD_GREEN);
             pos.x = hudDims.center_.x;
             pos.y = hudDims.b_ - WindowUtil.SPACER - (text.height_ * 0.5f);
             // The text is measured with a placeholder before being cleared, so the equip message
@@ -170,7 +170,7 @@ namespace Game
             pos.x += 12;
             pos.y += 2;
             text = new Text(currEnergy_.ToString(), FontMgr.RECKENER, UiMgr.RESOURCE_FONT_SIZE,
-                            Game.Util.ColorUtil.TEAL, TextAlignment.Left);
+                            Util.ColorUtil.TEAL, TextAlignment.Left);
             energyTxt_ = new TextSceneObject(text, SceneType.WINDOWS, pos, ZGroup.OVERLAY);
             SceneMgr.Instance.addSceneObject(energyTxt_);
             text.free();

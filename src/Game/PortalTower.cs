@@ -1,17 +1,11 @@
 using System.Collections.Generic;
 
 using Gfx;
-using UI;
-using GameMap;
-using GameMode;
 using Collision;
 using Scene;
 using Input;
-using Space;
 using Sound;
 using Math;
-using Rendering;
-using Gesture;
 using Util;
 using Limbo;
 using Loading;

@@ -1,5 +1,4 @@
 using Collision;
-using Data;
 using Gfx;
 using Input;
 using Math;

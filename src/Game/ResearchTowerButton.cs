@@ -81,7 +81,7 @@ namespace Game {
               pos_ + BTN_DIMS.bottomLeft_,
               pos_ + new Vector2(BTN_DIMS.l_, 0)),
           3, 0,
-          Base.SHIELD_GREEN, SceneType.WINDOWS, ZGroup.OVERLAY);
+          Base.SHIELD_GREEN, SceneType.WINDOWS, ZGroup.OVERLAY, 1);
       SceneMgr.Instance.addSceneObject(selectObj_);
       selectObj_.setVisible(!restricted && selected_);
       // The scene object is built from this graphic, and the local reference is freed once that is

@@ -10,6 +10,7 @@ using Math;
 using Ragdoll;
 using Scene;
 using Util;
+using Range = Math.Range;
 
 namespace Game {
 

@@ -6,7 +6,6 @@ using Loading;
 using Math;
 using Scene;
 using Gfx;
-using Wf;
 using GameUtil;
 
 namespace Game

@@ -11,6 +11,7 @@ using Util;
 using Scene;
 using Input;
 using Sound;
+using Range = Math.Range;
 
 namespace Game {
     /// <summary>

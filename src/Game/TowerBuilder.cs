@@ -775,7 +775,7 @@ public class TowerBuilderId : ICloneable {
     id_ = o.id_;
   }
   
-  public Object Clone() {
+  public object Clone() {
     var val = new TowerBuilderId(this);
     
     return val;

@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using UnityEngine;
 using Input;
-using Log;
 using Gfx;
 using Scene;
 using Util;

@@ -20,7 +20,7 @@ namespace Game
         /// Each tail part lags the one before by a quarter turn divided by the part count: with 5
         /// parts, that is -2π/20 radians.
         /// </summary>
-        private static readonly float SHAPE_DELAY = -Constants.TWO_PI / (4f * SHAPE_COUNT);
+        private static readonly float SHAPE_DELAY = -2f * Mathf.PI / (4f * SHAPE_COUNT);
         private static readonly float GFX_MAX_ALPHA = 0.75f;
 
         /// <summary>
@@ -145,7 +145,7 @@ namespace Game
 
                 // Starting at a phase of π/6 gives the static image a sway that is already under
                 // way.
-                float dt = Constants.ONE_SIXTH_PI + i * SHAPE_DELAY;
+                float dt = Mathf.PI / 6f + i * SHAPE_DELAY;
                 offset.y = Mathf.Sin(dt) * DECOY_SWAY_RANGE;
 
                 if (i == 0)

@@ -6,6 +6,7 @@ using System;
 using System.Collections.Generic;
 using UnityEngine;
 using Util;
+using Range = Math.Range;
 
 namespace Game {
     public class TowerShapePortal : TowerShape, LoadableDataObject {

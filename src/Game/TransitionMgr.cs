@@ -26,7 +26,7 @@ namespace Game {
       AABBox coverDims = SceneMgr.Instance.getCoverDims();
       VectorArt canvas = new VectorArt(coverDims, ColorUtil.BLACK, 0.0f,
           ColorUtil.BLACK);
-      canvasHolder_ = new GraphicSceneObject(canvas);
+      canvasHolder_ = new GraphicSceneObject(canvas, SceneType.COVER);
       SceneMgr.Instance.addCoverObject(canvasHolder_);
 
       canvasHolder_.setAlpha(0.0f);

@@ -1,7 +1,6 @@
 using UnityEngine;
 using System.Collections.Generic;
 
-using Gfx = Gfx2;
 
 namespace Game
 {

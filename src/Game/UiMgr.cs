@@ -2,12 +2,13 @@ namespace Game {
     using System;
     using System.Collections.Generic;
     using UnityEngine;
-    using Gfx = Glitch.Gfx;
-    using Math = Glitch.Math;
-    using Ragdoll = Glitch.Ragdoll;
-    using Scene = Glitch.Scene;
-    using Sound = Glitch.Sound;
-    using Util = Glitch.Util;
+    using Gfx = global::Gfx;
+    using Input = global::Input;
+    using Math = global::Math;
+    using Ragdoll = global::Ragdoll;
+    using Scene = global::Scene;
+    using Sound = global::Sound;
+    using Util = global::Util;
 
     using Color = UnityEngine.Color;
     using Font = UnityEngine.Font;
@@ -15,6 +16,7 @@ namespace Game {
 
     using Description_iList = System.Collections.Generic.IList<Description>;
     using Description_List = System.Collections.Generic.List<Description>;
+    using Graphic_List = System.Collections.Generic.List<global::Gfx.Graphic>;
 
     using UI_List = System.Collections.Generic.List<UiButton>;
     using UpdatedId_List = System.Collections.Generic.List<int>;
@@ -54,7 +56,7 @@ namespace Game {
         public static readonly int NAME_FONT_SIZE = 14;
         public static readonly Color LABEL_COLOR = Util.ColorUtil.LightenedCopy(Util.ColorUtil.GREEN, 2.0f / 3.0f);
 
-        private static readonly Gfx.Graphic_List Graphics = new Gfx.Graphic_List();
+        private static readonly Graphic_List Graphics = new Graphic_List();
         private static readonly Description_List Descriptions = new Description_List();
 
         //  Member

@@ -1,8 +1,6 @@
 using UnityEngine;
 using System.Collections.Generic;
 
-using Gfx = Gfx2;
-using Sound = Snd;
 
 namespace Game
 {

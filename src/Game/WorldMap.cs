@@ -11,6 +11,7 @@ using Scene;
 using Sound;
 using UnityEngine;
 using Util;
+using Range = Math.Range;
 
 namespace Game
 {

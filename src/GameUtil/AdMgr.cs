@@ -1,6 +1,7 @@
 using System;
 using UnityEngine;
 using Util;
+using AdsStandIn;
 
 namespace GameUtil
 {
@@ -84,7 +85,7 @@ namespace GameUtil
 
     public bool canShowAd()
     {
-      return false;
+      return AdService.Instance.isInitialized();
     }
 
     public void showAd(AdType type)
@@ -125,10 +126,17 @@ namespace GameUtil
 
     private void showSkippableAd()
     {
+      AdService.Instance.show(AdKind.SKIPPABLE, onAdClosed);
     }
 
     private void showRewardAd()
     {
+      AdService.Instance.show(AdKind.REWARDED, onAdClosed);
+    }
+
+    private void onAdClosed(AdOutcome outcome)
+    {
+      callback_?.Invoke(outcome == AdOutcome.COMPLETED ? AdResult.SUCCESS : outcome == AdOutcome.SKIPPED ? AdResult.SKIPPED : AdResult.FAILED);
     }
   }
 

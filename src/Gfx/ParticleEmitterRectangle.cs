@@ -6,6 +6,7 @@ using UnityEngine;
 using Loading;
 using Math;
 using Util;
+using Range = Math.Range;
 
 namespace Gfx {
 

@@ -4,6 +4,7 @@ using UnityEngine;
 using Loading;
 using Math;
 using Util;
+using Range = Math.Range;
 
 namespace Gfx {
     /// <summary>

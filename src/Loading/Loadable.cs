@@ -6,7 +6,6 @@ using Glitch;
 using System.Xml.Serialization;
 
 using System.Reflection;
-using Util.Geometry;
 using System.IO;
 using Limbo;
 using Util;

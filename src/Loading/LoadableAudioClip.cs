@@ -64,7 +64,7 @@ public class LoadableAudioClip : Loadable
         EditorUtilWrapper.BeginHorizontal();
         EditorUtilWrapper.IndentedPrefixLabel(name_);
         EditorUtilWrapper.BeginTempIndent();
-        guiAudioClip = EditorUtilWrapper.ObjectField(guiAudioClip, typeof(AudioClip)) as AudioClip;
+        guiAudioClip = EditorUtilWrapper.ObjectField(guiAudioClip, typeof(AudioClip), false) as AudioClip;
         EditorUtilWrapper.EndTempIndent();
         // Reads GUI.changed, which may already be set by earlier fields in the same panel, so the
         // path is rewritten then too.

@@ -50,8 +50,8 @@ namespace Loading
 		{
 			return new LoadableColor()
 			{
-				param_ = ColorUtil.Parse( data["P"] as string),
-				name_ = data["N"] as string
+				param_ = ColorUtil.Parse( (string)data["P"]),
+				name_ = (string)data["N"]
 			};
 		}
 	}

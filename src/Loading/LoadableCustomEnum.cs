@@ -174,9 +174,9 @@ namespace Loading
 		{
 			return new LoadableCustomEnum()
 			{
-				valueName_ = data["P"] as string,
-				name_ = data["N"] as string,
-				typeAsString_ = data["T"] as string
+				valueName_ = (string)data["P"],
+				name_ = (string)data["N"],
+				typeAsString_ = (string)data["T"]
 			};
 		}
 	}

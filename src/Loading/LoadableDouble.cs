@@ -45,8 +45,8 @@ namespace Loading
 		{
 			return new LoadableDouble()
 			{
-				param_ = double.Parse( data["P"] as string),
-				name_ = data["N"] as string
+				param_ = double.Parse( (string)data["P"]),
+				name_ = (string)data["N"]
 			};
 		}
 	}

@@ -104,9 +104,9 @@ namespace Loading
 		{
 			return new LoadableEnum()
 			{
-				valueName_ = data["P"] as string,
-				name_ = data["N"] as string,
-				typeAsString_ = data["T"] as string
+				valueName_ = (string)data["P"],
+				name_ = (string)data["N"],
+				typeAsString_ = (string)data["T"]
 			};
 		}
 	}

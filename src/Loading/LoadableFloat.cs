@@ -44,8 +44,8 @@ namespace Loading
 		{
 			return new LoadableFloat()
 			{
-				param_ = float.Parse( data["P"] as string),
-				name_ = data["N"] as string
+				param_ = float.Parse( (string)data["P"]),
+				name_ = (string)data["N"]
 			};
 		}
 	}

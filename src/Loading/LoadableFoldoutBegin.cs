@@ -63,13 +63,13 @@ namespace Loading
 		{
 			var newInstance = new LoadableFoldoutBegin()
 			{
-				name_ = data["N"] as string
+				name_ = (string)data["N"]
 			};
 
 			// Outside the editor the saved open state is ignored and foldout_ stays false.
 			if( loadForEditor)
 			{
-				newInstance.foldout_ = bool.Parse( data["P"] as string);
+				newInstance.foldout_ = bool.Parse( (string)data["P"]);
 			}
 
 			return newInstance;

@@ -98,8 +98,8 @@ namespace Loading
 		{
 			return new LoadableGameObject()
 			{
-				param_ = data["P"] as string,
-				name_ = data["N"] as string,
+				param_ = (string)data["P"],
+				name_ = (string)data["N"],
 			};
 		}
 	}

@@ -43,8 +43,8 @@ namespace Loading
 		{
 			return new LoadableInt()
 			{
-				param_ = int.Parse( data["P"] as string),
-				name_ = data["N"] as string
+				param_ = int.Parse( (string)data["P"]),
+				name_ = (string)data["N"]
 			};
 		}
 	}

@@ -5,6 +5,7 @@ using System.Reflection;
 
 using Util;
 using Math;
+using Range = Math.Range;
 
 namespace Loading
 {

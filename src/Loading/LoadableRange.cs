@@ -2,6 +2,7 @@ using System;
 using Math;
 using UnityEngine;
 using Util;
+using Range = Math.Range;
 
 namespace Loading
 {

@@ -633,7 +633,7 @@ namespace Ragdoll {
 		}
 		// a separate function here due to delegate allocation performance (new Action)
 		private void onCollision(RagdollObstacleShape obstacle) {
-			float depth = obstacle.getOverlapWithShape(currParticleShape_, out axis_);
+			float depth = obstacle.getOverlapWithShape(currParticleShape_, ref axis_);
 			// Pushes slightly past the overlap so a particle is not left exactly on the surface.
 			depth *= 1.000001f;
 			float preDot = Vector2Util.Dot(currParticle_.dir_, axis_);

@@ -4,6 +4,7 @@ using System;
 using System.Collections.Generic;
 using UnityEngine;
 using Util;
+using Range = Math.Range;
 
 //Class that represents a type of particle emission and the static data regarding them (most of the fields can vary by some probability at execution time)
 namespace Ragdoll

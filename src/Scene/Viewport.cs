@@ -1,5 +1,4 @@
 using Util;
-using Util.Drawables;
 using Math;
 using UnityEngine;
 using Glitch;

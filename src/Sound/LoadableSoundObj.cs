@@ -23,13 +23,6 @@ namespace Sound
 			return ret;
 		}
 
-		public override void load(object target, Loadable valueLoadable)
-		{
-			LoadableSoundObj val = valueLoadable as LoadableSoundObj;
-
-			loadCallback_(target, val.param_);
-		}
-
 		protected override void doOnGUI()
 		{
 			EditorUtilWrapper.BeginHorizontal();

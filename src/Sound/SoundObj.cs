@@ -1,8 +1,6 @@
 using UnityEngine;
 using Util;
-using Util.Drawables;
 using Loading;
-using Meshing;
 
 namespace Sound
 {
@@ -11,6 +9,21 @@ namespace Sound
 	/// </summary>
 	public class SoundObj
 	{
+		public static readonly SoundObj DEFAULT_SOUND = new SoundObj();
+
 		internal AudioClip snd_;
+
+		public string getName()
+		{
+			return snd_ == null ? string.Empty : snd_.name;
+		}
+
+		/// <summary>
+		/// Length of the clip in seconds; 0 without a clip.
+		/// </summary>
+		public float getPlayTime()
+		{
+			return snd_ == null ? 0.0f : snd_.length;
+		}
 	}
 }

@@ -4,10 +4,6 @@ using System;
 using System.IO;
 using System.Security.Cryptography;
 using System.Collections.Generic;
-using Json = SimpleJSON.JSON;
-using JsonNode = SimpleJSON.JSONNode;
-using JsonArray = SimpleJSON.JSONArray;
-using Garage;
 
 namespace Util {
 	/// <summary>
