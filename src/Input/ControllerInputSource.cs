@@ -13,6 +13,11 @@ namespace Input
 		{
 			timeStamp_ = timeStamp;
 			activeGroup_ = activeGroup;
+			// Unity numbers joysticks from 1; a slot stays NONE until a device shows up in it.
+			for(int ndx = 0; ndx < controllers_.Count; ++ndx)
+			{
+				controllers_[ndx] = new Controller(ndx + 1, ControllerType.NONE);
+			}
 		}
 
 		public InputState getKeyState(int keyCode)

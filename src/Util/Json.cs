@@ -15,7 +15,8 @@ namespace Util {
     }
 
     /// <summary>
-    /// Null when the text holds no value; throws FormatException on malformed text.
+    /// An empty object when the text holds no value (an absent data file); throws FormatException
+    /// on malformed text.
     /// </summary>
     public static JsonNode Parse(string text) {
       JsonNode result = null;
@@ -85,7 +86,7 @@ namespace Util {
       if (open.Count > 0) {
         throw new FormatException("JSON: unclosed object or array at the end of the text");
       }
-      yield return root;
+      yield return root ?? Create();
     }
 
     private static int SkipWhiteSpace(string text, int pos) {

@@ -94,6 +94,7 @@ public static class Player
 			if (screen) PrintScreen(output);
 			if (quit) break;
 		}
+		output.WriteLine(Stamp() + (Application.quitRequested_ ? "quit" : "end"));
 		PlayerPrefs.Save();
 		output.Flush();
 		return errors;
