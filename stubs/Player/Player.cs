@@ -67,7 +67,7 @@ public static class Player
 		loop.camera_ = camera;
 
 		List<Action> nextFrame = new List<Action>();
-		object lastState = null;
+		string lastState = null;
 		int next = 0;
 		for (int frame = 1; frame <= frames && !Application.quitRequested_; ++frame)
 		{
@@ -85,11 +85,11 @@ public static class Player
 			}
 			Host.RunFrame(dt);
 			if (frame == 1) Host.SendToAll("OnApplicationFocus", true);
-			object state = Glitch.Engine.Instance.getState();
+			string state = StateStack();
 			if (state != lastState)
 			{
 				lastState = state;
-				output.WriteLine(Stamp() + "state " + (state == null ? "none" : state.GetType().Name));
+				output.WriteLine(Stamp() + "state " + state);
 			}
 			if (screen) PrintScreen(output);
 			if (quit) break;
@@ -225,6 +225,15 @@ public static class Player
 		{
 			output.WriteLine(string.Format(CultureInfo.InvariantCulture, "  {0,6:F1} {1,6:F1}  \"{2}\"", t.Key.x, t.Key.y, t.Value.Replace("\n", "\\n")));
 		}
+	}
+
+	/// <summary>The engine's state stack, bottom first, e.g. "MenuState > GameModeState".</summary>
+	private static string StateStack()
+	{
+		FieldInfo f = typeof(Util.StateMachine<Glitch.EngineState>).GetField("states_", BindingFlags.Instance | BindingFlags.NonPublic);
+		List<string> names = new List<string>();
+		foreach (object s in (System.Collections.IEnumerable)f.GetValue(Glitch.Engine.Instance)) names.Add(s.GetType().Name);
+		return names.Count == 0 ? "none" : string.Join(" > ", names);
 	}
 
 	private static void SetField(object target, string field, object value)

@@ -28,8 +28,8 @@ namespace UnityEngine
 			this.tooltip = tooltip;
 		}
 
-		public string text { get; set; }
-		public string tooltip { get; set; }
+		internal string text { get; set; }
+		internal string tooltip { get; set; }
 	}
 
 	public sealed class GUIStyle

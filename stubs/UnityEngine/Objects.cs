@@ -356,25 +356,25 @@ namespace UnityEngine
 			set { rotation = Quaternion.Euler(value); }
 		}
 
-		public Vector3 lossyScale
+		internal Vector3 lossyScale
 		{
 			get { return parent_ == null ? localScale_ : Vector3.Scale(parent_.lossyScale, localScale_); }
 		}
 
-		public Vector3 TransformPoint(Vector3 p)
+		internal Vector3 TransformPoint(Vector3 p)
 		{
 			Vector3 local = localPosition_ + localRotation_ * Vector3.Scale(localScale_, p);
 			return parent_ == null ? local : parent_.TransformPoint(local);
 		}
 
-		public Vector3 InverseTransformPoint(Vector3 p)
+		internal Vector3 InverseTransformPoint(Vector3 p)
 		{
 			Vector3 local = parent_ == null ? p : parent_.InverseTransformPoint(p);
 			Vector3 v = Quaternion.Inverse(localRotation_) * (local - localPosition_);
 			return new Vector3(Div(v.x, localScale_.x), Div(v.y, localScale_.y), Div(v.z, localScale_.z));
 		}
 
-		public Vector3 TransformDirection(Vector3 d)
+		internal Vector3 TransformDirection(Vector3 d)
 		{
 			return rotation * d;
 		}

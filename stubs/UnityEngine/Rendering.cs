@@ -237,7 +237,7 @@ namespace UnityEngine
 			name = source.name;
 		}
 
-		public Shader shader { get; set; }
+		internal Shader shader { get; set; }
 		public Color color { get; set; }
 		public Texture mainTexture { get; set; }
 	}
@@ -299,7 +299,7 @@ namespace UnityEngine
 		public string text { get; set; } = string.Empty;
 		public Font font { get; set; }
 		public int fontSize { get; set; }
-		public float characterSize { get; set; } = 1f;
+		internal float characterSize { get; set; } = 1f;
 		public Color color { get; set; } = Color.white;
 		public TextAnchor anchor { get; set; } = TextAnchor.UpperLeft;
 		public TextAlignment alignment { get; set; } = TextAlignment.Left;

@@ -271,15 +271,13 @@ namespace UnityEngine
 
 		internal ResourceRequest(Object asset) : base(1) { asset_ = asset; }
 
-		public Object asset { get { return asset_; } }
+		internal Object asset { get { return asset_; } }
 	}
 
 	/// <summary>Loads files under &lt;project root&gt;/Assets/Resources by name without extension; the same file gives the same object.</summary>
 	public static class Resources
 	{
 		private static readonly Dictionary<string, Object> cache_ = new Dictionary<string, Object>();
-
-		public static Object Load(string path) { return Load(path, typeof(Object)); }
 
 		public static T Load<T>(string path) where T : Object { return Load(path, typeof(T)) as T; }
 
