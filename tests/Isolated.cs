@@ -1,26 +1,48 @@
-// Runs a test body in a fresh copy of the game's assemblies: the game keeps its singletons in
-// statics, so each test that starts the game gets its own, as a new run of the program would.
+// Runs a test body in a new process of this test assembly: the game keeps its singletons in
+// statics (and finds its types by reflection over the loaded assemblies), so each test that starts
+// the game gets a fresh program, as a new run would.
 using System;
+using System.Diagnostics;
 using System.IO;
 using System.Reflection;
-using System.Runtime.ExceptionServices;
-using System.Runtime.Loader;
 
 internal static class Isolated
 {
-	/// <summary>Calls the static method <paramref name="method"/> of <paramref name="type"/> in a new load context.</summary>
+	/// <summary>Calls the static method <paramref name="method"/> of <paramref name="type"/> in a new process.</summary>
 	public static void Run(Type type, string method)
 	{
-		GameContext context = new GameContext();
-		Assembly tests = context.LoadFromAssemblyPath(typeof(Isolated).Assembly.Location);
-		MethodInfo body = tests.GetType(type.FullName).GetMethod(method, BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic);
+		ProcessStartInfo start = new ProcessStartInfo("dotnet");
+		start.ArgumentList.Add("exec");
+		start.ArgumentList.Add(typeof(Isolated).Assembly.Location);
+		start.ArgumentList.Add(type.FullName);
+		start.ArgumentList.Add(method);
+		start.RedirectStandardOutput = true;
+		start.RedirectStandardError = true;
+		using (Process process = Process.Start(start))
+		{
+			System.Threading.Tasks.Task<string> output = process.StandardOutput.ReadToEndAsync();
+			string error = process.StandardError.ReadToEnd();
+			process.WaitForExit();
+			if (process.ExitCode != 0)
+			{
+				throw new Xunit.Sdk.XunitException(error + "\n--- output of the run ---\n" + output.Result);
+			}
+		}
+	}
+
+	/// <summary>The entry point of the child process: runs one body, prints what it threw.</summary>
+	public static int Main(string[] args)
+	{
+		MethodInfo body = Type.GetType(args[0]).GetMethod(args[1], BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic);
 		try
 		{
 			body.Invoke(null, null);
+			return 0;
 		}
 		catch (TargetInvocationException e)
 		{
-			ExceptionDispatchInfo.Capture(e.InnerException).Throw();
+			Console.Error.WriteLine(e.InnerException);
+			return 1;
 		}
 	}
 
@@ -30,19 +52,5 @@ internal static class Isolated
 		string dir = Path.Combine(Path.GetTempPath(), "game-tests", Guid.NewGuid().ToString("N"));
 		Directory.CreateDirectory(dir);
 		return dir;
-	}
-
-	private sealed class GameContext : AssemblyLoadContext
-	{
-		protected override Assembly Load(AssemblyName name)
-		{
-			// xunit stays shared so that its assertion exceptions reach the runner as they are.
-			string path = Path.Combine(AppContext.BaseDirectory, name.Name + ".dll");
-			if (name.Name.StartsWith("xunit") || !File.Exists(path))
-			{
-				return null;
-			}
-			return LoadFromAssemblyPath(path);
-		}
 	}
 }

@@ -1,6 +1,9 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
+using System.Text;
+using System.Text.RegularExpressions;
 using Xunit;
 
 public class LoadingTests
@@ -15,13 +18,24 @@ public class LoadingTests
 	{
 		UnityEngine.Application.DataDir = Isolated.NewDataDir();
 		StringWriter output = new StringWriter();
-		// 0.1 s frames: the splash ends before the managers finish, so the loading screen shows.
-		List<Exception> errors = Player.Run(150, "2 screen\n2.5 screen\n3 screen", TargetPlatform.DESKTOP_NO_STEAM, 0.1f, output);
+		// 0.25 s frames: the splash is over in a few frames while the managers' init, sliced by
+		// wall-clock time, takes dozens, so the loading screen shows; the screen is printed each frame.
+		StringBuilder script = new StringBuilder();
+		for (int i = 1; i <= 60; ++i) script.Append(i * 0.25f).Append(" screen\n");
+		List<Exception> errors = Player.Run(160, script.ToString(), TargetPlatform.DESKTOP_NO_STEAM, 0.25f, output);
 		string run = output.ToString();
 		Assert.True(errors.Count == 0, run);
-		Assert.Matches("\"Loading +[0-9]+%\"", run);
-		Assert.Matches("\"~/Log> [^\"]+\"", run);
-		Assert.Contains("game_loaded", run);
-		Assert.Contains("state MenuState", run);
+
+		List<int> percents = Regex.Matches(run, "\"Loading +([0-9]+)%\"").Select(m => int.Parse(m.Groups[1].Value)).ToList();
+		Assert.True(percents.Distinct().Count() >= 3, run);
+		for (int i = 1; i < percents.Count; ++i) Assert.True(percents[i - 1] <= percents[i], run);
+		foreach (string glyph in new[] { "–", "\\", "|", "/" }) Assert.Contains("  \"" + glyph + "\"", run);
+		Assert.True(Regex.Matches(run, "\"~/[A-Za-z]+> ([^\"]+?)_?\"").Select(m => m.Groups[1].Value).Distinct().Count() >= 2, run);
+
+		Assert.Contains("analytics event: game_loaded", run);
+		Assert.Contains("state MenuState > GameModeState", run);
+		// The background loadables (WorldMap's map list among them) are all loaded by then.
+		Assert.True(Loading.LoadableMgr.Instance.isFinishedBackgroundLoad(), run);
+		Assert.Equal(7, Game.WorldMap.GetMapCount(Game.MapType.NORMAL));
 	}
 }

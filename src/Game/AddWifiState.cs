@@ -158,6 +158,10 @@ namespace Game {
             btns_.Add(watchAdBtn);
             btns_.Add(smallPackBtn);
             btns_.Add(fullUnlockBtn);
+            Button backBtn = UiButton.CreateBackBtn(Scene.SceneType.WINDOWS, Scene.ZGroup.OVERLAY, 0, Input.InputGroup.WIFI.flag_, signalBack);
+            btns_.Add(backBtn);
+            backBtn.moveTo(new Vector2(area.l_ + WindowUtil.BORDER + backBtn.width_ * 0.5f, area.b_ - WindowUtil.BORDER - backBtn.height_ * 0.5f));
+            sceneObjs_.Add(nextBonusLabelObj);
             // Four slots of BUTTON_SIZE plus SPACER are centred on the viewport. From left to
             // right they hold watch-ad, then the countdown on its disabled background, then the
             // small pack, then the full unlock.
@@ -182,6 +186,8 @@ namespace Game {
 
         protected override void exit() {
             Util.ListUtil.ClearAndFree(btns_);
+            Util.ListUtil.ClearAndFree(sceneObjs_);
+            nextBonusTxtObj_.free();
             Gfx.GraphicMgr.Instance.setGraphicGroup(null);
             Input.InputMgr.Instance.setInputActionListenerGroup(null);
             Scene.SceneMgr.Instance.hideViewport(Scene.ViewportType.WINDOWS);
@@ -199,6 +205,7 @@ namespace Game {
             // After more than 24 hours the refill time is reset, so the countdown starts over.
             if (lastWifiRefillHours > 24) {
                 PlayerStats.Instance.resetTimeSinceLastWifi();
+                PlayerStats.Instance.addWifi(GameMgr.GetDailyWifiCount());
                 lastWifiRefillTime = PlayerStats.Instance.getTimeSinceLastWifi();
             }
             nextBonusTxtObj_.setText(

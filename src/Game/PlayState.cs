@@ -57,10 +57,13 @@ namespace Game
             // Must be removed with the same arguments in exit, or the listener stays on the
             // gameplay group.
             InputMgr.Instance.addInputActionListener(InputAction.BACK, InputState.PRESSED, InputGroup.GAMEPLAY.flag_, signalOptions);
+            InputMgr.Instance.addInputActionListener(InputAction.TILDE, InputState.PRESSED, InputGroup.GAMEPLAY.flag_, onCycleConsole);
         }
 
-        private void onCycleConsole(InputAction action, InputState state)
+        private bool onCycleConsole(InputAction action, InputState state)
         {
+            toggleConsole_ = true;
+            return true;
         }
 
         public void signalOptions()
@@ -109,6 +112,7 @@ namespace Game
             SceneMgr.Instance.hideViewport(ViewportType.COMBAT_AREA);
 
             InputMgr.Instance.removeInputActionListener(InputAction.BACK, InputState.PRESSED, InputGroup.GAMEPLAY.flag_, signalOptions);
+            InputMgr.Instance.removeInputActionListener(InputAction.TILDE, InputState.PRESSED, InputGroup.GAMEPLAY.flag_, onCycleConsole);
         }
 
         public override void update(float elapsedTime)

@@ -240,23 +240,23 @@ namespace Game {
 
 			if ( Util.PersistenceMgr.Instance.hasValue( MUSIC_LEVEL_KEY ) ) {
 				SaveMgr.Instance.setString( MUSIC_LEVEL_KEY,
-					Util.PersistenceMgr.Instance.getString( MUSIC_LEVEL_KEY, string.Empty ), true );
+					Util.PersistenceMgr.Instance.getString( MUSIC_LEVEL_KEY, string.Empty ) );
 			}
 			if ( Util.PersistenceMgr.Instance.hasValue( SOUND_LEVEL_KEY ) ) {
 				SaveMgr.Instance.setString( SOUND_LEVEL_KEY,
-					Util.PersistenceMgr.Instance.getString( SOUND_LEVEL_KEY, string.Empty ), true );
+					Util.PersistenceMgr.Instance.getString( SOUND_LEVEL_KEY, string.Empty ) );
 			}
 			if ( Util.PersistenceMgr.Instance.hasValue( FX_LEVEL_KEY ) ) {
 				SaveMgr.Instance.setString( FX_LEVEL_KEY,
-					Util.PersistenceMgr.Instance.getString( FX_LEVEL_KEY, string.Empty ), true );
+					Util.PersistenceMgr.Instance.getString( FX_LEVEL_KEY, string.Empty ) );
 			}
 			if ( Util.PersistenceMgr.Instance.hasValue( FRAMERATE_LEVEL_KEY ) ) {
 				SaveMgr.Instance.setString( FRAMERATE_LEVEL_KEY,
-					Util.PersistenceMgr.Instance.getString( FRAMERATE_LEVEL_KEY, string.Empty ), true );
+					Util.PersistenceMgr.Instance.getString( FRAMERATE_LEVEL_KEY, string.Empty ) );
 			}
 			if ( Util.PersistenceMgr.Instance.hasValue( BUILD_MODE_KEY ) ) {
 				SaveMgr.Instance.setString( BUILD_MODE_KEY,
-					Util.PersistenceMgr.Instance.getString( BUILD_MODE_KEY, string.Empty ), true );
+					Util.PersistenceMgr.Instance.getString( BUILD_MODE_KEY, string.Empty ) );
 			}
 		}
 

@@ -49,10 +49,13 @@ namespace Game
             TransitionMgr.Instance.fadeIn();
 
             InputMgr.Instance.addInputActionListener(InputAction.BACK, InputState.PRESSED, InputGroup.GAMEPLAY.flag_, signalPause);
+            InputMgr.Instance.addInputActionListener(InputAction.TILDE, InputState.PRESSED, InputGroup.GAMEPLAY.flag_, onCycleConsole);
         }
 
-        private void onCycleConsole(InputAction action, InputState state)
+        private bool onCycleConsole(InputAction action, InputState state)
         {
+            toggleConsole_ = true;
+            return true;
         }
 
         public void signalPause()
@@ -86,6 +89,7 @@ namespace Game
 
             // Matches the listener added in enter so repeated entries do not stack handlers.
             InputMgr.Instance.removeInputActionListener(InputAction.BACK, InputState.PRESSED, InputGroup.GAMEPLAY.flag_, signalPause);
+            InputMgr.Instance.removeInputActionListener(InputAction.TILDE, InputState.PRESSED, InputGroup.GAMEPLAY.flag_, onCycleConsole);
         }
 
         public override void update(float elapsedTime)

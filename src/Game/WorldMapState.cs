@@ -52,6 +52,11 @@ namespace Game {
       /// faded out.
       /// </summary>
       public void startMap(MapData mapDataRef) {
+         // Where ads are supported a map costs wifi; too little wifi opens the add-wifi screen.
+         if(AdMgr.Instance.isAdSupported() && PlayerStats.Instance.getWifi() < mapDataRef.getWifiCost()) {
+            signalAddWifi();
+            return;
+         }
          startGame_ = true;
          targetMapRef_ = mapDataRef;
       }
@@ -90,6 +95,7 @@ namespace Game {
 
          GraphicMgr.Instance.setGraphicGroup(GraphicGroup.WORLD_MAP);
          InputMgr.Instance.setInputActionListenerGroup(InputGroup.WORLD_MAP);
+         InputMgr.Instance.addInputActionListener(InputAction.TILDE, InputState.PRESSED, InputGroup.WORLD_MAP.flag_, onCycleConsole);
          SceneMgr.Instance.showViewport(ViewportType.WORLD_MAP);
          SceneMgr.Instance.showViewport(ViewportType.WORLD_MAP_HUD);
 
@@ -182,7 +188,9 @@ namespace Game {
          }
       }
 
-      private void onCycleConsole(Input.InputAction action, InputState state) {
+      private bool onCycleConsole(Input.InputAction action, InputState state) {
+         toggleConsole_ = true;
+         return true;
       }
 
       /// <summary>
@@ -195,6 +203,7 @@ namespace Game {
 
          GraphicMgr.Instance.setGraphicGroup(null);
          InputMgr.Instance.setInputActionListenerGroup(null);
+         InputMgr.Instance.removeInputActionListener(InputAction.TILDE, InputState.PRESSED, InputGroup.WORLD_MAP.flag_, onCycleConsole);
          SceneMgr.Instance.hideViewport(ViewportType.WORLD_MAP);
          SceneMgr.Instance.hideViewport(ViewportType.WORLD_MAP_HUD);
          
@@ -264,6 +273,9 @@ namespace Game {
          } else if(startGame_) {
             if(TransitionMgr.Instance.isFadedOut()) {
                startGame_ = false;
+               if(AdMgr.Instance.isAdSupported()) {
+                  PlayerStats.Instance.removeWifi(targetMapRef_.getWifiCost());
+               }
                PlayState.Instance.setTargetMap(targetMapRef_);
                // setState replaces this state, so exit frees the map, unlike the pushed research
                // and wifi states.

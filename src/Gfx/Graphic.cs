@@ -225,7 +225,7 @@ namespace Gfx {
         // --- colour and alpha
 
         public void setAlpha(float alpha) {
-            alpha_ = alpha;
+            alpha_ = Mathf.Clamp01(alpha);
             applyAlpha();
         }
 

@@ -23,9 +23,10 @@ namespace Math
 		// Collinearity tolerance of InLine, as the sine of the turn between the two segments.
 		private const float IN_LINE_SINE = 0.00001f;
 
-		public static Vector2 Create(float x, float y)
+		// The vector of that length pointing at angleDeg (UNIT_X turned by angleDeg).
+		public static Vector2 Create(float angleDeg, float length)
 		{
-			return new Vector2(x, y);
+			return RotateCopy(UNIT_X, angleDeg) * length;
 		}
 
 		public static float Dot(Vector2 a, Vector2 b)

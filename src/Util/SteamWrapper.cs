@@ -6,8 +6,9 @@ using SteamStandIn;
 
 namespace Util {
 	/// <summary>
-	/// Safe to call before init and on platforms without Steam: then the overlay is never active,
-	/// there are no achievement stats and the cloud cannot be used.
+	/// Safe to call before init and on platforms without Steam: then the overlay is never active
+	/// and there are no achievement stats. The Steam API is up before the game asks it, so asking
+	/// for the cloud starts the client (the saves are loaded before init runs).
 	/// </summary>
 	public class SteamWrapper {
 		public static readonly SteamWrapper Instance = new SteamWrapper();
@@ -26,8 +27,7 @@ namespace Util {
 		/// otherwise the waiting listeners are told at once that no stats were requested.
 		/// </summary>
 		public void init(bool requestStats) {
-			client_.start();
-			initialized_ = true;
+			start();
 			hasAchievementStats_ = false;
 			if (!requestStats || !client_.requestUserStats()) {
 				notifyAchievementStatsListeners(false, false);
@@ -52,7 +52,15 @@ namespace Util {
 		}
 
 		public bool canUseCloud() {
-			return initialized_ && client_.isCloudEnabled();
+			start();
+			return client_.isCloudEnabled();
+		}
+
+		private void start() {
+			if (!initialized_) {
+				client_.start();
+				initialized_ = true;
+			}
 		}
 
 		public bool cloudFileExists(string fileName) {

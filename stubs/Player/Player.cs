@@ -5,6 +5,7 @@ using System;
 using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
+using System.Linq;
 using System.Reflection;
 using UnityEngine;
 
@@ -69,6 +70,9 @@ public static class Player
 		List<Action> nextFrame = new List<Action>();
 		string lastState = null;
 		int next = 0;
+		// Script times count from the start, or from the frame that ended the last "wait".
+		double start = 0;
+		string waitFor = null;
 		for (int frame = 1; frame <= frames && !Application.quitRequested_; ++frame)
 		{
 			double now = frame * (double)dt;
@@ -76,10 +80,11 @@ public static class Player
 			nextFrame = new List<Action>();
 			foreach (Action a in actions) a();
 			bool screen = false, quit = false;
-			for (; next < commands.Count && commands[next].time_ <= now + 1e-6; ++next)
+			for (; next < commands.Count && waitFor == null && start + commands[next].time_ <= now + 1e-6; ++next)
 			{
 				Command c = commands[next];
-				if (c.name_ == "screen") screen = true;
+				if (c.name_ == "wait") waitFor = string.Join(" ", c.args_);
+				else if (c.name_ == "screen") screen = true;
 				else if (c.name_ == "quit") quit = true;
 				else Apply(c, nextFrame);
 			}
@@ -90,6 +95,11 @@ public static class Player
 			{
 				lastState = state;
 				output.WriteLine(Stamp() + "state " + state);
+			}
+			if (waitFor != null && state.EndsWith(waitFor))
+			{
+				waitFor = null;
+				start = now;
 			}
 			if (screen) PrintScreen(output);
 			if (quit) break;
@@ -126,8 +136,20 @@ public static class Player
 			else c.args_ = rest.Split(new[] { ' ', '\t' }, StringSplitOptions.RemoveEmptyEntries);
 			commands.Add(c);
 		}
-		commands.Sort((a, b) => a.time_.CompareTo(b.time_));
-		return commands;
+		// Sorted by time between the waits, which keep their place.
+		List<Command> sorted = new List<Command>();
+		int segment = 0;
+		foreach (Command c in commands)
+		{
+			if (c.name_ == "wait")
+			{
+				sorted.AddRange(commands.GetRange(segment, commands.IndexOf(c) - segment).OrderBy(x => x.time_));
+				sorted.Add(c);
+				segment = sorted.Count;
+			}
+		}
+		sorted.AddRange(commands.GetRange(segment, commands.Count - segment).OrderBy(x => x.time_));
+		return sorted;
 	}
 
 	private static void Apply(Command c, List<Action> nextFrame)
@@ -161,6 +183,7 @@ public static class Player
 				UnityEngine.Input.namedDown_.Add(name);
 				nextFrame.Add(() => UnityEngine.Input.namedUp_.Add(name));
 				break;
+			case "overlay": SteamStandIn.SteamClientHost.SetOverlayOpen(c.args_[0] == "on"); break;
 			default: throw new FormatException("unknown script command " + c.name_);
 		}
 	}

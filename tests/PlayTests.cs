@@ -1,0 +1,63 @@
+// Play: the first map from a started game to its end; builds refused and made, waves skipped,
+// creatures killed by the towers, the win with its score and trophies saved and kept on a restart.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using Game;
+using Xunit;
+
+public class PlayTests
+{
+	// The bodies run in fresh copies of the game, so the data folder reaches them here.
+	private const string DIR_VAR = "PLAY_TESTS_DIR";
+
+	[Fact]
+	public void PlaysTheFirstMapToAWinAndKeepsItsTrophies()
+	{
+		Environment.SetEnvironmentVariable(DIR_VAR, Isolated.NewDataDir());
+		Isolated.Run(typeof(PlayTests), nameof(WinFirstMap));
+		Isolated.Run(typeof(PlayTests), nameof(RestartKeepsTheWin));
+	}
+
+	private static string Run(int frames, string script)
+	{
+		UnityEngine.Application.DataDir = Environment.GetEnvironmentVariable(DIR_VAR);
+		StringWriter output = new StringWriter();
+		List<Exception> errors = Player.Run(frames, script, TargetPlatform.DESKTOP_NO_STEAM, 0.1f, output);
+		string run = output.ToString();
+		Assert.True(errors.Count == 0, run);
+		return run;
+	}
+
+	private static void WinFirstMap()
+	{
+		// CAMPAIGN, SERVER 1; then Ping (the first build button): once on the cell pair that would
+		// close the only gap of the wall, then five times beside the path, a sixth with no credits
+		// left; START, then SKIP (the same button) as soon as its cooldown allows.
+		string run = Run(600, "15 click 240 176\n17 click 62 123\n17.5 click 62 123\n" +
+			"21 click 103 307\n21.5 click 240 160\n22.5 screen\n" +
+			"23 click 297 141\n23.5 click 103 307\n24 click 297 200\n24.5 click 103 307\n25 click 354 141\n" +
+			"25.5 click 103 307\n26 click 354 200\n26.5 click 103 307\n27 click 183 122\n27.5 screen\n" +
+			"28 click 103 307\n28.5 click 183 220\n29.5 screen\n30 rdown 183 220\n30.1 rup 183 220\n" +
+			"31 click 240 16\n33 click 240 16\n39 click 240 16\n45 click 240 16\n51 click 240 16");
+		Assert.Contains("state PlayState", run);
+		Assert.Contains("\"~/Error> Cannot block path\"", run);
+		Assert.Contains("\"~/Error> Not enough data credits\"", run);
+		Assert.Contains("Won=True", run);
+
+		PlayerMapStats map = PlayerStats.Instance.getMapStats(MapId.NORMAL_MAP_1);
+		Assert.True(map.hasWon(), run);
+		// 12 glitches at 50 each, more for the skipped time, x1.25 with no shield lost.
+		Assert.True(map.getScore() > 750, run);
+		Assert.Equal(3, map.getRegularTrophyCount());
+		Assert.True(map.hasShieldTrophy(), run);
+	}
+
+	private static void RestartKeepsTheWin()
+	{
+		Run(100, string.Empty);
+		PlayerMapStats map = PlayerStats.Instance.getMapStats(MapId.NORMAL_MAP_1);
+		Assert.True(map.hasWon());
+		Assert.Equal(4, PlayerStats.Instance.getTrophiesUnlocked());
+	}
+}
