@@ -16,8 +16,9 @@ public class InputTests
 	}
 
 	/// <summary>
-	/// BackQuote (TILDE) opens the console over the world map; there Escape (BACK) reaches only the
-	/// CONSOLE group, so the world map's BACK listener stays silent until the console is closed.
+	/// BackQuote (TILDE) opens the console over the world map. While it is open the active group is
+	/// CONSOLE: Escape (BACK) misses the world map's listener, BackQuote reaches the console's and
+	/// closes it; then Escape leaves the map.
 	/// </summary>
 	private static void ConsoleOverWorldMap()
 	{

@@ -8,14 +8,19 @@ using System.Reflection;
 
 internal static class Isolated
 {
-	/// <summary>Calls the static method <paramref name="method"/> of <paramref name="type"/> in a new process.</summary>
-	public static void Run(Type type, string method)
+	/// <summary>
+	/// Calls the static method <paramref name="method"/> of <paramref name="type"/> in a new process
+	/// whose saves go to <paramref name="dataDir"/> (a fresh folder when null; pass the same folder
+	/// to two runs to restart the game on the first run's saves).
+	/// </summary>
+	public static void Run(Type type, string method, string dataDir = null)
 	{
 		ProcessStartInfo start = new ProcessStartInfo("dotnet");
 		start.ArgumentList.Add("exec");
 		start.ArgumentList.Add(typeof(Isolated).Assembly.Location);
 		start.ArgumentList.Add(type.FullName);
 		start.ArgumentList.Add(method);
+		start.Environment["GAME_DATA_DIR"] = dataDir ?? NewDataDir();
 		start.RedirectStandardOutput = true;
 		start.RedirectStandardError = true;
 		using (Process process = Process.Start(start))

@@ -4,11 +4,9 @@ using System.IO;
 using System.Text.RegularExpressions;
 using Xunit;
 
-// Runs of the main menu from the start; the menu is up well before 10 s at 0.05 s frames.
+// Runs of the main menu from the start.
 public class MenuTests
 {
-	private const string DATA_DIR = "MenuTests.DataDir";
-
 	[Fact]
 	public void StartGoesToTheWorldMap()
 	{
@@ -17,8 +15,7 @@ public class MenuTests
 
 	private static void Start()
 	{
-		UnityEngine.Application.DataDir = Isolated.NewDataDir();
-		string run = Run(240, "10 click 240 176     # CAMPAIGN");
+		string run = Run("0 wait GameModeState\n1 click 240 176     # CAMPAIGN\n1.1 wait WorldMapState\n0.1 quit");
 		Assert.Contains("state WorldMapState", run);
 		Assert.Same(Game.WorldMapState.Instance, Glitch.Engine.Instance.getState());
 	}
@@ -31,27 +28,25 @@ public class MenuTests
 
 	private static void Exit()
 	{
-		UnityEngine.Application.DataDir = Isolated.NewDataDir();
-		string run = Run(400, "10 key Escape\n10.5 screen\n11 key Escape\n11.5 screen\n12 key Escape\n12.5 click 240 193\n13 screen\n13.5 key Escape\n14 click 240 159");
+		string run = Run("0 wait GameModeState\n1 key Escape\n1.5 screen\n2 key Escape\n2.5 screen\n3 key Escape\n3.5 click 240 193\n4 screen\n4.5 key Escape\n5 click 240 159");
 		string[] screens = Regex.Split(run, "screen: ");
 		Assert.Contains("\"EXIT GAME?\"", screens[1]);
 		Assert.DoesNotContain("EXIT GAME?", screens[2]);   // a second back closes it on a desktop
 		Assert.DoesNotContain("EXIT GAME?", screens[3]);   // CANCEL
-		Assert.Matches("\\[ *14\\.0[0-9]*\\] quit", run);    // EXIT
+		Assert.Matches("\\] quit", run);    // EXIT
 	}
 
 	[Fact]
 	public void SurvivalOpensOnceTheLastTutorialMapIsWonAndSoundChoicesStay()
 	{
-		AppContext.SetData(DATA_DIR, Isolated.NewDataDir());
-		Isolated.Run(typeof(MenuTests), nameof(LockedSurvival));
-		Isolated.Run(typeof(MenuTests), nameof(OpenSurvival));
+		string dataDir = Isolated.NewDataDir();
+		Isolated.Run(typeof(MenuTests), nameof(LockedSurvival), dataDir);
+		Isolated.Run(typeof(MenuTests), nameof(OpenSurvival), dataDir);
 	}
 
 	private static void LockedSurvival()
 	{
-		UnityEngine.Application.DataDir = (string)AppContext.GetData(DATA_DIR);
-		string run = Run(240, "10 click 240 221     # SURVIVAL\n10.5 click 463 15\n11 click 463 15\n11.5 click 433 15\n11.9 screen");
+		string run = Run("0 wait GameModeState\n1 click 240 221     # SURVIVAL\n1.5 click 463 15\n2 click 463 15\n2.5 click 433 15\n2.9 screen\n3 quit");
 		Assert.Contains("\"MUST\\nSECURE\\nSERVER 6\"", run);
 		Assert.DoesNotContain("ResearchState", run);
 		// The last tutorial map won, as a played game would save it.
@@ -62,8 +57,7 @@ public class MenuTests
 
 	private static void OpenSurvival()
 	{
-		UnityEngine.Application.DataDir = (string)AppContext.GetData(DATA_DIR);
-		string run = Run(240, "9.9 screen\n10 click 240 221     # SURVIVAL");
+		string run = Run("0 wait GameModeState\n0.9 screen\n1 click 240 221     # SURVIVAL\n1.1 wait ResearchState\n0.1 quit");
 		Assert.DoesNotContain("SECURE\\nSERVER 6", run);
 		Assert.Contains("state MenuState > GameModeState > ResearchState", run);
 		Assert.Equal(Game.SoundLevel.LOW, Game.PlayerStats.Instance.getSoundLevel());
@@ -90,10 +84,10 @@ public class MenuTests
 		}
 	}
 
-	private static string Run(int frames, string script)
+	private static string Run(string script)
 	{
 		StringWriter output = new StringWriter();
-		List<Exception> errors = Player.Run(frames, script, TargetPlatform.DESKTOP_NO_STEAM, 0.05f, output);
+		List<Exception> errors = Player.Run(1200, script, TargetPlatform.DESKTOP_NO_STEAM, 0.05f, output);
 		string run = output.ToString();
 		Assert.True(errors.Count == 0, run);
 		return run;

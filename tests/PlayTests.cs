@@ -34,12 +34,12 @@ public class PlayTests
 		// CAMPAIGN, SERVER 1; then Ping (the first build button): once on the cell pair that would
 		// close the only gap of the wall, then five times beside the path, a sixth with no credits
 		// left; START, then SKIP (the same button) as soon as its cooldown allows.
-		string run = Run(600, "15 click 240 176\n17 click 62 123\n17.5 click 62 123\n" +
-			"21 click 103 307\n21.5 click 240 160\n22.5 screen\n" +
-			"23 click 297 141\n23.5 click 103 307\n24 click 297 200\n24.5 click 103 307\n25 click 354 141\n" +
-			"25.5 click 103 307\n26 click 354 200\n26.5 click 103 307\n27 click 183 122\n27.5 screen\n" +
-			"28 click 103 307\n28.5 click 183 220\n29.5 screen\n30 rdown 183 220\n30.1 rup 183 220\n" +
-			"31 click 240 16\n33 click 240 16\n39 click 240 16\n45 click 240 16\n51 click 240 16");
+		string run = Run(700, "0 wait GameModeState\n1 click 240 176\n0 wait WorldMapState\n1 click 62 123\n1.5 click 62 123\n" +
+			"0 wait PlayState\n3 click 103 307\n3.5 click 240 160\n4.5 screen\n" +
+			"5 click 297 141\n5.5 click 103 307\n6 click 297 200\n6.5 click 103 307\n7 click 354 141\n" +
+			"7.5 click 103 307\n8 click 354 200\n8.5 click 103 307\n9 click 183 122\n" +
+			"10 click 103 307\n10.5 click 183 220\n11.5 screen\n12 rdown 183 220\n12.1 rup 183 220\n" +
+			"13 click 240 16\n15 click 240 16\n21 click 240 16\n27 click 240 16\n33 click 240 16\n45 quit");
 		Assert.Contains("state PlayState", run);
 		Assert.Contains("\"~/Error> Cannot block path\"", run);
 		Assert.Contains("\"~/Error> Not enough data credits\"", run);
@@ -55,7 +55,7 @@ public class PlayTests
 
 	private static void RestartKeepsTheWin()
 	{
-		Run(100, string.Empty);
+		Run(300, "0 wait GameModeState\n0.1 quit");
 		PlayerMapStats map = PlayerStats.Instance.getMapStats(MapId.NORMAL_MAP_1);
 		Assert.True(map.hasWon());
 		Assert.Equal(4, PlayerStats.Instance.getTrophiesUnlocked());
