@@ -8,8 +8,8 @@ using Xunit;
 
 public class OptionsTests
 {
-	// Campaign, server 1, start, then the options over the game.
-	private const string TO_OPTIONS = "7 click 240 176\n10 click 62 123\n12 click 62 159\n";
+	// Campaign, then server 1 into the game.
+	private const string TO_PLAY = "0 wait GameModeState\n1 click 240 176\n0 wait WorldMapState\n1 click 62 123\n0 wait PlayState\n";
 
 	[Fact]
 	public void SoundLevelChangedInOptionsIsAppliedAndKept()
@@ -25,10 +25,9 @@ public class OptionsTests
 
 	private static void ChangeSoundLevel()
 	{
-		UnityEngine.Application.DataDir = Isolated.NewDataDir();
 		StringWriter output = new StringWriter();
 		// Escape opens the options; the sound button goes from High to Muted.
-		List<Exception> errors = Player.Run(320, TO_OPTIONS + "14 key Escape\n15 click 265 122", TargetPlatform.DESKTOP_NO_STEAM, 0.05f, output);
+		List<Exception> errors = Player.Run(400, TO_PLAY + "1 key Escape\n2 click 265 122\n2.5 quit", TargetPlatform.DESKTOP_NO_STEAM, 0.05f, output);
 		string run = output.ToString();
 		Assert.True(errors.Count == 0, run);
 		Assert.Contains("state PlayState > OptionsState", run);
@@ -38,10 +37,9 @@ public class OptionsTests
 
 	private static void RestartAfterAdBreak()
 	{
-		UnityEngine.Application.DataDir = Isolated.NewDataDir();
 		StringWriter output = new StringWriter();
 		// The touch pause button, the restart button, then RESTART in its prompt.
-		List<Exception> errors = Player.Run(340, TO_OPTIONS + "14.5 click 458 19\n15.5 click 265 257\n16 click 240 159", TargetPlatform.MOBILE_WITH_ADS, 0.05f, output);
+		List<Exception> errors = Player.Run(400, TO_PLAY + "1 click 458 19\n2 click 265 257\n2.5 click 240 159\n0 wait PlayState\n1 quit", TargetPlatform.MOBILE_WITH_ADS, 0.05f, output);
 		string run = output.ToString();
 		Assert.True(errors.Count == 0, run);
 		Assert.Contains("ad service: no SKIPPABLE ad to show", run);

@@ -1,5 +1,5 @@
-// With Steam integrated, saves go to the cloud and are read back from it, and an unlocked
-// achievement stays unlocked.
+// With Steam integrated, saves go to the cloud and are read back from it on the next start, and an
+// unlocked achievement stays unlocked.
 using System.IO;
 using GameUtil;
 using Util;
@@ -10,15 +10,13 @@ public class PlatformTests
 	[Fact]
 	public void SteamKeepsTheSaveInTheCloudAndTheAchievementUnlocked()
 	{
-		Isolated.Run(typeof(PlatformTests), nameof(CloudSaveAndAchievement));
+		string dir = Isolated.NewDataDir();
+		Isolated.Run(typeof(PlatformTests), nameof(SaveAndUnlock), dir);
+		Isolated.Run(typeof(PlatformTests), nameof(NextStart), dir);
 	}
 
-	/// <summary>A save manager of the next start of the game.</summary>
-	private sealed class NextStartSaveMgr : BaseSaveMgr<SaveTarget> {}
-
-	private static void CloudSaveAndAchievement()
+	private static void SaveAndUnlock()
 	{
-		UnityEngine.Application.DataDir = Isolated.NewDataDir();
 		SteamWrapper steam = SteamWrapper.Instance;
 		bool[] told = null;
 		steam.init(true);
@@ -39,19 +37,22 @@ public class PlatformTests
 		Assert.True(steam.cloudFileExists(SaveTarget.LOCAL_SAVE_01.getPath()));
 		Assert.False(File.Exists(Path.Combine(UnityEngine.Application.persistentDataPath, SaveTarget.LOCAL_SAVE_01.getPath())));
 		steam.setAchievementUnlocked("ACH_FIRST_WIN");
+	}
 
-		// The next start reads both back.
+	private static void NextStart()
+	{
+		// In the game's order: the saves are loaded before Steam is started.
+		SaveMgr.Instance.init(SaveTarget.GLOBAL_VARS, true);
+		SaveMgr.Instance.setSaveTarget(SaveTarget.LOCAL_SAVE_01);
+		Assert.Equal(120, SaveMgr.Instance.getInt("Minerals", 0));
+		Assert.True(SaveMgr.Instance.getEncryptedJson("ACHIEVEMENT_ACH_FIRST_WIN")["C"].AsBool);
+		Assert.Equal("Player \"1\"", SaveMgr.Instance.getString("Name", null, true));
+
+		SteamWrapper steam = SteamWrapper.Instance;
 		steam.init(true);
 		steam.update(0);
-		NextStartSaveMgr next = new NextStartSaveMgr();
-		next.init(SaveTarget.GLOBAL_VARS, true);
-		next.setSaveTarget(SaveTarget.LOCAL_SAVE_01);
-		Assert.Equal(120, next.getInt("Minerals", 0));
-		Assert.True(next.getEncryptedJson("ACHIEVEMENT_ACH_FIRST_WIN")["C"].AsBool);
-		Assert.Equal("Player \"1\"", next.getString("Name", null, true));
 		Assert.True(steam.isAchievementUnlocked("ACH_FIRST_WIN"));
 		Assert.False(steam.isAchievementUnlocked("ACH_KILL_20"));
-
 		// The menu's Steam reset locks it again.
 		steam.resetAllStats(true);
 		Assert.False(steam.isAchievementUnlocked("ACH_FIRST_WIN"));

@@ -8,20 +8,17 @@ using Xunit;
 
 public class PlayTests
 {
-	// The bodies run in fresh copies of the game, so the data folder reaches them here.
-	private const string DIR_VAR = "PLAY_TESTS_DIR";
-
 	[Fact]
 	public void PlaysTheFirstMapToAWinAndKeepsItsTrophies()
 	{
-		Environment.SetEnvironmentVariable(DIR_VAR, Isolated.NewDataDir());
-		Isolated.Run(typeof(PlayTests), nameof(WinFirstMap));
-		Isolated.Run(typeof(PlayTests), nameof(RestartKeepsTheWin));
+		// Two runs of the game, the second on the first's saves.
+		string dir = Isolated.NewDataDir();
+		Isolated.Run(typeof(PlayTests), nameof(WinFirstMap), dir);
+		Isolated.Run(typeof(PlayTests), nameof(RestartKeepsTheWin), dir);
 	}
 
 	private static string Run(int frames, string script)
 	{
-		UnityEngine.Application.DataDir = Environment.GetEnvironmentVariable(DIR_VAR);
 		StringWriter output = new StringWriter();
 		List<Exception> errors = Player.Run(frames, script, TargetPlatform.DESKTOP_NO_STEAM, 0.1f, output);
 		string run = output.ToString();

@@ -9,30 +9,28 @@ using Xunit;
 
 public class ResearchTests
 {
-	// The bodies run in fresh runs of the game, so the data folder reaches them here; the menu is up
-	// well before 10 s at 0.05 s frames. The TECH button of the world map opens the research window.
-	private const string DIR_VAR = "RESEARCH_TESTS_DIR";
-	private const string TO_RESEARCH = "10 click 240 176\n11 click 425 281\n";
+	// Each body is a fresh run of the game, the second on the first's saves; a script waits for the
+	// menu (loading takes wall-clock time). The world map's TECH button opens the research window.
+	private const string TO_RESEARCH = "0 wait GameModeState\n0.5 click 240 176\n0 wait WorldMapState\n1 click 425 281\n0 wait ResearchState\n";
 
 	[Fact]
 	public void UnlocksATowerThroughTheResearchWindow()
 	{
-		Environment.SetEnvironmentVariable(DIR_VAR, Isolated.NewDataDir());
-		Isolated.Run(typeof(ResearchTests), nameof(WinTheTutorialMaps));
-		Isolated.Run(typeof(ResearchTests), nameof(UnlockBoost));
+		string dir = Isolated.NewDataDir();
+		Isolated.Run(typeof(ResearchTests), nameof(WinTheTutorialMaps), dir);
+		Isolated.Run(typeof(ResearchTests), nameof(UnlockBoost), dir);
 	}
 
 	[Fact]
 	public void RefusesAnUnlockWithoutTheTechOrTrophiesAndAPickReplacesItsGroupsTower()
 	{
-		Environment.SetEnvironmentVariable(DIR_VAR, Isolated.NewDataDir());
-		Isolated.Run(typeof(ResearchTests), nameof(WinTheTutorialMapsAndUnlockBoost));
-		Isolated.Run(typeof(ResearchTests), nameof(RefuseAndPick));
+		string dir = Isolated.NewDataDir();
+		Isolated.Run(typeof(ResearchTests), nameof(WinTheTutorialMapsAndUnlockBoost), dir);
+		Isolated.Run(typeof(ResearchTests), nameof(RefuseAndPick), dir);
 	}
 
 	private static string Run(int frames, string script)
 	{
-		UnityEngine.Application.DataDir = Environment.GetEnvironmentVariable(DIR_VAR);
 		StringWriter output = new StringWriter();
 		List<Exception> errors = Player.Run(frames, script, TargetPlatform.DESKTOP_NO_STEAM, 0.05f, output);
 		string run = output.ToString();
@@ -40,23 +38,25 @@ public class ResearchTests
 		return run;
 	}
 
-	/// <summary>The six tutorial maps won with the given trophies, each trophy paid in tech as the stats window pays it.</summary>
-	private static void WinTutorialMaps(int[] trophies)
+	/// <summary>The six tutorial maps won with the given trophies (4: three and the shield), and some
+	/// tech (the stats window pays 10 a new trophy, not on the first wins of maps 1-5).</summary>
+	private static void WinTutorialMaps(int[] trophies, uint tech)
 	{
-		Run(200, string.Empty);
+		Run(400, "0 wait GameModeState\n0.1 quit");
 		for (int i = 0; i < trophies.Length; ++i)
 		{
 			PlayerMapStats map = PlayerStats.Instance.getMapStats(new MapId(i, MapType.NORMAL));
 			map.setHasWon(true);
-			map.setRegularTrophyCount(trophies[i]);
-			PlayerStats.Instance.addEnergy((uint)trophies[i] * Trophy.TROPHY_ENERGY_VALUE);
+			map.setRegularTrophyCount(System.Math.Min(trophies[i], 3));
+			map.setShieldTrophy(trophies[i] == 4);
 		}
+		PlayerStats.Instance.addEnergy(tech);
 		PlayerStats.Instance.save();
 	}
 
 	private static void WinTheTutorialMaps()
 	{
-		WinTutorialMaps(new int[] { 3, 3, 3, 3, 3, 3 });
+		WinTutorialMaps(new int[] { 3, 3, 3, 3, 3, 3 }, 60);
 		SaveMgr.Instance.update(0f);
 	}
 
@@ -64,19 +64,18 @@ public class ResearchTests
 	{
 		// Boost (15 trophies, 50 tech) is the first button of the UTILITY column above the default
 		// one; its UNLOCK prompt's first choice unlocks it.
-		string run = Run(300, TO_RESEARCH + "12.5 click 63 207\n13 screen\n13.5 click 240 165\n14 screen");
+		string run = Run(500, TO_RESEARCH + "1 click 63 207\n1.5 screen\n2 click 240 165\n3 screen\n3.5 quit");
 		Assert.Contains("\"Unlock \"Optimize\" for 50\"", run);
 		Assert.Contains("\"OPTIMIZE EQUIPPED\"", run);
 		Assert.True(PlayerStats.Instance.isTowerUnlocked(TowerType.BOOST_TOWER), run);
 		Assert.True(PlayerStats.Instance.isSelected(TowerType.BOOST_TOWER), run);
-		Assert.Equal(180u - 50u, PlayerStats.Instance.getEnergy());
+		Assert.Equal(60u - 50u, PlayerStats.Instance.getEnergy());
 	}
 
 	private static void WinTheTutorialMapsAndUnlockBoost()
 	{
-		// 22 trophies; after Boost 50 tech is left.
-		WinTutorialMaps(new int[] { 4, 4, 4, 4, 3, 3 });
-		PlayerStats.Instance.removeEnergy(PlayerStats.Instance.getEnergy() - 50);
+		// 22 trophies; 50 tech is left after Boost.
+		WinTutorialMaps(new int[] { 4, 4, 4, 4, 3, 3 }, 50);
 		PlayerStats.Instance.unlockTower(TowerType.BOOST_TOWER);
 		PlayerStats.Instance.selectTower(TowerType.BOOST_TOWER);
 		SaveMgr.Instance.update(0f);
@@ -84,10 +83,10 @@ public class ResearchTests
 
 	private static void RefuseAndPick()
 	{
+		// The second buttons of the DELAY and DEBUFF columns, then the default UTILITY tower.
+		string run = Run(600, TO_RESEARCH + "1 click 115 201\n1.5 move 300 60\n2 click 168 195\n2.5 click 70 249\n5.5 screen\n6 quit");
 		TowerType storm = TowerTypeGroup.SLOWING.getTypes()[1];     // 20 trophies, 55 tech
 		TowerType status = TowerTypeGroup.STATUS.getTypes()[1];     // 25 trophies
-		// The second buttons of the DELAY and DEBUFF columns, then the default UTILITY tower.
-		string run = Run(360, TO_RESEARCH + "12.5 click 115 201\n13 move 300 60\n13.5 click 168 195\n14 click 70 249\n17 screen");
 		Assert.Contains("You require 5 more memory cores to unlock " + storm.getDisplayName(), run);
 		Assert.Contains(status.getDisplayName() + " program available in 3 trophies", run);
 		Assert.False(PlayerStats.Instance.isTowerUnlocked(storm));

@@ -1,6 +1,6 @@
 // Saving: progress kept in PlayerStats is written through SaveMgr and comes back on the next start
-// of the game (a fresh copy of it), from the local file or, with Steam, from the cloud; an
-// encrypted value changed by hand reads as its default.
+// of the game (a new process), from the local file or, with Steam, from the cloud; an
+// encrypted value changed by hand reads as its default; settings of the older store move into it.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -10,8 +10,8 @@ using Xunit;
 
 public class SaveTests
 {
-	// The bodies run in fresh copies of the game, so the data folder and platform reach them here.
-	private const string DIR_VAR = "SAVE_TESTS_DIR", PLATFORM_VAR = "SAVE_TESTS_PLATFORM";
+	// The bodies run in new processes of the game, which get the platform from here.
+	private const string PLATFORM_VAR = "SAVE_TESTS_PLATFORM";
 	// SaveTarget.LOCAL_SAVE_01's file; the test's own code keeps off the game's types.
 	private const string SLOT_FILE = "local_01";
 
@@ -21,44 +21,46 @@ public class SaveTests
 	public void ProgressComesBackOnTheNextStart(string platform)
 	{
 		string dir = Isolated.NewDataDir();
-		Environment.SetEnvironmentVariable(DIR_VAR, dir);
 		Environment.SetEnvironmentVariable(PLATFORM_VAR, platform);
-		Isolated.Run(typeof(SaveTests), nameof(MakeProgress));
+		Isolated.Run(typeof(SaveTests), nameof(MakeProgress), dir);
 		Assert.Equal(platform == "DESKTOP", File.Exists(Path.Combine(dir, "SteamClient", "cloud", SLOT_FILE)));
 		Assert.Equal(platform != "DESKTOP", File.Exists(Path.Combine(dir, SLOT_FILE)));
-		Isolated.Run(typeof(SaveTests), nameof(FindProgress));
+		Isolated.Run(typeof(SaveTests), nameof(FindProgress), dir);
 	}
 
 	[Fact]
 	public void TamperedEncryptedValueReadsAsDefault()
 	{
 		string dir = Isolated.NewDataDir();
-		Environment.SetEnvironmentVariable(DIR_VAR, dir);
 		Environment.SetEnvironmentVariable(PLATFORM_VAR, "DESKTOP_NO_STEAM");
-		Isolated.Run(typeof(SaveTests), nameof(MakeProgress));
+		Isolated.Run(typeof(SaveTests), nameof(MakeProgress), dir);
 		// One character of the energy's ciphertext (after its 32-character hash) is changed.
 		string path = Path.Combine(dir, SLOT_FILE);
 		string save = File.ReadAllText(path);
 		int at = save.IndexOf("\"Energy\",\"val_\":\"") + "\"Energy\",\"val_\":\"".Length + 32;
 		File.WriteAllText(path, save.Substring(0, at) + (save[at] == 'A' ? 'B' : 'A') + save.Substring(at + 1));
-		Isolated.Run(typeof(SaveTests), nameof(FindTamperedEnergy));
+		Isolated.Run(typeof(SaveTests), nameof(FindTamperedEnergy), dir);
 	}
 
-	private static List<Exception> Start(out string run)
+	[Fact]
+	public void LegacySettingsMoveIntoTheSave()
 	{
-		UnityEngine.Application.DataDir = Environment.GetEnvironmentVariable(DIR_VAR);
+		Environment.SetEnvironmentVariable(PLATFORM_VAR, "DESKTOP_NO_STEAM");
+		Isolated.Run(typeof(SaveTests), nameof(MigrateMusicLevel));
+	}
+
+	private static void Start()
+	{
 		TargetPlatform platform = (TargetPlatform)Enum.Parse(typeof(TargetPlatform), Environment.GetEnvironmentVariable(PLATFORM_VAR));
 		StringWriter output = new StringWriter();
-		List<Exception> errors = Player.Run(300, string.Empty, platform, 0.1f, output);
-		run = output.ToString();
-		Assert.True(run.Contains("state MenuState"), run);
-		return errors;
+		List<Exception> errors = Player.Run(300, "0 wait GameModeState\n0.1 quit", platform, 0.1f, output);
+		string run = output.ToString();
+		Assert.True(errors.Count == 0 && run.Contains("state MenuState"), run);
 	}
 
 	private static void MakeProgress()
 	{
-		string run;
-		Assert.Empty(Start(out run));
+		Start();
 		PlayerStats stats = PlayerStats.Instance;
 		Assert.False(stats.isTowerUnlocked(TowerType.BOOST_TOWER));
 		stats.setSoundLevel(SoundLevel.LOW);
@@ -77,8 +79,7 @@ public class SaveTests
 
 	private static void FindProgress()
 	{
-		string run;
-		Assert.Empty(Start(out run));
+		Start();
 		PlayerStats stats = PlayerStats.Instance;
 		Assert.Same(SoundLevel.LOW, stats.getSoundLevel());
 		Assert.Equal(60, UnityEngine.Application.targetFrameRate);
@@ -92,9 +93,17 @@ public class SaveTests
 
 	private static void FindTamperedEnergy()
 	{
-		string run;
-		Assert.Empty(Start(out run));
+		Start();
 		Assert.Equal(0u, PlayerStats.Instance.getEnergy());
 		Assert.Equal(10u, PlayerStats.Instance.getWifi());
+	}
+
+	private static void MigrateMusicLevel()
+	{
+		// A music level kept by the older store (PlayerPrefs) before the first start.
+		Util.PersistenceMgr.Instance.setString("MusicLevel", SoundLevel.LOW.ToString());
+		Start();
+		Assert.Same(SoundLevel.LOW, PlayerStats.Instance.getMusicLevel());
+		Assert.Equal(SoundLevel.LOW.getSoundMultiplier(), Sound.SoundMgr.Instance.getMusicVolume());
 	}
 }

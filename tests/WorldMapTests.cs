@@ -9,10 +9,9 @@ using Xunit;
 
 public class WorldMapTests
 {
-	// The bodies run in fresh runs of the game, so the data folder reaches them here; the menu is up
-	// well before 10 s at 0.05 s frames.
-	private const string DIR_VAR = "WORLD_MAP_TESTS_DIR";
-
+	// Each body is a fresh run of the game (two runs on one data folder restart it on the first's
+	// saves); a script waits for the menu (loading takes wall-clock time) and quits when done.
+	private const string TO_MAP = "0 wait GameModeState\n0.5 click 240 176\n0 wait WorldMapState\n";
 	[Fact]
 	public void ChoosesTheFirstMapFromAStartedGame()
 	{
@@ -22,9 +21,9 @@ public class WorldMapTests
 	[Fact]
 	public void TooLittleWifiOpensTheAddWifiScreenWhoseBonusPaysTheMapStart()
 	{
-		Environment.SetEnvironmentVariable(DIR_VAR, Isolated.NewDataDir());
-		Isolated.Run(typeof(WorldMapTests), nameof(WinFirstMapWithNoWifiLeft));
-		Isolated.Run(typeof(WorldMapTests), nameof(RetryFirstMap));
+		string dir = Isolated.NewDataDir();
+		Isolated.Run(typeof(WorldMapTests), nameof(WinFirstMapWithNoWifiLeft), dir);
+		Isolated.Run(typeof(WorldMapTests), nameof(RetryFirstMap), dir);
 	}
 
 	private static string Run(int frames, string script, TargetPlatform platform)
@@ -38,9 +37,8 @@ public class WorldMapTests
 
 	private static void FirstMap()
 	{
-		UnityEngine.Application.DataDir = Isolated.NewDataDir();
-		// CAMPAIGN, then the first map's button: one click selects it, the next starts it.
-		string run = Run(280, "10 click 240 176\n11 click 62 158\n11.5 click 62 158", TargetPlatform.DESKTOP_NO_STEAM);
+		// CAMPAIGN; the map opens with the first map chosen, so a click on its button starts it.
+		string run = Run(400, TO_MAP + "1 click 62 158\n0 wait PlayState\n0.5 quit", TargetPlatform.DESKTOP_NO_STEAM);
 		Assert.True(Glitch.Engine.Instance.getState() == PlayState.Instance, run);
 		MapData map = GameMgr.Instance.getCurrentMapData();
 		Assert.Equal(0, map.getMapIndex());
@@ -49,8 +47,7 @@ public class WorldMapTests
 
 	private static void WinFirstMapWithNoWifiLeft()
 	{
-		UnityEngine.Application.DataDir = Environment.GetEnvironmentVariable(DIR_VAR);
-		Run(200, string.Empty, TargetPlatform.MOBILE_WITH_ADS);
+		Run(400, "0 wait GameModeState\n0.1 quit", TargetPlatform.MOBILE_WITH_ADS);
 		PlayerMapStats map = PlayerStats.Instance.getMapStats(MapId.NORMAL_MAP_1);
 		map.setHasWon(true);
 		map.setRegularTrophyCount(1);
@@ -63,10 +60,10 @@ public class WorldMapTests
 
 	private static void RetryFirstMap()
 	{
-		UnityEngine.Application.DataDir = Environment.GetEnvironmentVariable(DIR_VAR);
 		// Starting the won first map with no wifi opens the add-wifi screen instead; it gives the
 		// bonus that was due, and after its BACK the same start takes the retry price.
-		string run = Run(360, "10 click 240 176\n11 click 62 158\n11.5 click 62 158\n13 screen\n13.5 click 45 291\n15 click 62 158", TargetPlatform.MOBILE_WITH_ADS);
+		string run = Run(500, TO_MAP + "1 click 62 158\n1.5 click 62 158\n0 wait AddWifiState\n1 screen\n1.5 click 45 291\n" +
+			"0 wait WorldMapState\n1 click 62 158\n0 wait PlayState\n0.5 quit", TargetPlatform.MOBILE_WITH_ADS);
 		int addWifi = run.IndexOf("state WorldMapState > AddWifiState");
 		Assert.True(addWifi >= 0 && addWifi < run.IndexOf("state PlayState"), run);
 		Assert.Contains("\"NEXT BONUS :\"", run);

@@ -101,6 +101,7 @@ namespace Game {
 		
 		protected override void doReset() {
 			count_ = 0;
+			currCount_ = 0;
 		}
 		
 		protected override void doSerialize(JsonNode data) {
