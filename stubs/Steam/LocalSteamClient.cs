@@ -81,7 +81,10 @@ namespace SteamStandIn {
 			if (!statsLoaded_) {
 				return false;
 			}
-			unlockedAchievements_.Add(name);
+			// The client's own notification of an unlock, in place of the overlay's pop-up.
+			if (unlockedAchievements_.Add(name)) {
+				Debug.Log("steam: achievement unlocked " + name);
+			}
 			return true;
 		}
 
