@@ -101,6 +101,7 @@ public class MenuState : EngineState {
   private GraphicSceneObject titleObj_;
   private TextSceneObject wifiCountObj_;
   private GraphicSceneObject wifiIconObj_;
+  private WifiCounter wifiCounter_;
   private List<Vector2> projPoints_ = ListUtil.Create(
     Vector2Util.Create(0.0f, 1.75f),
     Vector2Util.Create(120.0f, 1.75f),
@@ -187,6 +188,11 @@ public class MenuState : EngineState {
                                 InputGroup.MAIN_MENU);
     soundBtn_ = new SoundButton(menuDims.topRight_ + SOUND_BTN_OFFSET, SceneType.MENU,
                                 InputGroup.MAIN_MENU);
+    // The wifi counter exists only where ads are supported, as on the world map.
+    if (AdMgr.Instance.isAdSupported()) {
+      wifiCounter_ = new WifiCounter(new Vector2(menuDims.center_.x, menuDims.t_) + WIFI_OFFSET,
+                                     SceneType.MENU, InputGroup.MAIN_MENU.flag_, onAddWifi);
+    }
 
     // set save settings
     SoundMgr.Instance.setMusicVolume(PlayerStats.Instance.getMusicLevel().getSoundMultiplier());
@@ -511,6 +517,10 @@ public class MenuState : EngineState {
       wifiIconObj_.free();
       wifiIconObj_ = null;
     }
+    if (wifiCounter_ != null) {
+      wifiCounter_.free();
+      wifiCounter_ = null;
+    }
 
     limboMgr_.free();
 
@@ -553,6 +563,9 @@ public class MenuState : EngineState {
     }
 
     limboMgr_.update(elapsedTime);
+    if (wifiCounter_ != null) {
+      wifiCounter_.update(elapsedTime);
+    }
 
     SoundMgr.Instance.update(elapsedTime);
     InputMgr.Instance.update(elapsedTime);
