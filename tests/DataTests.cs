@@ -12,8 +12,7 @@ public class DataTests
 
 	private static void LoadMaps()
 	{
-		UnityEngine.Application.DataDir = Isolated.NewDataDir();
-		Player.Run(100, string.Empty, TargetPlatform.DESKTOP_NO_STEAM, 0.1f, new StringWriter());
+		Isolated.Play(1000, "0 wait GameModeState\n0.1 quit", TargetPlatform.DESKTOP_NO_STEAM, 0.1f);
 		string[] files = Directory.GetFiles(Path.Combine(UnityEngine.Application.dataPath, "Resources", "Maps"), "*.txt");
 		Assert.Equal(10, files.Length);
 		foreach (string file in files)

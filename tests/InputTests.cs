@@ -22,13 +22,8 @@ public class InputTests
 	/// </summary>
 	private static void ConsoleOverWorldMap()
 	{
-		UnityEngine.Application.DataDir = Isolated.NewDataDir();
-		StringWriter output = new StringWriter();
-		// The loading is sliced by wall-clock time, so its length in frames varies: start well after it.
-		string script = "30 click 240 176\n33 key BackQuote\n34 key Escape\n36 key BackQuote\n37 key Escape";
-		List<Exception> errors = Player.Run(400, script, TargetPlatform.DESKTOP_NO_STEAM, 0.1f, output);
-		string run = output.ToString();
-		Assert.True(errors.Count == 0, run);
+		string script = "0 wait GameModeState\n1 click 240 176\n0 wait WorldMapState\n1 key BackQuote\n2 key Escape\n4 key BackQuote\n5 key Escape\n7 quit";
+		string run = Isolated.Play(400, script, TargetPlatform.DESKTOP_NO_STEAM, 0.1f);
 		List<string> states = new List<string>();
 		foreach (Match m in Regex.Matches(run, @"\] state (.*)"))
 		{
@@ -37,7 +32,6 @@ public class InputTests
 		int map = states.IndexOf("WorldMapState");
 		Assert.True(map >= 0, run);
 		Assert.Equal(new[] { "WorldMapState", "WorldMapState > ConsoleState", "WorldMapState" }, states.GetRange(map, 3));
-		Assert.Matches(@"\[ *3[67]\.\d+\] state WorldMapState\r?\n", run);
 		Assert.StartsWith("MenuState", states[map + 3]);
 	}
 
@@ -52,9 +46,7 @@ public class InputTests
 	/// </summary>
 	private static void StatesAge()
 	{
-		UnityEngine.Application.DataDir = Isolated.NewDataDir();
-		StringWriter output = new StringWriter();
-		Assert.True(Player.Run(300, string.Empty, TargetPlatform.DESKTOP_NO_STEAM, 0.1f, output).Count == 0, output.ToString());
+		Isolated.Play(300, string.Empty, TargetPlatform.DESKTOP_NO_STEAM, 0.1f);
 		List<string> seen = new List<string>();
 		foreach (InputAction action in new[] { InputAction.TAB, InputAction.LEFT_MOUSE })
 		{

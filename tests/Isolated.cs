@@ -2,6 +2,7 @@
 // statics (and finds its types by reflection over the loaded assemblies), so each test that starts
 // the game gets a fresh program, as a new run would.
 using System;
+using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
 using System.Reflection;
@@ -49,6 +50,16 @@ internal static class Isolated
 			Console.Error.WriteLine(e.InnerException);
 			return 1;
 		}
+	}
+
+	/// <summary>Starts the game as the Player does and plays the script; fails on what the game threw.</summary>
+	public static string Play(int frames, string script, TargetPlatform platform, float dt)
+	{
+		StringWriter output = new StringWriter();
+		List<Exception> errors = Player.Run(frames, script, platform, dt, output);
+		string run = output.ToString();
+		Xunit.Assert.True(errors.Count == 0, run);
+		return run;
 	}
 
 	/// <summary>A fresh folder for the saves of one run.</summary>

@@ -16,15 +16,11 @@ public class LoadingTests
 
 	private static void StartToMenu()
 	{
-		UnityEngine.Application.DataDir = Isolated.NewDataDir();
-		StringWriter output = new StringWriter();
 		// 0.25 s frames: the splash is over in a few frames while the managers' init, sliced by
 		// wall-clock time, takes dozens, so the loading screen shows; the screen is printed each frame.
 		StringBuilder script = new StringBuilder();
 		for (int i = 1; i <= 60; ++i) script.Append(i * 0.25f).Append(" screen\n");
-		List<Exception> errors = Player.Run(160, script.ToString(), TargetPlatform.DESKTOP_NO_STEAM, 0.25f, output);
-		string run = output.ToString();
-		Assert.True(errors.Count == 0, run);
+		string run = Isolated.Play(160, script.ToString(), TargetPlatform.DESKTOP_NO_STEAM, 0.25f);
 
 		List<int> percents = Regex.Matches(run, "\"Loading +([0-9]+)%\"").Select(m => int.Parse(m.Groups[1].Value)).ToList();
 		Assert.True(percents.Distinct().Count() >= 3, run);

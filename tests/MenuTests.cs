@@ -86,10 +86,6 @@ public class MenuTests
 
 	private static string Run(string script)
 	{
-		StringWriter output = new StringWriter();
-		List<Exception> errors = Player.Run(1200, script, TargetPlatform.DESKTOP_NO_STEAM, 0.05f, output);
-		string run = output.ToString();
-		Assert.True(errors.Count == 0, run);
-		return run;
+		return Isolated.Play(1200, script, TargetPlatform.DESKTOP_NO_STEAM, 0.05f);
 	}
 }

@@ -25,11 +25,8 @@ public class OptionsTests
 
 	private static void ChangeSoundLevel()
 	{
-		StringWriter output = new StringWriter();
 		// Escape opens the options; the sound button goes from High to Muted.
-		List<Exception> errors = Player.Run(400, TO_PLAY + "1 key Escape\n2 click 265 122\n2.5 quit", TargetPlatform.DESKTOP_NO_STEAM, 0.05f, output);
-		string run = output.ToString();
-		Assert.True(errors.Count == 0, run);
+		string run = Isolated.Play(400, TO_PLAY + "1 key Escape\n2 click 265 122\n2.5 quit", TargetPlatform.DESKTOP_NO_STEAM, 0.05f);
 		Assert.Contains("state PlayState > OptionsState", run);
 		Assert.Same(SoundLevel.MUTED, PlayerStats.Instance.getSoundLevel());
 		Assert.Equal(0f, Sound.SoundMgr.Instance.getSfxVolume());
@@ -37,11 +34,8 @@ public class OptionsTests
 
 	private static void RestartAfterAdBreak()
 	{
-		StringWriter output = new StringWriter();
 		// The touch pause button, the restart button, then RESTART in its prompt.
-		List<Exception> errors = Player.Run(400, TO_PLAY + "1 click 458 19\n2 click 265 257\n2.5 click 240 159\n0 wait PlayState\n1 quit", TargetPlatform.MOBILE_WITH_ADS, 0.05f, output);
-		string run = output.ToString();
-		Assert.True(errors.Count == 0, run);
+		string run = Isolated.Play(400, TO_PLAY + "1 click 458 19\n2 click 265 257\n2.5 click 240 159\n0 wait PlayState\n1 quit", TargetPlatform.MOBILE_WITH_ADS, 0.05f);
 		Assert.Contains("ad service: no SKIPPABLE ad to show", run);
 		Assert.Same(PlayState.Instance, Glitch.Engine.Instance.getState());
 	}

@@ -19,11 +19,7 @@ public class PlayTests
 
 	private static string Run(int frames, string script)
 	{
-		StringWriter output = new StringWriter();
-		List<Exception> errors = Player.Run(frames, script, TargetPlatform.DESKTOP_NO_STEAM, 0.1f, output);
-		string run = output.ToString();
-		Assert.True(errors.Count == 0, run);
-		return run;
+		return Isolated.Play(frames, script, TargetPlatform.DESKTOP_NO_STEAM, 0.1f);
 	}
 
 	private static void WinFirstMap()

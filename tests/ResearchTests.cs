@@ -31,11 +31,7 @@ public class ResearchTests
 
 	private static string Run(int frames, string script)
 	{
-		StringWriter output = new StringWriter();
-		List<Exception> errors = Player.Run(frames, script, TargetPlatform.DESKTOP_NO_STEAM, 0.05f, output);
-		string run = output.ToString();
-		Assert.True(errors.Count == 0, run);
-		return run;
+		return Isolated.Play(frames, script, TargetPlatform.DESKTOP_NO_STEAM, 0.05f);
 	}
 
 	/// <summary>The six tutorial maps won with the given trophies (4: three and the shield), and some

@@ -52,10 +52,7 @@ public class SaveTests
 	private static void Start()
 	{
 		TargetPlatform platform = (TargetPlatform)Enum.Parse(typeof(TargetPlatform), Environment.GetEnvironmentVariable(PLATFORM_VAR));
-		StringWriter output = new StringWriter();
-		List<Exception> errors = Player.Run(300, "0 wait GameModeState\n0.1 quit", platform, 0.1f, output);
-		string run = output.ToString();
-		Assert.True(errors.Count == 0 && run.Contains("state MenuState"), run);
+		Assert.Contains("state MenuState", Isolated.Play(300, "0 wait GameModeState\n0.1 quit", platform, 0.1f));
 	}
 
 	private static void MakeProgress()

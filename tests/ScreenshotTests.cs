@@ -14,7 +14,6 @@ public class ScreenshotTests
 
 	private static void TwoPresses()
 	{
-		UnityEngine.Application.DataDir = Isolated.NewDataDir();
 		// Unity writes the file in the working folder.
 		HashSet<string> before = new HashSet<string>(Directory.GetFiles(".", "SS_*.png"));
 		List<Exception> errors = Player.Run(40, "2 key Return\n3 key KeypadEnter", TargetPlatform.DESKTOP_NO_STEAM, 0.1f, TextWriter.Null);

@@ -28,11 +28,7 @@ public class WorldMapTests
 
 	private static string Run(int frames, string script, TargetPlatform platform)
 	{
-		StringWriter output = new StringWriter();
-		List<Exception> errors = Player.Run(frames, script, platform, 0.05f, output);
-		string run = output.ToString();
-		Assert.True(errors.Count == 0, run);
-		return run;
+		return Isolated.Play(frames, script, platform, 0.05f);
 	}
 
 	private static void FirstMap()
