@@ -452,6 +452,7 @@ public class Base : ICollidable, LoadableDataObject
         uiMgr.displayLogMsg("Server contains " + spawnedWorkers_ + " worker threads and " +
                             gm.getMinerals() + " data credits", MsgType.INFO);
       }
+      uiMgr.displayBaseInfo(this);
     }
     
     public void update(float elapsedTime)
