@@ -202,7 +202,8 @@ namespace Game {
 
             System.DateTime lastWifiRefillTime = PlayerStats.Instance.getTimeSinceLastWifi();
             long lastWifiRefillHours = Util.TimeUtil.GetHoursSince(lastWifiRefillTime);
-            // After more than 24 hours the refill time is reset, so the countdown starts over.
+            // After more than 24 hours the daily wifi is paid and the refill time is reset, so the
+            // countdown starts over.
             if (lastWifiRefillHours > 24) {
                 PlayerStats.Instance.resetTimeSinceLastWifi();
                 PlayerStats.Instance.addWifi(GameMgr.GetDailyWifiCount());

@@ -26,8 +26,7 @@ namespace Game {
       private static readonly Vector2 WIFI_OFFSET = new Vector2(0, 16);
       
       /// <summary>
-      /// Never set to true in the shown code, so the console push in update does not fire from
-      /// here.
+      /// Set by TILDE (onCycleConsole); update then pushes the console.
       /// </summary>
       private bool toggleConsole_ = false;
       private WorldMap worldMap_;

@@ -1,17 +1,13 @@
-// Keeps the debug messages of the run and prints each one to the log.
-using System.Collections.Generic;
+// Prints the debug messages of the run to the log.
 using UnityEngine;
 
 namespace Util {
   public class DebugConsole {
     public static readonly DebugConsole Instance = new DebugConsole();
 
-    private readonly List<string> messages_ = new List<string>();
-
     private DebugConsole() { }
 
     public void AddMessage(string message) {
-      messages_.Add(message);
       Debug.Log(message);
     }
   }

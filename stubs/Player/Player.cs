@@ -170,8 +170,8 @@ public static class Player
 				Host.QueueEvent(new Event { type = EventType.ScrollWheel, delta = new Vector2(ParseFloat(c.args_[0]), ParseFloat(c.args_[1])) });
 				break;
 			case "key":
-				KeyEvent(EventType.KeyDown, ParseKey(c));
 				KeyCode k = ParseKey(c);
+				KeyEvent(EventType.KeyDown, k);
 				nextFrame.Add(() => KeyEvent(EventType.KeyUp, k));
 				break;
 			case "keydown": KeyEvent(EventType.KeyDown, ParseKey(c)); break;

@@ -180,8 +180,6 @@ namespace UnityEngine
 			}
 		}
 
-		internal static void Reset() { prefs_ = null; }
-
 		private static string Escape(string s) { return s.Replace("\\", "\\\\").Replace("\t", "\\t").Replace("\n", "\\n").Replace("\r", "\\r"); }
 
 		private static string Unescape(string s)
