@@ -175,13 +175,36 @@ namespace Game {
         }
 
         void onWatchAdClick() {
+            AdState.Instance.setAdInfo(GameUtil.AdType.REWARD, onAdRewardFinished);
+            Glitch.Engine.Instance.pushState(AdState.Instance);
+        }
+
+        void onAdRewardFinished(GameUtil.AdResult result) {
+            // Only an ad watched to its end pays the reward.
+            if (result == GameUtil.AdResult.SUCCESS) {
+                PlayerStats.Instance.addWifi(GameMgr.GetAdRewardWifiCount());
+            }
         }
 
         void onSmallWifiClick() {
+            StoreStandIn.StoreService.Instance.buy(StoreStandIn.Product.SMALL_WIFI_PACK, onSmallWifiBought);
+        }
+
+        void onSmallWifiBought(bool paid) {
+            if (paid) {
+                PlayerStats.Instance.addWifi(GameMgr.GetSmallWifiPackCount());
+            }
         }
 
         void onFullUnlockClick() {
+            StoreStandIn.StoreService.Instance.buy(StoreStandIn.Product.FULL_UNLOCK, onFullUnlockBought);
+        }
 
+        void onFullUnlockBought(bool paid) {
+            // Once paid, ads are off for good: maps cost no wifi and no ad break is shown.
+            if (paid) {
+                GameUtil.AdMgr.Instance.setAdSupported(false);
+            }
         }
 
         protected override void exit() {

@@ -212,6 +212,7 @@ namespace Game {
          trophyTxtObj_.free();
          if(wifiCounter_ != null) {
             wifiCounter_.free();
+            wifiCounter_ = null;
          }
          
          ViewportType.WORLD_MAP_HUD.removeResizeListener(onResize);
