@@ -26,13 +26,14 @@ public class PlayTests
 	{
 		// CAMPAIGN, SERVER 1; then Ping (the first build button): once on the cell pair that would
 		// close the only gap of the wall, then five times beside the path, a sixth with no credits
-		// left; START, then SKIP (the same button) as soon as its cooldown allows.
+		// left; START, then SKIP (the same button) as soon as its cooldown allows; a click closes
+		// the UNLOCKED window that the first win shows.
 		string run = Run(700, "0 wait GameModeState\n1 click 240 176\n0 wait WorldMapState\n1 click 62 123\n1.5 click 62 123\n" +
 			"0 wait PlayState\n3 click 103 307\n3.5 click 240 160\n4.5 screen\n" +
 			"5 click 297 141\n5.5 click 103 307\n6 click 297 200\n6.5 click 103 307\n7 click 354 141\n" +
 			"7.5 click 103 307\n8 click 354 200\n8.5 click 103 307\n9 click 183 122\n" +
 			"10 click 103 307\n10.5 click 183 220\n11.5 screen\n12 rdown 183 220\n12.1 rup 183 220\n" +
-			"13 click 240 16\n15 click 240 16\n21 click 240 16\n27 click 240 16\n33 click 240 16\n45 quit");
+			"13 click 240 16\n15 click 240 16\n21 click 240 16\n27 click 240 16\n33 click 240 16\n45 click 240 240\n55 quit");
 		Assert.Contains("state PlayState", run);
 		Assert.Contains("\"~/Error> Cannot block path\"", run);
 		Assert.Contains("\"~/Error> Not enough data credits\"", run);
@@ -44,6 +45,9 @@ public class PlayTests
 		Assert.True(map.getScore() > 750, run);
 		Assert.Equal(3, map.getRegularTrophyCount());
 		Assert.True(map.hasShieldTrophy(), run);
+		// The VICTORY window, once UNLOCKED is closed, pays tech for the four new trophies; the
+		// energy picked up in the game adds 1 a click, fewer than ten here.
+		Assert.InRange(PlayerStats.Instance.getEnergy() - 4 * Trophy.TROPHY_ENERGY_VALUE, 0u, Trophy.TROPHY_ENERGY_VALUE - 1);
 	}
 
 	private static void RestartKeepsTheWin()

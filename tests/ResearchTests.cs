@@ -35,7 +35,7 @@ public class ResearchTests
 	}
 
 	/// <summary>The six tutorial maps won with the given trophies (4: three and the shield), and some
-	/// tech (the stats window pays 10 a new trophy, not on the first wins of maps 1-5).</summary>
+	/// tech (the stats window pays 10 a new trophy).</summary>
 	private static void WinTutorialMaps(int[] trophies, uint tech)
 	{
 		Run(400, "0 wait GameModeState\n0.1 quit");

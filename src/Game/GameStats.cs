@@ -43,6 +43,7 @@ namespace Game
 
     private MapData mapDataRef_;
     private PlayerMapStats mapStatsRef_;
+    private int trophiesUnlocked_;
     
     public GameStats(PlayerMapStats mapStatsRef, MapData mapDataRef)
     {
@@ -60,7 +61,11 @@ namespace Game
       bossesKilled_ = 0;
 
       mapDataRef_ = mapDataRef;
-      mapStatsRef_ = mapStatsRef;
+      // What was held before this game is kept apart: gameOver raises the saved stats before a
+      // stats window built after it reads them.
+      mapStatsRef_ = new PlayerMapStats(mapStatsRef.mapId_, mapStatsRef.getScore(), mapStatsRef.getRegularTrophyCount(),
+                                        mapStatsRef.hasShieldTrophy(), mapStatsRef.hasWon(), mapStatsRef.getLosses());
+      trophiesUnlocked_ = PlayerStats.Instance.getTrophiesUnlocked();
     }
     
     /// <summary>
@@ -84,6 +89,7 @@ namespace Game
 
       mapDataRef_ = o.mapDataRef_;
       mapStatsRef_ = o.mapStatsRef_;
+      trophiesUnlocked_ = o.trophiesUnlocked_;
     }
 
     /// <summary>
@@ -283,6 +289,11 @@ namespace Game
     public bool hasShieldTrophy()
     {
       return mapStatsRef_.hasShieldTrophy();
+    }
+
+    public int getTrophiesUnlocked()
+    {
+      return trophiesUnlocked_;
     }
 
     public List<Description> getDescriptions()

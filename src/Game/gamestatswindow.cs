@@ -160,7 +160,7 @@ namespace Game
 
 			prevTrophies_ = gameStats_.getRegularTrophyCount();
 			shieldTrophy_ = gameStats_.hasShieldTrophy();
-			startTrophies_ = PlayerStats.Instance.getTrophiesUnlocked();
+			startTrophies_ = gameStats_.getTrophiesUnlocked();
 			mapType_ = gameStats_.getMapType();
 			prevScore_ = prevScore;
 			playedSound_ = false;
