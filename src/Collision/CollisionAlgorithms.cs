@@ -438,8 +438,8 @@ namespace Collision{
 			if(span != lhs.span_.x) {
                 return false;
             }
-			DIST.x = rhs.pos_.x - lhs.p1_.x;
-			DIST.y = rhs.pos_.y - lhs.p1_.y;
+			DIST.x = rhs.pos_.x - lhs.p1_.x - lhs.pos_.x;
+			DIST.y = rhs.pos_.y - lhs.p1_.y - lhs.pos_.y;
 			float dot = Vector2Util.Dot(DIST, lhs.dir_);
 
             // Strict bounds, so the segment's end points themselves are not counted.
