@@ -516,7 +516,7 @@ namespace Collision {
 				Vector2 point = points_[ii];
 				// Per-edge term of the polygon second moment about pos_, summed and divided by 12.
 				// There is no mass factor, and the sign follows the vertex winding.
-				acc += (point.x * (2 * point.x + lastPoint.x) + point.y * (2 * point.y + lastPoint.y)) * Vector2Util.Cross(point, lastPoint);
+				acc += (point.x * (point.x + lastPoint.x) + lastPoint.x * lastPoint.x + point.y * (point.y + lastPoint.y) + lastPoint.y * lastPoint.y) * Vector2Util.Cross(point, lastPoint);
 				lastPoint = point;
 			}
 			return acc / 12f;
