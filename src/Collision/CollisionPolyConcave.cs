@@ -60,7 +60,7 @@ namespace Collision {
 			scale_ = 1f;
 			orientation_ = 0;
 			// Unlike the constructor, the centre here is the average of the triangle centres, not
-			// the area centroid, and points_ keeps absolute coordinates. An empty triangulation
+			// the area centroid. An empty triangulation
 			// divides by zero.
 			pos_ = Vector2Util.ZERO;
 			r_ = 0;
@@ -86,6 +86,11 @@ namespace Collision {
 				if (dist > r_) {
 					r_ = dist;
 				}
+			}
+
+			jj = points_.Count;
+			for (int ii=0; ii<jj; ii++) {
+				points_[ii] -= pos_;
 			}
 		}
 
