@@ -567,7 +567,7 @@ namespace Collision {
 		}
 		internal override float getOverlapWithCircle(CollisionCircle o, ref Vector2 outAxis) {
 			CollisionShape me = shapes_[0];
-			float overlap = me.getOverlap(o, ref outAxis);
+			float overlap = me.getOverlapWithCircle(o, ref outAxis);
 			int numShapes = shapes_.Count;
 			for(int i = 1; i < numShapes; i++) {
 				me = shapes_[i];
@@ -582,7 +582,7 @@ namespace Collision {
 		}
 		internal override float getOverlapWithPoly(CollisionPoly o, ref Vector2 outAxis) {
 			CollisionShape me = shapes_[0];
-			float overlap = me.getOverlap(o, ref outAxis);
+			float overlap = me.getOverlapWithPoly(o, ref outAxis);
 			int numShapes = shapes_.Count;
 			for(int i = 1; i < numShapes; i++) {
 				me = shapes_[i];
@@ -597,7 +597,7 @@ namespace Collision {
 		}
 		internal override float getOverlapWithRay(CollisionRay o, ref Vector2 outAxis) {
 			CollisionShape me = shapes_[0];
-			float overlap = me.getOverlap(o, ref outAxis);
+			float overlap = me.getOverlapWithRay(o, ref outAxis);
 			int numShapes = shapes_.Count;
 			for(int i = 1; i < numShapes; i++) {
 				me = shapes_[i];
@@ -612,7 +612,7 @@ namespace Collision {
 		}
 		internal override float getOverlapWithTriangle(CollisionTriangle o, ref Vector2 outAxis) {
 			CollisionShape me = shapes_[0];
-			float overlap = me.getOverlap(o, ref outAxis);
+			float overlap = me.getOverlapWithTriangle(o, ref outAxis);
 			int numShapes = shapes_.Count;
 			for(int i = 1; i < numShapes; i++) {
 				me = shapes_[i];
@@ -627,7 +627,7 @@ namespace Collision {
 		}
 		internal override float getOverlapWithPoint(CollisionPoint o, ref Vector2 outAxis) {
 			CollisionShape me = shapes_[0];
-			float overlap = me.getOverlap(o, ref outAxis);
+			float overlap = me.getOverlapWithPoint(o, ref outAxis);
 			int numShapes = shapes_.Count;
 			for(int i = 1; i < numShapes; i++) {
 				me = shapes_[i];
