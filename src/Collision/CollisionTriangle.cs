@@ -427,7 +427,7 @@ namespace Collision
 
 		public override float computeMomentOfInertia()
 		{
-			float ab = projAB_.magnitude;
+			float ab = projAB_.y - projAB_.x;
 			float da = Vector2Util.Dist(pointA_, pointB_);
 			Vector2 ed = pointC_ - pointA_;
 			Vector2 hz = -Vector2Util.PerpCopy(axisAB_);
