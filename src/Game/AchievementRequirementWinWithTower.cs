@@ -36,7 +36,7 @@ namespace Game {
 		private TowerType type_;
 		private bool won_;
 		/// <summary>
-		/// This count is never cleared at game start or reset, so it carries on across games within
+		/// This count is cleared at game start, so it does not carry on across games within
 		/// a session.
 		/// </summary>
 		private int towerCount_;
@@ -56,6 +56,7 @@ namespace Game {
 
 		protected override void doOnGameStart() {
 			won_ = false;
+			towerCount_ = 0;
 			// If the game does not use this tower type, no listeners are added and won_ stays
 			// false.
 			if (GameMgr.Instance.getGame().isUsingTower(type_)) {
