@@ -112,7 +112,7 @@ namespace Game {
       }
       
       /// <summary>
-      /// Does not remove the escape and right mouse listeners that the base free removes.
+      /// Also removes the escape and right mouse listeners through the base free.
       /// </summary>
       public override void free() {
          onCancel();
@@ -123,6 +123,7 @@ namespace Game {
             arrow_.free();
             arrow_ = null;
          }
+         base.free();
       }
    }
 }
