@@ -70,6 +70,7 @@ namespace Game {
                 else {
                     pos = targeter.getPosition();
                     targeter = new TargeterBeam(pos, tower, TowerShape.SHAPE_OFFSET, range_, Team.ENEMY.flag_);
+                    pos = tower.getPosition();
                     tower.setTowerShapeSettings(true, false);
                 }
             }
