@@ -64,22 +64,22 @@ namespace Game
 		}
 		
 		/// <summary>
-		/// Loadable setters here bind to BehaviorBeam fields by name, not to this class.
+		/// Loadable setters here bind to this class's fields by name.
 		/// </summary>
 		private static List<Loadable> GetLoadableParams()
 		{
 			List<Loadable> list = new List<Loadable>();
 			list.Add(LoadableColor.CreateInstance("BeamColor", Color.green,
-				LoadableUtil.SetVarByNameCallback<BehaviorBeam, Color>(
+				LoadableUtil.SetVarByNameCallback<BehaviorDrain, Color>(
 					"color_")));
 			list.Add(LoadableFloat.CreateInstance("BeamMinEmitionRate", 15.0f,
-			 	LoadableUtil.SetVarByNameCallback<BehaviorBeam, float>(
+			 	LoadableUtil.SetVarByNameCallback<BehaviorDrain, float>(
 			 		"minRate_")));
 			list.Add(LoadableFloat.CreateInstance("BeamMaxEmitionRate", 45.0f,
-			 	LoadableUtil.SetVarByNameCallback<BehaviorBeam, float>(
+			 	LoadableUtil.SetVarByNameCallback<BehaviorDrain, float>(
 			 		"maxRate_")));
 			list.Add(LoadableFloat.CreateInstance("BeamScaleTime", 3.0f,
-			 	LoadableUtil.SetVarByNameCallback<BehaviorBeam, float>(
+			 	LoadableUtil.SetVarByNameCallback<BehaviorDrain, float>(
 			 		"scaleTime_")));
 			return list;
 		}
@@ -417,7 +417,10 @@ namespace Game
 				// Angle in degrees, 0 along +x; e.g. a target straight above gives Atan2(1, 0) =
 				// 90.
 				float ang = Mathf.Atan2(this.dist_.y, this.dist_.x) * 180.0f / Mathf.PI;
-				this.sceneObj_.setOrientation(ang);
+				if (this.sceneObj_ != null)
+				{
+					this.sceneObj_.setOrientation(ang);
+				}
 				this.proj_.setOrientation(ang);
 			}
 			float distMag = this.dist_.magnitude;
