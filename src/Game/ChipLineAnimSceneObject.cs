@@ -89,6 +89,8 @@ namespace Game
 			totalLength_ = o.totalLength_;
 			pulseCount_ = o.pulseCount_;
 			pulseLength_ = o.pulseLength_;
+			startColor_ = o.startColor_;
+			endColor_ = o.endColor_;
 			
 			if (EditorUtilWrapper.IN_GAME_MODE)
 			{
