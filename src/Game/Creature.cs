@@ -546,7 +546,7 @@ namespace Game
                     }
                 }
 
-                if(!shielded)
+                if(!hitObj_.isShielded())
                 {
                     shieldObj_.deactivate();
                 }
@@ -979,6 +979,11 @@ namespace Game
                 canFly_ = newType.canFly_ || !type_.canFly_ && this.canFly_;
                 canZombiefy_ = newType.canZombify_ || !type_.canZombify_ && this.canZombiefy_;
                 isImmune_ = newType.isImmune_ || !type_.isImmune_ && this.isImmune_;
+                if (!isImmune_)
+                {
+                    hitObj_.setImmune(false);
+                    immunityDuration_ = 0.0f;
+                }
                 // The new shield keeps the old one's active state, sized for the new type.
                 Shield newShield = new Shield(pos_, (int)newType.size_, 0.0f, Scene.SceneType.COMBAT,
                     GameMgr.Instance.getLimboMgr(), Scene.ZGroup.SHIELDS, Scene.ZGroup.SHIELDS, false, false, false, 1.0f, 1.0f, shieldObj_.isActive());
