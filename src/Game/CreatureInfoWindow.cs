@@ -244,13 +244,16 @@ namespace Game {
 					}
 				} else {
 					// Not hovered, alpha only rises, by the slow hover rate once above hover
-					// alpha; the upper limit is left to the scene object.
+					// alpha, up to max alpha.
 					if(alpha >= hoverAlpha_) {
 						deltaAlpha = (maxAlpha_-hoverAlpha_)*elapsedTime/WindowUtil.HOVER_FADE_TIME;
 					} else {
 						deltaAlpha = elapsedTime/WindowUtil.FADE_IN_TIME;
 					}
 					newAlpha = alpha + deltaAlpha;
+					if(newAlpha > maxAlpha_) {
+						newAlpha = maxAlpha_;
+					}
 				}
 			} else {
 				// open_ is false
