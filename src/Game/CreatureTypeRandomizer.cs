@@ -95,7 +95,7 @@ namespace Game {
 				}
 
 				// Weights are squared gaps: gaps 2 and 4 give weights 4 and 16, sum 20. Weights
-				// are subtracted until rand drops to 0 or below.
+				// are subtracted until rand drops below 0.
 				int rand = RandomMgr.Instance.randIntUpto( sum);
 
 				foreach (CreatureType creatureType in tooRecent) {
@@ -104,7 +104,7 @@ namespace Game {
 				
 					rand -= MathUtil.Square( spacesSinceUsed);
 
-					if (rand <= 0) {
+					if (rand < 0) {
 						type = creatureType;
 						break;
 					}
