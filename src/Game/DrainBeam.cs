@@ -169,6 +169,7 @@ namespace Game
 			lastEmit_ = o.lastEmit_;
 
 			gameObj_ = UnityEngine.Object.Instantiate<GameObject>( o.gameObj_ );
+			mesh_ = gameObj_.GetComponent<MeshFilter>().mesh;
 			setGameObjRef(gameObj_);
 		}
 		
