@@ -57,6 +57,7 @@ namespace Game
 		/// </summary>
 		protected override bool onMatches(GameEvent e)
 		{
+			bool allMatched = true;
 			for(int i = 0, len = descriptors_.Count; i < len; ++i)
 			{
 				if(!matches_[i])
@@ -64,14 +65,19 @@ namespace Game
 					EventDescriptor desc = descriptors_[i];
 					bool descMatches = desc.matches(e);
 				
-					// Stops at the first child that fails, so later children are not asked about
-					// this event.
+					// A child that fails leaves the AND unmatched, but later children are still
+					// asked about this event.
 					if(!descMatches)
 					{
-						return false;
+						allMatched = false;
+						continue;
 					}
 					matches_[i] = true;
 				}
+			}
+			if(!allMatched)
+			{
+				return false;
 			}
 			// After firing once the AND never matches again.
 			if(!triggered_)
