@@ -321,7 +321,6 @@ namespace Game
             while (lSrc != lightSourceLimbo_) {
                 lSrc = lSrc.next_;
                 lSrc.prev_.free();
-                lSrc.removeFromList();
             }
         }
     }
