@@ -48,9 +48,9 @@ namespace Game
       // each instance drifts on its own arc.
       spd_ = Vector2Util.RotateCopy( new Vector2( 0.0f, -initialSpd ), RandomMgr.Instance.
         randFloatBetween( -45.0f, 45.0f ) );
-      // Negated so a positive gravity argument pulls toward positive y, against the initial upward
-      // speed.
-      gravity_ = -gravity;
+      // Kept as given so a positive gravity argument pulls toward positive y, against the initial
+      // upward speed.
+      gravity_ = gravity;
       currTime_ = 0.0f;
 		}
     
