@@ -299,10 +299,10 @@ namespace Game {
     static List<Loadable> GetLoadableParams() {
       List<Loadable> list = new List<Loadable>();
       list.Add(LoadableFloat.CreateInstance(
-          "MinSlow", 15,
+          "MinSlow", 0.15f,
           LoadableUtil.SetVarByNameCallback<HitHandlerFrost, float>("minSlow_")));
       list.Add(LoadableFloat.CreateInstance(
-          "MaxSlow", 45,
+          "MaxSlow", 0.45f,
           LoadableUtil.SetVarByNameCallback<HitHandlerFrost, float>("maxSlow_")));
       list.Add(LoadableFloat.CreateInstance(
           "ScaleTime", 3,
