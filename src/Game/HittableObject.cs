@@ -98,10 +98,17 @@ namespace Game
             // Hp regen.
             float hpRegen = statObj_.getValue(StatType.HP_REGEN, hpRegen_);
             hpRegen *= elapsedTime;
-            // Regen goes through applyTrueDmg as negative damage, so it skips defense and
-            // resistance. It also adds to a positive shield before HP, and it heals nothing once
-            // HP has reached zero.
-            applyTrueDmg(-hpRegen);
+            // Regen skips defense and resistance. Positive regen goes straight to HP, capped at
+            // max HP, and it heals nothing once HP has reached zero. Negative regen is dealt as
+            // true damage.
+            if (hpRegen < 0.0f)
+            {
+                applyTrueDmg(-hpRegen);
+            }
+            else if (currHp_ > 0.0f)
+            {
+                currHp_ = Mathf.Min(currHp_ + hpRegen, maxHp_);
+            }
 
             // Use a regular for loop, as the iteration order doesn't matter.
             int size = effects_.Count;
