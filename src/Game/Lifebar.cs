@@ -151,6 +151,10 @@ namespace Game
 			indices_ = o.indices_.Clone() as int[];
 
 			gameObj_ = GameObjectUtil.CloneGameObjWithSharedMaterials( o.gameObj_ );
+			if (EditorUtilWrapper.IN_GAME_MODE)
+			{
+				mesh_ = gameObj_.GetComponent<MeshFilter>().mesh;
+			}
 			setGameObjRef( gameObj_ );
 		}
 
