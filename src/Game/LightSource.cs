@@ -145,6 +145,10 @@ namespace Game
                         }
                     }
                 }
+                if (currRadius_ + dir == currRadius_)
+                {
+                    dir = diff;
+                }
                 currRadius_ += dir;
                 this.setShape(new CollisionCircle(pos_, currRadius_ + blurRadius_ + waveWidth_));
                 renderRadius_ = currRadius_ + Mathf.Sin(currTime_ / periodTime_ * Mathf.PI * 2f) * waveWidth_;
