@@ -571,9 +571,13 @@ public class MapButton : IFreeable
         else
         {
             // For a level that is not playable, the button leaves input and drops its trophies,
-            // but a selected button keeps or gets a window without a play action.
-            if (clicked_ && mapInfoWnd_ == null)
+            // but a selected button gets a new window without a play action.
+            if (clicked_)
             {
+                if (mapInfoWnd_ != null)
+                {
+                    mapInfoWnd_.free();
+                }
                 AABBox pBox = shape_.getBounds();
                 pBox.scale(0.65f);
                 mapInfoWnd_ = new MapInfoWindow(pBox, worldMapRef_.displayDims_);
