@@ -204,7 +204,7 @@ namespace Game
       }
 
       // wave
-      if (!forPreview && waveString != null)
+      if (!forPreview && waveString != string.Empty && waveString != null)
       {
         string[] waveInfoDataStrs = waveString.Split(WAVE_INFO_SEPERATOR, StringSplitOptions.None);
         for (int i = 0, iend = waveInfoDataStrs.Length; i < iend; i++)
