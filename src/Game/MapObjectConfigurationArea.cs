@@ -173,9 +173,14 @@ namespace Game
 
         public override string getConfigData(MapObject mapObject)
         {
-            // Saves the bounds of the shape, which is grid-centered and, for a NULL_AREA, eroded,
-            // rather than the box that was loaded.
+            // Saves the bounds of the shape, moved back relative to the grid center and, for a
+            // NULL_AREA, dilated back to the size of the box that was loaded.
             AABBox box = mapObject.shape_.getBounds();
+            if (mapObject.type_ == MapObjectType.NULL_AREA)
+            {
+                box.dialate(1.5f);
+            }
+            box.move(-mapObject.gridRef_.getCenter());
             string rtnVal = box.ToString();
             return rtnVal;
         }
