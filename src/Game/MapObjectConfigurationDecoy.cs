@@ -90,7 +90,7 @@ namespace Game
                 if (obj is NavGridGoalObject)
                 {
                     NavGridGoalObject rtnObj = obj as NavGridGoalObject;
-                    pos = rtnObj.getPosition();
+                    pos = rtnObj.getPosition() - mapObject.gridRef_.getCenter();
                     break;
                 }
             }
