@@ -114,12 +114,17 @@ namespace Game
                     NavGridTeleportLink rtnObj = obj as NavGridTeleportLink;
                     firstPos = rtnObj.getFirstPos();
                     secondPos = rtnObj.getSecondPos();
+                    Vector2 gridCenter = mapObject.gridRef_.getCenter();
+                    firstPos.x -= gridCenter.x;
+                    firstPos.y -= gridCenter.y;
+                    secondPos.x -= gridCenter.x;
+                    secondPos.y -= gridCenter.y;
                     break;
                 }
             }
 
-            // Saves the grid-space link positions without subtracting the center, while configure
-            // adds the center again on load.
+            // Saves the link positions relative to the grid center, which configure adds again on
+            // load.
             string rtnVal = firstPos + SEPERATOR[0] + secondPos;
             return rtnVal;
         }
