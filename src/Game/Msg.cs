@@ -151,6 +151,7 @@ namespace Game {
 			float bgWidth = Mathf.Max(bgObj_.width_-BG_PRE_BUFFER, textObj_.width_+BG_POST_BUFFER);
 			VectorArt va = new VectorArt(new Math.AABBox(-BG_PRE_BUFFER, bgWidth, -height_*0.5f, height_*0.5f), BG_COLOR, 0, BG_COLOR);
 			bgObj_.setGraphic(va);
+			va.free();
 		}
 
 		public float getHeight() {
