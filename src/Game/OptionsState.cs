@@ -29,12 +29,12 @@ namespace Game
         private bool backToMenu_;
         private bool restart_;
         /// <summary>
-        /// Not reset in enter, unlike resume_, backToMenu_ and restart_; the action handlers clear
+        /// Reset in enter, like resume_, backToMenu_ and restart_; the action handlers also clear
         /// it once they run.
         /// </summary>
         private bool backToMainMenu_;
         /// <summary>
-        /// Not reset in enter either; doChangeTech clears it when the change happens.
+        /// Also reset in enter; doChangeTech clears it when the change happens.
         /// </summary>
         private bool changeTech_;
 
@@ -139,6 +139,8 @@ namespace Game
             resume_ = false;
             backToMenu_ = false;
             restart_ = false;
+            backToMainMenu_ = false;
+            changeTech_ = false;
         }
 
         protected override void exit()
