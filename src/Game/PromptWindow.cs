@@ -465,12 +465,13 @@ namespace Game {
     }
 
     /// <summary>
-    /// A background tap cancels only on touch input, and it calls onCancel_ without closing the
-    /// window, unlike the back button.
+    /// A background tap cancels only on touch input, and like the back button it closes the window
+    /// before calling onCancel_.
     /// </summary>
     private void onBackgroundClick() {
       if (EngineConstants.Instance.TOUCH_INPUT) {
-        if (onCancel_ != null) {
+        if (open_ && onCancel_ != null) {
+          close();
           onCancel_();
         }
       } else {
