@@ -561,6 +561,9 @@ public class Shield : IFreeable {
 				RagdollMgr.Instance.applyForcePush(tempPos_, pushMultiplier, pushMultiplier);
 				// When reactivated, a square shield's obstacle uses the collision shape instead of
 				// the thickness-padded box from construction.
+				if (ragdollObject_ != null) {
+					ragdollObject_.free();
+				}
 				ragdollObject_ = RagdollMgr.Instance.createRagdollObstacle(shape_);
 			}
 		}
