@@ -338,14 +338,14 @@ namespace Game {
 
         /// <summary>
         /// A removed goal layer shifts higher layers down by one, so the index of every waiting
-        /// spawn at or above it drops to stay on the same layer.
+        /// spawn at or above it drops to stay on the same layer, but never below layer 0.
         /// </summary>
         public void onGoalRemoved(int goalLayer) {
             // update deployable refs
             int delayedSpawnCount = delayedSpawns_.Count;
             for (int i = 0; i < delayedSpawnCount; ++i) {
                 SpawningInfo delayedSpawn = delayedSpawns_[i];
-                if (delayedSpawn.navLayer_ >= goalLayer) {
+                if (delayedSpawn.navLayer_ >= goalLayer && delayedSpawn.navLayer_ > 0) {
                     --(delayedSpawn.navLayer_);
                 }
             }
