@@ -47,14 +47,14 @@ public class StatAlteration : ICloneable
     }
     else if(mod_.mod_ != StatModifier.DEFAULT_MOD && mod_.mul_ != StatModifier.DEFAULT_MUL)
     {
-      if(mod_.mod_ > 0 && mod_.mul_ > 0)
+      if(mod_.mod_ > StatModifier.DEFAULT_MOD && mod_.mul_ > StatModifier.DEFAULT_MUL)
       {
         descs.Add(new Description(
             DescriptionType.BUFF, modFl.ToString() + " and " +
                                   mulInt.ToString() + "%"));
         return descs;
       }
-      else if(mod_.mod_ < 0 && mod_.mul_ < 0)
+      else if(mod_.mod_ < StatModifier.DEFAULT_MOD && mod_.mul_ < StatModifier.DEFAULT_MUL)
       {
         descs.Add(new Description(
             DescriptionType.DEBUFF, modFlC.ToString() + " and " +
@@ -79,7 +79,7 @@ public class StatAlteration : ICloneable
 
     if(mod_.mul_ != StatModifier.DEFAULT_MUL)
     {
-      if(mod_.mul_ > 0)
+      if(mod_.mul_ > StatModifier.DEFAULT_MUL)
       {
         descs.Add(new Description(DescriptionType.BUFF,
                                   mulInt.ToString() + "%"));
