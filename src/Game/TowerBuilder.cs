@@ -535,11 +535,18 @@ public class TowerBuilder: ISelector, Util.IFreeable {
           if (lastCell_ != null && cell == lastCell_) {
             if (!prevHasMoney) {
               if (towerDecoy) {
+                if (tempGoal_ != null) {
+                  tempGoal_.free();
+                  tempNoWall_.free();
+                }
                 CellPos = cell.getPosition();
                 tempGoal_ = towerMgrRef_.previewGridRef_.createGoalObject(CellPos, false);
                 tempNoWall_ = towerMgrRef_.previewGridRef_.createNoWallObject(CellPos);
                 failedPath = towerMgrRef_.previewGridRef_.isWalled();
               } else {
+                if (tempObstacle_ != null) {
+                  tempObstacle_.free();
+                }
                 tempObstacle_ = new NavGridCellObjectArea( towerMgrRef_.previewGridRef_,
                     buildPos, type_.gridShape_, 1000,1000);
                 failedPath = towerMgrRef_.previewGridRef_.isWalled();
