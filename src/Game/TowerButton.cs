@@ -164,6 +164,7 @@ namespace Game
       
       SceneMgr.Instance.addSceneObject(btnObj_);
       SceneMgr.Instance.addSceneObject(typeObj_);
+      SceneMgr.Instance.addSceneObject(shortcutObj_);
 
       //Recast timer object. Initial state is not visible.
       recastTimer_ = new TimerShape(INNER_BUTTON_POINTS, Vector2.zero,
@@ -329,8 +330,8 @@ namespace Game
         if (visible)
         {
           btnObj_.setVisible(true);
-          typeObj_.setVisible(true);
-          shortcutObj_.setVisible(true);
+          typeObj_.setVisible(!locked_);
+          shortcutObj_.setVisible(!locked_);
           
           if (onCooldown_)
           {
@@ -381,8 +382,8 @@ namespace Game
       else
       {
         btnObj_.setGraphic(canBuild_ ? upGfx_ : disabledGfx_);
-        typeObj_.setVisible(true);
-        shortcutObj_.setVisible(true);
+        typeObj_.setVisible(visible_);
+        shortcutObj_.setVisible(visible_);
       }
     }
 
