@@ -90,10 +90,10 @@ namespace Game {
                     LINE_WIDTH, color );
                 ExistingMines.Add( mineKey, mineGraphic );
 
-                // The shadow is a clone of the mine outline. CreateMineGfx builds it from
-                // TowerMgr.TowerBlur instead, so which shadow gets cached depends on which path
-                // adds the key first.
-                shadowGraphic = mineGraphic.Clone() as Graphic;
+                // The shadow is built from TowerMgr.TowerBlur, the same way as in CreateMineGfx.
+                shadowGraphic = TowerMgr.TowerBlur.Clone() as Graphic;
+                shadowGraphic.setColor( color );
+                shadowGraphic.setScale( 0.5f );
                 ExistingShadows.Add( mineKey, shadowGraphic );
             }
 
@@ -313,13 +313,12 @@ namespace Game {
             // Here offset_ is an absolute position, pos_ plus the ring offset, because moveTo is
             // used rather than move.
             offset_ = pos_ + mineOffset_;
-            float mineZ = pos_.y + offset_.y;
+            float mineZ = offset_.y;
             mineZ += MINE_OFFSET.y + swayRange;
 
-            // Only the angle term is scaled by alpha_; the 0.7 base is not, so a tower faded to 0
-            // still shows the mines at about 0.7 until setAlpha runs. The value is capped at 1 and
-            // then multiplied by alphaMult_.
-            float alpha = 0.7f + mineOffset_.y / radius_ * 0.6f * alpha_;
+            // Both the 0.7 base and the angle term are scaled by alpha_. The value is capped at 1
+            // and then multiplied by alphaMult_.
+            float alpha = 0.7f * alpha_ + mineOffset_.y / radius_ * 0.6f * alpha_;
             if ( alpha > 1.0f ) {
                 alpha = 1.0f;
             }
@@ -337,10 +336,10 @@ namespace Game {
             mineOffset_ = Vector2Util.RotateCopy( mineOffset_, 120 );
 
             offset_ = pos_ + mineOffset_;
-            mineZ = pos_.y + offset_.y;
+            mineZ = offset_.y;
             mineZ += MINE_OFFSET.y + swayRange;
 
-            alpha = 0.7f + mineOffset_.y / radius_ * 0.6f * alpha_;
+            alpha = 0.7f * alpha_ + mineOffset_.y / radius_ * 0.6f * alpha_;
             if ( alpha > 1.0f ) {
                 alpha = 1.0f;
             }
@@ -358,10 +357,10 @@ namespace Game {
             mineOffset_ = Vector2Util.RotateCopy( mineOffset_, 120 );
 
             offset_ = pos_ + mineOffset_;
-            mineZ = pos_.y + offset_.y;
+            mineZ = offset_.y;
             mineZ += MINE_OFFSET.y + swayRange;
 
-            alpha = 0.7f + mineOffset_.y / radius_ * 0.6f * alpha_;
+            alpha = 0.7f * alpha_ + mineOffset_.y / radius_ * 0.6f * alpha_;
             if ( alpha > 1.0f ) {
                 alpha = 1.0f;
             }
@@ -442,7 +441,7 @@ namespace Game {
             mineOffset_.y = 0;
             mineOffset_ = Vector2Util.RotateCopy( mineOffset_, currTime_ * 135 );
 
-            // Unlike update, the 0.7 base is scaled by alpha_ here, so setAlpha(0) makes every
+            // As in update, the 0.7 base is scaled by alpha_ here, so setAlpha(0) makes every
             // mine fully transparent.
             float mineAlpha = 0.7f * alpha_ +
                 mineOffset_.y / radius_ * 0.6f * alpha_;
