@@ -341,7 +341,7 @@ namespace Game {
 
             //  portals graphic
             Graphic graphic = new Graphic( firstPortalArt,
-                firstParticleSys, secondPortalArt );
+                firstParticleSys, secondPortalArt, secondParticleSys );
 
             firstPortalArt.free();
             firstParticleSys.free();
