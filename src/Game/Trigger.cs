@@ -211,6 +211,8 @@ namespace Game
     {
       if (uiId_ != null)
       {
+        UiMgr uiMgr = GameMgr.Instance.getUiMgr();
+        uiMgr.clearInfo(uiId_);
         uiId_ = null;
       }
       Game game = GameMgr.Instance.getGame();
