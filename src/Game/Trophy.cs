@@ -24,7 +24,8 @@ namespace Game
 
 		/// <summary>
 		/// Ten vertices alternating outer (LONG) and inner (SMALL) radii every 36 degrees, starting
-		/// at 126 so that one outer point lands at 90 and the star points straight up.
+		/// at 126 so that one outer point lands at -90 and the star points straight up, as y grows
+		/// downward.
 		/// </summary>
 		static readonly List<Vector2> LARGE_STAR_SHAPE = Util.ListUtil.Create(
 			Math.Vector2Util.Create(126f, LARGE_STAR_LONG),
@@ -485,9 +486,14 @@ namespace Game
 					}
 				}
 
-				// Here fadeIn = false means show the star at once and play the particle burst.
+				// Here fadeIn = false means show the star at once and play the particle burst when
+				// acquired, or hide it at once when not.
 				// With a fade-in, update() brings the alpha up instead, with no burst.
-				if(!fadeIn)
+				if(!fadeIn && !acquired_)
+				{
+					trophyObj_.setAlpha(0);
+				}
+				else if(!fadeIn)
 				{
 					trophyObj_.setAlpha(1);
 					Vector2 pos = getPosition();
