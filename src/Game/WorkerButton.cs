@@ -88,6 +88,7 @@ namespace Game
             SceneMgr.Instance.addSceneObject(bgObj_);
             SceneMgr.Instance.addSceneObject(typeObj_);
             SceneMgr.Instance.addSceneObject(mineralCostObj_);
+            SceneMgr.Instance.addSceneObject(shortcutObj_);
 
             // The timer uses the button's outline points centered on zero and is then moved onto
             // the button, starting hidden until a purchase starts a cooldown.
@@ -201,9 +202,9 @@ namespace Game
                 if(visible)
                 {
                     bgObj_.setVisible(true);
-                    typeObj_.setVisible(true);
-                    mineralCostObj_.setVisible(true);
-                    shortcutObj_.setVisible(true);
+                    typeObj_.setVisible(!locked_);
+                    mineralCostObj_.setVisible(!locked_);
+                    shortcutObj_.setVisible(!locked_);
                     // The timer comes back only if a cooldown is running, so an idle button does
                     // not show an empty timer.
                     if (onCooldown_)
@@ -246,9 +247,9 @@ namespace Game
             else
             {
                 bgObj_.setGraphic(BG_GFX);
-                typeObj_.setVisible(true);
-                mineralCostObj_.setVisible(true);
-                shortcutObj_.setVisible(true);
+                typeObj_.setVisible(visible_);
+                mineralCostObj_.setVisible(visible_);
+                shortcutObj_.setVisible(visible_);
             }
         }
 
@@ -422,8 +423,7 @@ namespace Game
         }
 
         /// <summary>
-        /// The base reference is dropped so the button no longer keeps the base alive; the shortcut
-        /// object is not among the objects freed here.
+        /// The base reference is dropped so the button no longer keeps the base alive.
         /// </summary>
         public override void free()
         {
@@ -437,6 +437,7 @@ namespace Game
             bgObj_.free();
             typeObj_.free();
             mineralCostObj_.free();
+            shortcutObj_.free();
             recastTimer_.free();
             interObj_.free();
 
