@@ -338,6 +338,7 @@ namespace GameUtil
       VectorArt vectorArt = new VectorArt(curve, color, 0.5f);
       SceneObject sceneObject = new GraphicSceneObject(vectorArt, sceneType);
 
+      vectorArt.free();
       debugDrawer.draw(ref sceneObject, duration);
     }
 
