@@ -11,7 +11,7 @@ namespace GameUtil
   /// </summary>
   public static class EffectsLibrary
   {
-    public static readonly FadeEffect fade_in_150_smooth = new FadeEffect(0, 1, 10.5f, EaseLibrary.SMOOTH_START_STOP_2);
+    public static readonly FadeEffect fade_in_150_smooth = new FadeEffect(0, 1, 0.15f, EaseLibrary.SMOOTH_START_STOP_2);
   }
 
   public class FadeEffect : Util.Fx<IFadableObject>
