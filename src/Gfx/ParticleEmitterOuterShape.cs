@@ -37,9 +37,9 @@ namespace Gfx {
             initialSpeed_ = initialSpd;
             perimeter_ = 0f;
 
-            // Precomputes each edge's unit direction and a cumulative distance, offset by the
-            // closing edge's length. For points (0,0), (4,0), (4,3) the closing edge has length 5,
-            // so dists_ = [-5, -1, 2] and the perimeter is 12. Needs at least one point.
+            // Precomputes each edge's unit direction and the cumulative distance at which it
+            // starts. For points (0,0), (4,0), (4,3) the closing edge has length 5,
+            // so dists_ = [0, 5, 9] and the perimeter is 12. Needs at least one point.
             Vector2 last = points_.Last();
             float firstDist = Math.Vector2Util.Dist(points_[0], last);
             foreach (Vector2 p in points_) {
@@ -51,8 +51,8 @@ namespace Gfx {
                     dir = dir / mag;
                 }
                 dirs_.Add(dir);
+                dists_.Add(perimeter_);
                 perimeter_ += mag;
-                dists_.Add(perimeter_ - firstDist);
                 last = p;
             }
         }
@@ -101,8 +101,8 @@ namespace Gfx {
                     dir = dir / mag;
                 }
                 emitter.dirs_.Add(dir);
+                emitter.dists_.Add(emitter.perimeter_);
                 emitter.perimeter_ += mag;
-                emitter.dists_.Add(emitter.perimeter_ - firstDist);
                 last = p;
             }
         }
