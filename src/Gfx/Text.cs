@@ -174,6 +174,7 @@ namespace Gfx {
             int scaledFontSize = Mathf.FloorToInt(fontSize * FONT_SIZE_MULTIPLIER);
             if (scaledFontSize != textMesh_.fontSize) {
                 textMesh_.fontSize = scaledFontSize;
+                spaceWidth_ = getSpaceWidth();
                 updateText();
             }
         }
