@@ -31,12 +31,12 @@ namespace Gfx
 		public VectorArt(Vector2 center, float radius, Color borderColor, float borderWidth) :
 			this(center, radius, borderColor, borderWidth, ColorUtil.CLEAR) {}
 		/// <summary>
-		/// Precision grows with the radius: for a radius of 4 it is (int)(3*4+1) = 13 sides. Below
-		/// a radius of 0.5 it is fixed at 12.
+		/// Precision grows with the radius: for a radius of 4 it is (int)(3*4+1) = 13 sides. It is
+		/// never below 12.
 		/// </summary>
 		public VectorArt(Vector2 center, float radius,  Color borderColor, float borderWidth, Color fillColor) :
 			this(center, radius, (radius < MINIMUM_CIRCLE_RADIUS ? MINIMUM_CIRCLE_PRECISION :
-				(int)(CIRCLE_PRECISION_MULTIPLIER * radius + 1)), borderColor, borderWidth, fillColor) {}
+				Mathf.Max(MINIMUM_CIRCLE_PRECISION, (int)(CIRCLE_PRECISION_MULTIPLIER * radius + 1))), borderColor, borderWidth, fillColor) {}
 		public VectorArt(Vector2 center, float radius, int precision, Color borderColor, float borderWidth) :
 			this(center, radius, precision, borderColor, borderWidth, ColorUtil.CLEAR) {}
 		public VectorArt(Vector2 center, float radius, int precision, Color borderColor, float borderWidth, Color fillColor)
@@ -89,7 +89,7 @@ namespace Gfx
 		public static int GetCirclePrecision(float radius)
 		{
 			return (radius < MINIMUM_CIRCLE_RADIUS ? MINIMUM_CIRCLE_PRECISION :
-				(int)(CIRCLE_PRECISION_MULTIPLIER * radius + 1));
+				Mathf.Max(MINIMUM_CIRCLE_PRECISION, (int)(CIRCLE_PRECISION_MULTIPLIER * radius + 1)));
 		}
 
 		public static int GetCurvePrecision(Math.ICurve2D curve)
