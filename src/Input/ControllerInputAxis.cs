@@ -16,11 +16,11 @@ namespace Input
 
 			// Only a crossing counts, so a stick held past the threshold stays DOWN instead of
 			// re-pressing every frame.
-			if(wasPressed(value))
+			if(state_ != InputState.PRESSED && state_ != InputState.DOWN && wasPressed(value))
 			{
 				state_ = InputState.PRESSED;
 			}
-			else if(wasReleased(value))
+			else if((state_ == InputState.PRESSED || state_ == InputState.DOWN) && wasReleased(value))
 			{
 				state_ = InputState.RELEASED;
 			}
