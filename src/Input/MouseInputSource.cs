@@ -197,6 +197,8 @@ namespace Input {
 
         private void queueMouseMove() {
             Vector2 newPos = mapPositionToDefaultDims(UnityEngine.Input.mousePosition);
+            newPos.x = Mathf.FloorToInt(newPos.x);
+            newPos.y = Mathf.FloorToInt(newPos.y);
             if (newPos != mousePos_) {
                 mousePos_ = newPos;
                 onMouseMove(mousePos_);
