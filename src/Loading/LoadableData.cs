@@ -240,7 +240,7 @@ public class LoadableData
             {
                 Loadable l = loadables_[j];
 
-                if (l.name_ == defaultLoadable.name_)
+                if (l != null && l.name_ == defaultLoadable.name_)
                 {
                     if (l.isSameType(defaultLoadable))
                     {
