@@ -193,7 +193,7 @@ namespace Loading
         showSubclassDropdown();
         EditorUtilWrapper.EndHorizontal();
 
-        if (foldout_)
+        if (foldout_ || classType_ != nextClassType_)
         {
           EditorUtilWrapper.IncrementIndent();
           displayLoadableGUI();
