@@ -62,8 +62,7 @@ public class MathTests
 		Range shrink = Range.SHRINK;
 		Assert.Equal(new[] { 1f, 0.75f, 0f }, new[] { shrink.getValue(0), shrink.getValue(0.25f), shrink.getValue(1) });
 
-		// Vector2Util's and Range's own text keeps every digit; Vector2.ToString (what LoadableVector2
-		// writes) keeps one decimal.
+		// Vector2Util's and Range's own text keeps every digit; Vector2.ToString keeps one decimal.
 		Vector2 v = new Vector2(-1e-7f, 12345.678f);
 		Assert.Equal(v, Vector2Util.FromString(Vector2Util.ToString(v)));
 		Assert.Equal(new Vector2(1.5f, -2f), Vector2Util.Parse(new Vector2(1.5f, -2f).ToString()));

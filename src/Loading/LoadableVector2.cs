@@ -57,9 +57,9 @@ public class LoadableVector2 : LoadableParam<Vector2>
 	{
 		JsonNode data = Json.Create();
 		data["N"]		= name_;
-		// Saved as Vector2.ToString() text, so it must stay in a format Vector2Util.Parse reads
+		// Saved as Vector2.ToString("G9") text, so it must stay in a format Vector2Util.Parse reads
 		// back in FromJson.
-		data["P"]		= param_.ToString();
+		data["P"]		= param_.ToString("G9");
 		return data;
 	}
 
