@@ -58,9 +58,9 @@ public class LoadableVector3 : LoadableParam<Vector3>
 	{
 		JsonNode data = Json.Create();
 		data["N"]		= name_;
-		// Saved as Vector3.ToString() text; FromJson reads it back with Vector3Util.Parse, so the
+		// Saved as Vector3.ToString("G9") text; FromJson reads it back with Vector3Util.Parse, so the
 		// two formats must match.
-		data["P"]		= param_.ToString();
+		data["P"]		= param_.ToString("G9");
 		
 		return data;
 	}
