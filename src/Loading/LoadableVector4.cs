@@ -61,9 +61,9 @@ public class LoadableVector4 : LoadableParam<Vector4>
 	{
 		JsonNode data = Json.Create();
 		data["N"]		= name_;
-		// Saved as Vector4.ToString() text; FromJson reads it back with Vector4Util.Parse, so the
+		// Saved as Vector4.ToString("G9") text; FromJson reads it back with Vector4Util.Parse, so the
 		// two formats must match.
-		data["P"]		= param_.ToString();
+		data["P"]		= param_.ToString("G9");
 		
 		return data;
 	}
