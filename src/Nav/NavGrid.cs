@@ -243,13 +243,13 @@ namespace Nav
             }
             for (NavGridPath navGridPath = this.paths_.next_; navGridPath != this.paths_; navGridPath = navGridPath.next_)
             {
-                navGridPath.addGoal(i);
+                navGridPath.addGoal(navGridGoalObject.layer_);
             }
             int count = this.goalListeners_.Count;
             for (int k = 0; k < count; k++)
             {
                 INavGridGoalListener navGridGoalListener = this.goalListeners_[k];
-                navGridGoalListener.onGoalAdded(i);
+                navGridGoalListener.onGoalAdded(navGridGoalObject.layer_);
             }
             updatePaths();
             return navGridGoalObject;
