@@ -86,6 +86,8 @@ public class NavGridPathNoCollisions : NavGridPath
 			if (Dir.x == 0.0f && Dir.y == 0.0f)
 			{
 				goalLayer_++;
+				if (goalLayer_ >= goal_.pathInfos_.Count)
+					return true;
 				goal_ = grid_.getGoalCell(goalLayer_);
 			}
 			else
