@@ -372,12 +372,12 @@ namespace Ragdoll {
 								// direction.
 								p.dir_ = p.dir_ * p.speed_ + this.axis_ * l;
 								float t = p.dir_.magnitude;
-								// Damps large pushes: speed 100 pushed to 350 becomes 100 +
-								// sqrt(350 - 250) = 110. Slowing down and speeds up to 250 are
+								// Damps large pushes: speed 100 pushed to 350 becomes 250 +
+								// sqrt(350 - 250) = 260. Slowing down and speeds up to 250 are
 								// left untouched.
 								if (t > p.speed_ && t > SPD_ATTENUATION_LIMIT) {
 									float minVal = Mathf.Max(p.speed_, SPD_ATTENUATION_LIMIT);
-									t = p.speed_ + Mathf.Sqrt(t - minVal);
+									t = minVal + Mathf.Sqrt(t - minVal);
 								}
 								p.speed_ = t;
 								p.dir_.Normalize();
@@ -401,7 +401,7 @@ namespace Ragdoll {
 							float t = p.dir_.magnitude;
 							if (t > p.speed_ && t > SPD_ATTENUATION_LIMIT) {
 								float minVal = Mathf.Max(p.speed_, SPD_ATTENUATION_LIMIT);
-								t = p.speed_ + Mathf.Sqrt(t - minVal);
+								t = minVal + Mathf.Sqrt(t - minVal);
 							}
 							p.speed_ = t;
 							p.dir_.Normalize();
@@ -436,7 +436,7 @@ namespace Ragdoll {
 						float t = p.dir_.magnitude;
 						if (t > p.speed_ && t > SPD_ATTENUATION_LIMIT) {
 							float minVal = Mathf.Max(p.speed_, SPD_ATTENUATION_LIMIT);
-							t = p.speed_ + Mathf.Sqrt(t - minVal);
+							t = minVal + Mathf.Sqrt(t - minVal);
 						}
 						p.speed_ = t;
 						p.dir_.Normalize();
