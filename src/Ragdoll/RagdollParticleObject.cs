@@ -473,7 +473,7 @@ namespace Ragdoll
 
         /// <summary>
         /// Writes one quad of 4 vertices and 6 indices per particle; vertices are placed at
-        /// nextIndex*3, so the caller has to size and space the arrays for that.
+        /// nextIndex*4, so the caller has to size and space the arrays for that.
         /// </summary>
         public int updateMeshAsQuad(int nextIndex, Vector2[] uvs, Color32[] colors, Vector3[] vertices, int[] indices)
         {
@@ -482,7 +482,7 @@ namespace Ragdoll
             for (RagdollParticle p = particles_.next_; p != null; p = p.next_)
             {
                 //Add new vertices to arrays
-                int vertId = nextIndex * 3;
+                int vertId = nextIndex * 4;
                 int qd1 = vertId + 1; //up down
                 int qd2 = vertId + 2; //up down
                 int qd3 = vertId + 3;
