@@ -78,7 +78,7 @@ namespace Util
 
             FileInfo file = new FileInfo(assetPath);
             string ret = Path.GetFileNameWithoutExtension(file.Name);
-            for (DirectoryInfo folder = file.Directory; folder.Name != "Resources"; folder = folder.Parent)
+            for (DirectoryInfo folder = file.Directory; folder != null && folder.Name != "Resources"; folder = folder.Parent)
             {
                 ret = folder.Name + "/" + ret;
             }
@@ -851,17 +851,17 @@ namespace Util
 
         public static Rect RectField(Rect value, params GUILayoutOption[] options)
         {
-            return new Rect();
+            return value;
         }
 
         public static Rect RectField(GUIContent label, Rect value, params GUILayoutOption[] options)
         {
-            return new Rect();
+            return value;
         }
 
         public static Rect RectField(string label, Rect value, params GUILayoutOption[] options)
         {
-            return new Rect();
+            return value;
         }
 
         public static void SelectableLabel(string text, params GUILayoutOption[] options)
