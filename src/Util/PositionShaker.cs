@@ -21,7 +21,7 @@ namespace Util {
         /// </summary>
         /// <param name="magnitude"></param>
         public void shake( float magnitude) {
-            if( magnitude > magnitude_ ) {
+            if( magnitude > magnitude_ || 0 >= shakesLeft_ ) {
                 magnitude_ = magnitude;
             }
 
