@@ -295,7 +295,7 @@ public class LoadableData
             {
                 Loadable loadable = loadables_[j];
 
-                if (loadable.name_ == defaultLoadable.name_)
+                if (loadable != null && loadable.name_ == defaultLoadable.name_)
                 {
                     if (loadable.isSameType(defaultLoadable))
                     {

@@ -231,7 +231,7 @@ namespace Loading
           Loadable loadable = loadables_[j];
           // Names are matched and the search stops at the first match, so a name with a changed
           // type falls back to the default rather than to a later entry.
-          if (loadable.name_ == defaultLoadable.name_)
+          if (loadable != null && loadable.name_ == defaultLoadable.name_)
           {
             if (loadable.isSameType(defaultLoadable))
             {
@@ -272,7 +272,7 @@ namespace Loading
         for (int j = 0; j < size; j++)
         {
           Loadable loadable = loadables_[j];
-          if (loadable.name_ == defaultLoadable.name_)
+          if (loadable != null && loadable.name_ == defaultLoadable.name_)
           {
             if (loadable.isSameType(defaultLoadable))
             {
