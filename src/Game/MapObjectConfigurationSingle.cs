@@ -116,8 +116,8 @@ namespace Game
         }
 
         /// <summary>
-        /// Saves the position of the first area object found, or the zero vector when there is
-        /// none.
+        /// Saves the position of the first area object found, relative to the grid center, or the
+        /// zero vector when there is none.
         /// </summary>
         public override string getConfigData(MapObject mapObject)
         {
@@ -128,7 +128,7 @@ namespace Game
                 if (obj is NavGridCellObjectArea)
                 {
                     NavGridCellObjectArea rtnObj = obj as NavGridCellObjectArea;
-                    pos = rtnObj.getPosition();
+                    pos = rtnObj.getPosition() - mapObject.gridRef_.getCenter();
                     break;
                 }
             }

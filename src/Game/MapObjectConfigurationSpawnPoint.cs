@@ -141,8 +141,8 @@ namespace Game
     }
 
     /// <summary>
-    /// Returns the first grid area's position as text; with no area it returns the default zero
-    /// vector.
+    /// Returns the first grid area's position relative to the grid center as text; with no area it
+    /// returns the default zero vector.
     /// </summary>
     public override string getConfigData(MapObject mapObject)
     {
@@ -153,7 +153,7 @@ namespace Game
         if (freeable is Nav.NavGridCellObjectArea)
         {
           Nav.NavGridCellObjectArea area = freeable as Nav.NavGridCellObjectArea;
-          position = area.getPosition();
+          position = area.getPosition() - mapObject.gridRef_.getCenter();
           break;
         }
       }
