@@ -172,9 +172,9 @@ namespace Game
 					int lastPlayedIndex = indexSinceLastPlayed_[music.getName()];
 					int indexDifference = nextIndex_ - lastPlayedIndex;
 					randWeight -= MathUtil.Square(indexDifference);
-					// Stops at the first song whose cumulative weight reaches the draw; bestMusic
+					// Stops at the first song whose cumulative weight passes the draw; bestMusic
 					// stays the list's first song if none does.
-					if(randWeight <= 0)
+					if(randWeight < 0)
 					{
 						bestMusic = music;
 						break;
