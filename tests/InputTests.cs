@@ -1,5 +1,5 @@
-// Input: keys reach only the listeners of the active input group, key states age, and controller
-// axes press and release at the loaded thresholds.
+// Input: keys reach only the listeners of the active input group, key states age, controller
+// axes press and release at the loaded thresholds, and a still mouse moves nothing.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -66,10 +66,11 @@ public class InputTests
 			+ "LEFT_MOUSE PRESSED, LEFT_MOUSE DOWN, LEFT_MOUSE DOWN, LEFT_MOUSE DOWN, LEFT_MOUSE RELEASED", order);
 
 		// With the loaded thresholds (pressed 0.75, released 0.5) a half axis presses on crossing
-		// 0.75, stays held down to 0.5 and releases below it; the other half mirrors it.
+		// 0.75, stays held down to 0.5 and releases below it; the other half mirrors it. Rising
+		// again while held presses nothing, and falling from below 0.75 releases nothing.
 		ControllerInputAxis right = new ControllerInputAxis("AX1", true);
 		ControllerInputAxis left = new ControllerInputAxis("AX1", false);
-		float[] values = { 0.7f, 0.8f, 0.9f, 0.6f, 0.4f, 0.4f, -0.8f, -0.6f, -0.4f };
+		float[] values = { 0.7f, 0.4f, 0.8f, 0.9f, 0.6f, 0.8f, 0.4f, 0.4f, -0.8f, -0.6f, -0.4f };
 		List<string> states = new List<string>();
 		foreach (float v in values)
 		{
@@ -78,6 +79,13 @@ public class InputTests
 			left.update();
 			states.Add(right.getState().name_ + "/" + left.getState().name_);
 		}
-		Assert.Equal(new[] { "UP/UP", "PRESSED/UP", "DOWN/UP", "DOWN/UP", "RELEASED/UP", "UP/UP", "UP/PRESSED", "UP/DOWN", "UP/RELEASED" }, states);
+		Assert.Equal(new[] { "UP/UP", "UP/UP", "PRESSED/UP", "DOWN/UP", "DOWN/UP", "DOWN/UP", "RELEASED/UP", "UP/UP", "UP/PRESSED", "UP/DOWN", "UP/RELEASED" }, states);
+
+		// A mouse held still at a position between pixels moves the listeners once, not each frame.
+		int moves = 0;
+		InputMgr.Instance.addMouseMoveListener(InputGroup.ALL_GROUPS, position => { ++moves; return true; });
+		UnityEngine.Input.mousePosition_ = new UnityEngine.Vector3(100.5f, 100.5f, 0f);
+		for (int frame = 0; frame < 5; ++frame) UnityEngine.Host.RunFrame(0.1f);
+		Assert.Equal(1, moves);
 	}
 }
