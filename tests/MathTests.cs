@@ -1,5 +1,6 @@
 // The rules that collision, paths and art rest on: rotation direction and units, triangulation of
-// a concave polygon, Range.getValue, and reading back the vector and range text forms.
+// a concave polygon, Range.getValue, reading back the vector and range text forms, and goals that
+// paths head for.
 using System.Linq;
 using Math;
 using UnityEngine;
@@ -69,6 +70,27 @@ public class MathTests
 		Range range = new Range(-0.1f, 3e8f);
 		Range read = Range.Parse(range.ToString());
 		Assert.Equal(new[] { range.start_, range.end_ }, new[] { read.start_, read.end_ });
+	}
+
+	[Fact]
+	public void AGoalAddedAheadTakesOverPathsAndAPathOnItsLastGoalEnds()
+	{
+		// A decoy goes in ahead of the two base goals, so a path heading for the first goal turns
+		// to it.
+		Nav.NavGrid grid = new Nav.NavGrid(2f, 5, 5);
+		grid.createGoalObject(new Vector2(-2, 0), true);
+		grid.createGoalObject(new Vector2(2, 0), true);
+		Nav.NavGridPath path = grid.createPathIgnoreCollisions(new Vector2(4, 4), 1);
+		Nav.NavGridGoalObject decoy = grid.createGoalObject(new Vector2(0, 2), false);
+		Assert.Equal(0, decoy.getGoalLayer());
+		Assert.Equal(0, path.getCurrentGoal());
+
+		// A path that starts on the last goal has arrived.
+		Nav.NavGrid single = new Nav.NavGrid(2f, 5, 5);
+		Nav.NavGridGoalObject goal = single.createGoalObject(new Vector2(0, 0), true);
+		Nav.NavGridPath last = single.createPathIgnoreCollisions(goal.getPosition(), 0);
+		bool teleported = false;
+		Assert.True(last.move(1f, ref teleported));
 	}
 
 	private static bool InTriangle(Vector2 p, Vector2 a, Vector2 b, Vector2 c)
