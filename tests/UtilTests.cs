@@ -1,5 +1,5 @@
 // The rules the loading rests on: the JSON a LoadableData writes reads back as the same tree,
-// CustomEnum numbering and lookup, and an absent data file.
+// CustomEnum numbering and lookup, an absent data file, an entry of no type, and vector digits.
 using System.Linq;
 using Game;
 using Loading;
@@ -41,6 +41,21 @@ public class UtilTests
 		JsonNode absent = Json.Parse(EditorUtilWrapper.LoadNecessaryTextAsset("Assets/Resources/Data/AbsentJson.txt").text);
 		Assert.Equal(0, absent.Count);
 		Assert.Equal("{}", absent.ToString());
+	}
+
+	[Fact]
+	public void AnEntryOfNoTypeIsPassedOverAndVectorsKeepEveryDigit()
+	{
+		// An entry with no type reads as null; the merge with the defaults passes over it.
+		string text = EditorUtilWrapper.LoadNecessaryTextAsset(typeof(GameUtil.AchievementMgr).GetDefaultJsonPath()).text;
+		LoadableData data = LoadableData.FromJson(Json.Parse(text.Replace("{\"L\":[", "{\"L\":[{},")), false);
+		data.setLoadableTypeInfo(typeof(GameUtil.AchievementMgr));
+		data.updateLoadables(true);
+		Assert.Contains("ACH_FIRST_WIN", data.toJson().ToString());
+
+		UnityEngine.Vector2 vector = new UnityEngine.Vector2(0.25f, -1e-7f);
+		Loadable read = Loadable.FromJson(LoadableVector2.CreateInstance("P", vector, null).toJson(), false);
+		Assert.Equal(vector, (UnityEngine.Vector2)read.getValue());
 	}
 
 	[Fact]
