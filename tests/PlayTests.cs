@@ -1,5 +1,6 @@
 // Play: the first map from a started game to its end; builds refused and made, waves skipped,
-// creatures killed by the towers, the win with its score and trophies saved and kept on a restart.
+// creatures killed by the towers, the win with its score and trophies saved and kept on a restart;
+// a slowing effect shown as a loss.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -15,6 +16,16 @@ public class PlayTests
 		string dir = Isolated.NewDataDir();
 		Isolated.Run(typeof(PlayTests), nameof(WinFirstMap), dir);
 		Isolated.Run(typeof(PlayTests), nameof(RestartKeepsTheWin), dir);
+	}
+
+	[Fact]
+	public void AMultiplierBelowOneIsShownAsALoss()
+	{
+		// As a slowing program's info shows its effect: half speed is a loss of 50%.
+		List<Description> shown = new StatAlteration(StatType.SPD, new StatModifier(0f, 0.5f)).getDescriptions();
+		Assert.Single(shown);
+		Assert.Same(DescriptionType.DEBUFF, shown[0].getType());
+		Assert.Equal("-50%", shown[0].getDescription());
 	}
 
 	private static string Run(int frames, string script)
