@@ -90,7 +90,7 @@ namespace Game {
             Vector2 pos,
             TowerMgr towerMgrRef,
             TowerType type,
-            bool unsellable) : this(pos, towerMgrRef, type, 0, null, null, unsellable) {}
+            bool sellable) : this(pos, towerMgrRef, type, 0, null, null, sellable) {}
 
         public Tower(Vector2 pos, 
                      TowerMgr towerMgrRef, 
