@@ -41,7 +41,6 @@ namespace Gfx {
             // starts. For points (0,0), (4,0), (4,3) the closing edge has length 5,
             // so dists_ = [0, 5, 9] and the perimeter is 12. Needs at least one point.
             Vector2 last = points_.Last();
-            float firstDist = Math.Vector2Util.Dist(points_[0], last);
             foreach (Vector2 p in points_) {
                 Vector2 dir = p - last;
                 float mag = dir.magnitude;
@@ -93,7 +92,6 @@ namespace Gfx {
             emitter.perimeter_ = 0f;
 
             Vector2 last = emitter.points_.Last();
-            float firstDist = Math.Vector2Util.Dist(emitter.points_[0], last);
             foreach (Vector2 p in emitter.points_) {
                 Vector2 dir = p - last;
                 float mag = dir.magnitude;
