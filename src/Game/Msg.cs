@@ -48,10 +48,10 @@ namespace Game {
 			text_ = text;
 			fadeDelay_ = fadeDelay;
 
-			Text text2 = new Text(prefix, font, fontSize, ColorUtil.DarkenedCopy(type.color_, Math.RandomMgr.Instance.randFloatUpto(0.15f)), UnityEngine.TextAlignment.Left, maxWidth);
+			Text prefixText = new Text(prefix, font, fontSize, ColorUtil.DarkenedCopy(type.color_, Math.RandomMgr.Instance.randFloatUpto(0.15f)), UnityEngine.TextAlignment.Left, maxWidth);
 
-			textObj_ = new TextSceneObject(text2, sceneType, zGroup, zIndex);
-			text2.free();
+			textObj_ = new TextSceneObject(prefixText, sceneType, zGroup, zIndex);
+			prefixText.free();
 
 			height_ = textObj_.height_;
 

@@ -311,37 +311,37 @@ namespace Game
                 imgs_[6].moveTo(new Vector2(newDims.l_ + (newDims.width_ * 9f / 12f), firstY + 30f));
                 imgs_[7].moveTo(new Vector2(newDims.l_ + (newDims.width_ * 10.25f / 12f), firstY + 35f));
 
-                List<TowerType> list_0 = TowerTypeGroup.UTILITY.getTypes();
-                List<TowerType> list_1 = TowerTypeGroup.SLOWING.getTypes();
-                List<TowerType> list_2 = TowerTypeGroup.RAPID.getTypes();
-                List<TowerType> list_3 = TowerTypeGroup.STATUS.getTypes();
-                List<TowerType> list_4 = TowerTypeGroup.HEAVY.getTypes();
-                List<TowerType> list_5 = TowerTypeGroup.SPELL.getTypes();
+                List<TowerType> utilityTypes = TowerTypeGroup.UTILITY.getTypes();
+                List<TowerType> slowingTypes = TowerTypeGroup.SLOWING.getTypes();
+                List<TowerType> rapidTypes = TowerTypeGroup.RAPID.getTypes();
+                List<TowerType> statusTypes = TowerTypeGroup.STATUS.getTypes();
+                List<TowerType> heavyTypes = TowerTypeGroup.HEAVY.getTypes();
+                List<TowerType> spellTypes = TowerTypeGroup.SPELL.getTypes();
                 // Each group is assumed to have exactly five tower types, and each must already be
                 // a key in towerMap_. Otherwise the indexer throws.
                 for (int i = 0; i < 5; i++)
                 {
-                    TowerType key = list_0[i];
+                    TowerType key = utilityTypes[i];
                     NewResearchTowerButton val = towerMap_[key];
                     // Each position must match the one computed in createResearchButtons for the
                     // same group and index. The column base is offset by i / 4, so the fifth
                     // button (i = 4) receives the full offset vector.
                     val.moveTo(new Vector2(newDims.l_ + (newDims.width_ * 1.75f / 12f), firstY) + new Vector2(-newDims.width_ * .75f / 12f, btnHorzSpace * .9f) * i / 4f);
-                    key = list_1[i];
+                    key = slowingTypes[i];
                     val = towerMap_[key];
                     val.moveTo(new Vector2(newDims.l_ + (newDims.width_ * 3f / 12f), firstY - 5f) + new Vector2(-newDims.width_ * .5f / 12f, btnHorzSpace * .95f + 5.0f) * i / 4f);
-                    // The third column is STATUS (list_3) and the fourth is RAPID (list_2). This
+                    // The third column is STATUS (statusTypes) and the fourth is RAPID (rapidTypes). This
                     // follows the DEBUFF and DAMAGE label order rather than the list numbering.
-                    key = list_3[i];
+                    key = statusTypes[i];
                     val = towerMap_[key];
                     val.moveTo(new Vector2(newDims.l_ + (newDims.width_ * 4.25f / 12f), firstY - 10f) + new Vector2(-newDims.width_ * .25f / 12f, btnHorzSpace + 10f) * i / 4f);
-                    key = list_2[i];
+                    key = rapidTypes[i];
                     val = towerMap_[key];
                     val.moveTo(new Vector2(newDims.l_ + (newDims.width_ * 7.75f / 12f), firstY - 10f) + new Vector2(newDims.width_ * .25f / 12f, btnHorzSpace + 10f) * i / 4f);
-                    key = list_4[i];
+                    key = heavyTypes[i];
                     val = towerMap_[key];
                     val.moveTo(new Vector2(newDims.l_ + (newDims.width_ * 9f / 12f), firstY - 5f) + new Vector2(newDims.width_ * .5f / 12f, btnHorzSpace * .95f + 5.0f) * i / 4f);
-                    key = list_5[i];
+                    key = spellTypes[i];
                     val = towerMap_[key];
                     val.moveTo(new Vector2(newDims.l_ + (newDims.width_ * 10.25f / 12f), firstY) + new Vector2(newDims.width_ * .75f / 12f, btnHorzSpace * .9f) * i / 4f);
                 }
@@ -394,12 +394,12 @@ namespace Game
         private TowerType createResearchButtons(Math.AABBox hudDims, Math.AABBox displayDims, float firstY, float btnHorzSpace)
         {
             int trophiesUnlocked = PlayerStats.Instance.getTrophiesUnlocked();
-            List<TowerType> list_0 = TowerTypeGroup.UTILITY.getTypes();
-            List<TowerType> list_1 = TowerTypeGroup.SLOWING.getTypes();
-            List<TowerType> list_2 = TowerTypeGroup.RAPID.getTypes();
-            List<TowerType> list_3 = TowerTypeGroup.STATUS.getTypes();
-            List<TowerType> list_4 = TowerTypeGroup.HEAVY.getTypes();
-            List<TowerType> list_5 = TowerTypeGroup.SPELL.getTypes();
+            List<TowerType> utilityTypes = TowerTypeGroup.UTILITY.getTypes();
+            List<TowerType> slowingTypes = TowerTypeGroup.SLOWING.getTypes();
+            List<TowerType> rapidTypes = TowerTypeGroup.RAPID.getTypes();
+            List<TowerType> statusTypes = TowerTypeGroup.STATUS.getTypes();
+            List<TowerType> heavyTypes = TowerTypeGroup.HEAVY.getTypes();
+            List<TowerType> spellTypes = TowerTypeGroup.SPELL.getTypes();
 
             bool finishedTutorial = PlayerStats.Instance.hasFinishedTutorial();
             TowerType nextTypeToUnlock = null;
@@ -408,7 +408,7 @@ namespace Game
                 // Before the tutorial is finished, only the first tower of each group can be
                 // unlocked. The trophy and map checks still apply to it.
                 bool notFinished = !finishedTutorial && i > 0;
-                TowerType type = list_0[i];
+                TowerType type = utilityTypes[i];
                 bool forceLocked = notFinished ||
                                    (int)type.getUnlockRequirement() > trophiesUnlocked;
                 Vector2 pos = new Vector2(hudDims.l_ + (hudDims.width_ * 1.75f / 12f), firstY) +
@@ -430,7 +430,7 @@ namespace Game
 
                 pos = new Vector2(hudDims.l_ + (hudDims.width_ * 3f / 12f), firstY - 5f) +
                                  new Vector2(-hudDims.width_ * .5f / 12f, btnHorzSpace * .95f + 5.0f) * i / 4f;
-                type = list_1[i];
+                type = slowingTypes[i];
                 forceLocked = notFinished ||
                                    (int)type.getUnlockRequirement() > trophiesUnlocked ||
                                    !PlayerStats.Instance.hasFinishedMap(MapId.NORMAL_MAP_1);
@@ -446,7 +446,7 @@ namespace Game
 
                 pos = new Vector2(hudDims.l_ + (hudDims.width_ * 4.25f / 12f), firstY - 10f) +
                                  new Vector2(-hudDims.width_ * .25f / 12f, btnHorzSpace + 10f) * i / 4f;
-                type = list_3[i];
+                type = statusTypes[i];
                 forceLocked = notFinished ||
                                    (int)type.getUnlockRequirement() > trophiesUnlocked ||
                                    !PlayerStats.Instance.hasFinishedMap(MapId.NORMAL_MAP_2);
@@ -462,7 +462,7 @@ namespace Game
 
                 pos = new Vector2(hudDims.l_ + (hudDims.width_ * 7.75f / 12f), firstY - 10f) +
                                  new Vector2(hudDims.width_ * .25f / 12f, btnHorzSpace + 10f) * i / 4f;
-                type = list_2[i];
+                type = rapidTypes[i];
                 forceLocked = notFinished ||
                                    (int)type.getUnlockRequirement() > trophiesUnlocked ||
                                    !PlayerStats.Instance.hasFinishedMap(MapId.NORMAL_MAP_3);
@@ -478,7 +478,7 @@ namespace Game
 
                 pos = new Vector2(hudDims.l_ + (hudDims.width_ * 9f / 12f), firstY - 5f) +
                                  new Vector2(hudDims.width_ * .5f / 12f, btnHorzSpace * .95f + 5.0f) * i / 4f;
-                type = list_4[i];
+                type = heavyTypes[i];
                 forceLocked = notFinished ||
                                    (int)type.getUnlockRequirement() > trophiesUnlocked ||
                                    !PlayerStats.Instance.hasFinishedMap(MapId.NORMAL_MAP_4);
@@ -494,7 +494,7 @@ namespace Game
 
                 pos = new Vector2(hudDims.l_ + (hudDims.width_ * 10.25f / 12f), firstY) +
                                  new Vector2(hudDims.width_ * .75f / 12f, btnHorzSpace * .9f) * i / 4f;
-                type = list_5[i];
+                type = spellTypes[i];
                 forceLocked = notFinished ||
                               (int)type.getUnlockRequirement() > trophiesUnlocked ||
                               !PlayerStats.Instance.hasFinishedMap(MapId.NORMAL_MAP_5);

@@ -79,24 +79,24 @@ namespace Game
 			// segments of 2 and a length of 8.
 			for (int i = 0; i < this.points_.Count; i++)
 			{
-				Vector2 a = this.points_[i];
-				Vector2 a2 = this.points_[(i + 1) % this.points_.Count];
-				Vector2 vector = a2 - a;
-				float magnitude = vector.magnitude;
-				vector.Normalize();
-				this.dirs_.Add(vector);
+				Vector2 start = this.points_[i];
+				Vector2 end = this.points_[(i + 1) % this.points_.Count];
+				Vector2 dir = end - start;
+				float magnitude = dir.magnitude;
+				dir.Normalize();
+				this.dirs_.Add(dir);
 				this.dists_.Add(magnitude);
 				this.shapeLength_ += magnitude;
 			}
 			TiledGraphic graphic = new TiledGraphic(this.points_, TiledGraphic.FAKE_AA_MATERIAL, width, color);
-			VectorArt graphic2 = new VectorArt(this.points_, true, ColorUtil.CreateColor(color, 0.2f), width);
+			VectorArt shadowGraphic = new VectorArt(this.points_, true, ColorUtil.CreateColor(color, 0.2f), width);
 			this.shapeObj_ = new GraphicSceneObject(graphic, sType, this.pos_, ZGroup.TOWERS, pos.y);
-			this.shadowObj_ = new GraphicSceneObject(graphic2, sType, this.pos_, ZGroup.TOWERS_SHADOW, pos.y);
+			this.shadowObj_ = new GraphicSceneObject(shadowGraphic, sType, this.pos_, ZGroup.TOWERS_SHADOW, pos.y);
 			SceneMgr.Instance.addSceneObject(this.shapeObj_);
 			// The scene objects are built before these free calls, so the graphics are released
 			// only after they have been handed over.
 			graphic.free();
-			graphic2.free();
+			shadowGraphic.free();
 			this.offset_ = this.pos_;
 			this.shadowObj_.moveTo(this.offset_);
 			// The shadow sits at the base position and the outline is raised by SHAPE_OFFSET.y
@@ -128,12 +128,12 @@ namespace Game
 			this.shapeLength_ = 0f;
 			for (int i = 0; i < this.points_.Count; i++)
 			{
-				Vector2 a = this.points_[i];
-				Vector2 a2 = this.points_[(i + 1) % this.points_.Count];
-				Vector2 vector = a2 - a;
-				float magnitude = vector.magnitude;
-				vector.Normalize();
-				this.dirs_.Add(vector);
+				Vector2 start = this.points_[i];
+				Vector2 end = this.points_[(i + 1) % this.points_.Count];
+				Vector2 dir = end - start;
+				float magnitude = dir.magnitude;
+				dir.Normalize();
+				this.dirs_.Add(dir);
 				this.dists_.Add(magnitude);
 				this.shapeLength_ += magnitude;
 			}
@@ -141,11 +141,11 @@ namespace Game
 			// exactly one type or level step.
 			double key = (double)type.val_ * TowerShapeVector.TYPE_SHIFT + (double)lvl * TowerShapeVector.LVL_SHIFT + ColorUtil.ToARGB(color);
 			Graphic graphic;
-			Graphic graphic2;
+			Graphic shadowGraphic;
 			if (TowerShapeVector.ExistingShapes.ContainsKey(key))
 			{
 				graphic = TowerShapeVector.ExistingShapes[key];
-				graphic2 = TowerShapeVector.ExistingShadows[key];
+				shadowGraphic = TowerShapeVector.ExistingShadows[key];
 			}
 			else
 			{
@@ -153,13 +153,13 @@ namespace Game
 				// instances built with the same key share one graphic.
 				graphic = new TiledGraphic(this.points_, TiledGraphic.FAKE_AA_MATERIAL, TowerShape.LINE_WIDTH, color);
 				TowerShapeVector.ExistingShapes.Add(key, graphic);
-				graphic2 = (TowerMgr.TowerBlur.Clone() as Graphic);
-				graphic2.setColor(color);
-				TowerShapeVector.ExistingShadows.Add(key, graphic2);
+				shadowGraphic = (TowerMgr.TowerBlur.Clone() as Graphic);
+				shadowGraphic.setColor(color);
+				TowerShapeVector.ExistingShadows.Add(key, shadowGraphic);
 			}
 			this.shapeObj_ = new GraphicSceneObject(graphic, SceneType.COMBAT, this.pos_, this.zOffset_, pos.y);
 			SceneMgr.Instance.addSceneObject(this.shapeObj_);
-			this.shadowObj_ = new GraphicSceneObject(graphic2, SceneType.COMBAT, this.pos_, ZGroup.TOWERS_SHADOW, pos.y);
+			this.shadowObj_ = new GraphicSceneObject(shadowGraphic, SceneType.COMBAT, this.pos_, ZGroup.TOWERS_SHADOW, pos.y);
 			SceneMgr.Instance.addSceneObject(this.shadowObj_);
 			this.offset_ = pos;
 			this.shadowObj_.moveTo(this.offset_);
@@ -214,9 +214,9 @@ namespace Game
 				List<Vector2> points = type.shapeConfig_.getPoints(shapeRadius);
 				graphic = new TiledGraphic(points, TiledGraphic.FAKE_AA_MATERIAL, TowerShape.LINE_WIDTH, color);
 				TowerShapeVector.ExistingShapes.Add(key, graphic);
-				Graphic graphic2 = TowerMgr.TowerBlur.Clone() as Graphic;
-				graphic2.setColor(color);
-				TowerShapeVector.ExistingShadows.Add(key, graphic2);
+				Graphic shadowGraphic = TowerMgr.TowerBlur.Clone() as Graphic;
+				shadowGraphic.setColor(color);
+				TowerShapeVector.ExistingShadows.Add(key, shadowGraphic);
 				graphic = (graphic.Clone() as Graphic);
 			}
 			return graphic;
@@ -292,21 +292,21 @@ namespace Game
 			if (this.rotate_)
 			{
 				// ROTATE_SPD is in turns per second: at 0.25, 4 seconds give 360 degrees.
-				float num = this.currTime_ * TowerShapeVector.ROTATE_SPD * 360f;
+				float angle = this.currTime_ * TowerShapeVector.ROTATE_SPD * 360f;
 				this.offset_.x = this.pos_.x + TowerShape.SHAPE_OFFSET.x;
 				this.offset_.y = this.pos_.y;
 				this.shadowObj_.moveTo(this.offset_);
-				this.shadowObj_.setOrientation(num);
+				this.shadowObj_.setOrientation(angle);
 				this.offset_.y += TowerShape.SHAPE_OFFSET.y;
 				this.shapeObj_.moveTo(this.offset_);
-				this.shapeObj_.setOrientation(num);
+				this.shapeObj_.setOrientation(angle);
 			}
 			else
 			{
-				float num2 = Mathf.Sin(this.currTime_ * TowerShape.SHAPE_SPEED) * TowerShape.SWAY_RANGE;
+				float height = Mathf.Sin(this.currTime_ * TowerShape.SHAPE_SPEED) * TowerShape.SWAY_RANGE;
 				// True only on the single frame where the sway crosses the threshold upward. On
 				// the next frame it becomes false again.
-				if (num2 >= TowerShape.PUSH_THRESHOLD && this.prevHeight_ < TowerShape.PUSH_THRESHOLD)
+				if (height >= TowerShape.PUSH_THRESHOLD && this.prevHeight_ < TowerShape.PUSH_THRESHOLD)
 				{
 					this.atLowPoint_ = true;
 				}
@@ -314,11 +314,11 @@ namespace Game
 				{
 					this.atLowPoint_ = false;
 				}
-				this.prevHeight_ = num2;
+				this.prevHeight_ = height;
 				this.offset_.x = this.pos_.x + TowerShape.SHAPE_OFFSET.x;
 				this.offset_.y = this.pos_.y;
 				this.shadowObj_.moveTo(this.offset_);
-				this.offset_.y += TowerShape.SHAPE_OFFSET.y + num2;
+				this.offset_.y += TowerShape.SHAPE_OFFSET.y + height;
 				this.shapeObj_.moveTo(this.offset_);
 			}
 		}
@@ -337,44 +337,44 @@ namespace Game
 		{
 			// The same sine as update is used so the returned point matches the drawn outline. It
 			// is zeroed while spinning because update does not sway then.
-			float num = Mathf.Sin(this.currTime_ * TowerShape.SHAPE_SPEED) * TowerShape.SWAY_RANGE;
+			float sway = Mathf.Sin(this.currTime_ * TowerShape.SHAPE_SPEED) * TowerShape.SWAY_RANGE;
 			if (this.rotate_)
 			{
-				num = 0f;
+				sway = 0f;
 			}
 			if (this.followShape_)
 			{
 				// The distance wraps around the perimeter. With a perimeter of 8 and a distance of
 				// 10, the point is 2 units along segment 0.
-				float num2 = dist % this.shapeLength_;
-				int num3 = 0;
-				float num4 = this.dists_[num3];
-				// The walk relies on num2 being below shapeLength_. A negative dist stays negative
+				float remaining = dist % this.shapeLength_;
+				int segment = 0;
+				float segmentLength = this.dists_[segment];
+				// The walk relies on remaining being below shapeLength_. A negative dist stays negative
 				// after the modulo and stops on segment 0.
-				while (num2 >= num4)
+				while (remaining >= segmentLength)
 				{
-					num2 -= num4;
-					num3++;
-					num4 = this.dists_[num3];
+					remaining -= segmentLength;
+					segment++;
+					segmentLength = this.dists_[segment];
 				}
-				Vector2 a = this.points_[num3];
-				Vector2 direction = this.dirs_[num3];
+				Vector2 segmentStart = this.points_[segment];
+				Vector2 direction = this.dirs_[segment];
 				// Points are relative to the shape centre, so rotation happens before the world
 				// offset is added.
-				Vector2 value = a + direction * num2;
+				Vector2 value = segmentStart + direction * remaining;
 				if (this.rotate_)
 				{
 					float degrees = this.currTime_ * TowerShapeVector.ROTATE_SPD * 360f;
 					value = Vector2Util.RotateCopy(value, degrees);
 				}
 				value.x += this.pos_.x + TowerShape.SHAPE_OFFSET.x;
-				value.y += this.pos_.y + TowerShape.SHAPE_OFFSET.y + num;
+				value.y += this.pos_.y + TowerShape.SHAPE_OFFSET.y + sway;
 				return value;
 			}
 			// When followShape_ is off, the result is the shape centre, including the sway.
 			Vector2 result;
 			result.x = this.pos_.x + TowerShape.SHAPE_OFFSET.x;
-			result.y = this.pos_.y + TowerShape.SHAPE_OFFSET.y + num;
+			result.y = this.pos_.y + TowerShape.SHAPE_OFFSET.y + sway;
 			return result;
 		}
 
@@ -382,8 +382,7 @@ namespace Game
 		{
 			// The copy gets cloned scene objects that are added to the scene on their own, so each
 			// copy must be freed separately.
-			TowerShapeVector towerShapeVector = new TowerShapeVector(this);
-			return towerShapeVector;
+			return new TowerShapeVector(this);
 		}
 
 		public override void free()
