@@ -27,7 +27,7 @@ namespace Game
             descName_ = descName;
             // Example: the value at index 3 gets flag 8. Indexes from 31 up would not fit in an
             // int flag.
-            flag_ = 1 << (int)val_;
+            flag_ = 1 << val_;
         }
 
         public string getDescriptionName()

@@ -16,7 +16,7 @@ namespace Game
         public Team(string name)
             : base(name)
         {
-            flag_ = 1u << (int)val_;
+            flag_ = 1u << val_;
         }
     }
 }

@@ -25,11 +25,11 @@ namespace Game {
             Dictionary<NavGridCellObjectAreaType, float> newList = new Dictionary<NavGridCellObjectAreaType, float>();
             // Half-extent of the anchor box per grid shape, rounded up to whole units; it grows by
             // 0.375 cell for each extra cell of width.
-            float leTempStorage = Mathf.Ceil((float)Game.GRID_CELL_SIZE * 0.375f);
+            float leTempStorage = Mathf.Ceil(Game.GRID_CELL_SIZE * 0.375f);
             newList.Add(NavGridCellObjectAreaType.ONE_BY_ONE, leTempStorage );
-            leTempStorage = Mathf.Ceil((float)Game.GRID_CELL_SIZE * 0.75f);
+            leTempStorage = Mathf.Ceil(Game.GRID_CELL_SIZE * 0.75f);
             newList.Add(NavGridCellObjectAreaType.TWO_BY_TWO, leTempStorage);
-            leTempStorage = Mathf.Ceil((float)Game.GRID_CELL_SIZE * 1.125f);
+            leTempStorage = Mathf.Ceil(Game.GRID_CELL_SIZE * 1.125f);
             newList.Add(NavGridCellObjectAreaType.THREE_BY_THREE, leTempStorage);
             return newList;
         }

@@ -92,7 +92,7 @@ namespace Game
 
             // Example: precision 4 with startAngle 45 gives points at 45, 135, 225 and 315
             // degrees. Precision must not be 0.
-            float incr = 360f / (float)precision_;
+            float incr = 360f / precision_;
 
             for (int i = 0; i < precision_; ++i)
             {

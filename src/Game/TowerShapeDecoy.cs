@@ -192,8 +192,6 @@ namespace Game
 
             shadowObj_.setAlpha(shadowAlpha);
 
-            int num = shapeObjs_.Count;
-
             // This loop expects shapeObjs_ to hold at least SHAPE_COUNT items.
             for (int i = 0; i < SHAPE_COUNT; ++i)
             {

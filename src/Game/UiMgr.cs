@@ -866,12 +866,12 @@ namespace Game {
         /// its size, capped at 10. For example, a change of 3 shakes by 2.
         /// </summary>
         private void updateMineralText(float elapsedTime) {
-            uint newMinerals = (uint)gameRef_.getMinerals();
+            uint newMinerals = gameRef_.getMinerals();
             if(newMinerals > 9999) {
                 newMinerals = 9999;
             }
 
-            if((uint)newMinerals != minerals_) {
+            if(newMinerals != minerals_) {
                 mineralsShaker_.shake(Mathf.Min(Mathf.Abs((int)(newMinerals - minerals_)), 10) / 1.5f);
 
                 int origFontSize = getMineralFontSize(minerals_);

@@ -199,7 +199,7 @@ namespace Game
 
 			float worldAmtToMove = elapsedTime * spd_;
 			// Clamped so a large frame step cannot carry the worker past its target.
-			if(worldAmtToMove > (float)worldDist)
+			if(worldAmtToMove > worldDist)
 			{
 				worldAmtToMove = worldDist;
 			}
