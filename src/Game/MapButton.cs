@@ -702,8 +702,7 @@ public class MapButton : IFreeable
         if (clicked_)
         {
             clicked_ = false;
-            // Here i holds the count and j is the index.
-            for (int i = shields_.Count, j = 0; j < i; j++)
+            for (int count = shields_.Count, j = 0; j < count; j++)
             {
                 Shield shield = shields_[j];
                 shield.deactivate();

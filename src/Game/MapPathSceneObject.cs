@@ -225,12 +225,10 @@ namespace Game {
       float timeLeft = currTime_ % GameUtil.NavPathSceneObject.PULSE_DURATION / GameUtil.NavPathSceneObject.PULSE_DURATION;
       float nextDashLength = GameUtil.NavPathSceneObject.PULSE_LENGTH * timeLeft % GameUtil.NavPathSceneObject.PULSE_LENGTH;
 
-      Color offColor = Base.SHIELD_GREEN;
-      Color onColor = Base.SHIELD_GREEN;
-      offColor.a = 0.5f;
-      // The names are swapped relative to their use. offColor is the visible half-alpha green and
-      // onColor is almost transparent.
-      onColor.a = 0.0167f;
+      Color brightColor = Base.SHIELD_GREEN;
+      Color faintColor = Base.SHIELD_GREEN;
+      brightColor.a = 0.5f;
+      faintColor.a = 0.0167f;
 
       float halfWidth = GameUtil.NavPathSceneObject.LINE_WIDTH * 0.5f;
 
@@ -251,7 +249,7 @@ namespace Game {
       vertPositions_.Add(prev - currOffset);
       vertPositions_.Add(prev + currOffset);
 
-      Color currColor = Util.ColorUtil.LerpColor(onColor, offColor, 1.0f - nextDashLength / GameUtil.NavPathSceneObject.PULSE_LENGTH);
+      Color currColor = Util.ColorUtil.LerpColor(faintColor, brightColor, 1.0f - nextDashLength / GameUtil.NavPathSceneObject.PULSE_LENGTH);
       vertColors_.Add(currColor);
       vertColors_.Add(currColor);
 
@@ -281,18 +279,18 @@ namespace Game {
 
           vertPositions_.Add(lerpPoint - pulsePoint);
           vertPositions_.Add(lerpPoint + pulsePoint);
-          vertColors_.Add(offColor);
-          vertColors_.Add(offColor);
+          vertColors_.Add(brightColor);
+          vertColors_.Add(brightColor);
 
           vertPositions_.Add(lerpPoint - pulsePoint);
           vertPositions_.Add(lerpPoint + pulsePoint);
-          vertColors_.Add(onColor);
-          vertColors_.Add(onColor);
+          vertColors_.Add(faintColor);
+          vertColors_.Add(faintColor);
         }
 
         nextDashLength -= currDirMag;
 
-        currColor = Util.ColorUtil.LerpColor(onColor, offColor, 1.0f - nextDashLength / GameUtil.NavPathSceneObject.PULSE_LENGTH);
+        currColor = Util.ColorUtil.LerpColor(faintColor, brightColor, 1.0f - nextDashLength / GameUtil.NavPathSceneObject.PULSE_LENGTH);
         lerpPoint += nextDir * currDirMag;
 
         vertPositions_.Add(lerpPoint - nextOffset);
@@ -332,19 +330,19 @@ namespace Game {
 
         vertPositions_.Add(lerpPoint - pulsePoint);
         vertPositions_.Add(lerpPoint + pulsePoint);
-        vertColors_.Add(offColor);
-        vertColors_.Add(offColor);
+        vertColors_.Add(brightColor);
+        vertColors_.Add(brightColor);
 
         vertPositions_.Add(lerpPoint - pulsePoint);
         vertPositions_.Add(lerpPoint + pulsePoint);
-        vertColors_.Add(onColor);
-        vertColors_.Add(onColor);
+        vertColors_.Add(faintColor);
+        vertColors_.Add(faintColor);
       }
       vertPositions_.Add(curr - nextOffset);
       vertPositions_.Add(curr + nextOffset);
       // The final colour uses the dash length still remaining, so the end fades in step with the
       // last partial dash.
-      vertColors_.Add(Util.ColorUtil.LerpColor(onColor, offColor, 1.0f - (nextDashLength - currDirMag) / GameUtil.NavPathSceneObject.PULSE_LENGTH));
+      vertColors_.Add(Util.ColorUtil.LerpColor(faintColor, brightColor, 1.0f - (nextDashLength - currDirMag) / GameUtil.NavPathSceneObject.PULSE_LENGTH));
       vertColors_.Add(vertColors_.Last());
 
       applyToMesh();

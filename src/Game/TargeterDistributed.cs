@@ -72,16 +72,16 @@ namespace Game
             // The count is decremented on removal because the swap-remove moves the last entry
             // into the current slot. That slot must be checked again, so the index is not
             // advanced.
-            int i = ReservedTargets.Count;
+            int count = ReservedTargets.Count;
             int index = 0;
-            while (index < i)
+            while (index < count)
             {
                 ReservedTargetInfo rti = ReservedTargets[index];
                 rti.timeSinceLastReserved_ += elapsedTime;
                 if (rti.timeSinceLastReserved_ >= RESERVE_TIME)
                 {
                     NavPathUtil.RemoveAtWithLastSwap(ReservedTargets, index);
-                    --i;
+                    --count;
                 }
                 else
                 {
@@ -152,22 +152,21 @@ namespace Game
         /// <param name="target">The target to reserve.</param>
         private static void Reserve(HittableObject target)
         {
-            // The flag is inverted from its name: true means no entry was found, so a new one must
-            // be added. An existing entry only has its timer reset, so each target keeps at most
-            // one entry.
-            bool found = true;
+            // notFound stays true when no entry exists, so a new one must be added. An existing
+            // entry only has its timer reset, so each target keeps at most one entry.
+            bool notFound = true;
             foreach (ReservedTargetInfo rti in ReservedTargets)
             {
                 //check if we've already got a reserve entry for this target.
                 if (target == rti.target_)
                 {
                     rti.timeSinceLastReserved_ = 0.0f;
-                    found = false;
+                    notFound = false;
                     break;
                 }
             }
 
-            if (found)
+            if (notFound)
             {
                 ReservedTargets.Add(new ReservedTargetInfo(target));
             }
