@@ -88,15 +88,15 @@ public class MenuCreature
         (int)this.type_.getSize(),
         0f,
         SceneType.MENU, // sceneType
-        limboMgrRef, // limboMgrRef
-        ZGroup.SHIELDS, // zGroup
-        ZGroup.SHIELDS, // collisionZGroup
-        false, // undirectional
-        false, // allowShieldOverlap
-        false, // despawnWhenSpawnedInObjects
-        1f, // shieldWidthMult
-        1f, // shieldHeightMult
-        type_.getCanShield() // withVisual
+        limboMgrRef, // limboMgr
+        ZGroup.SHIELDS, // shieldZoffset
+        ZGroup.SHIELDS, // haloZOffset
+        false, // haloFx
+        false, // shieldBase
+        false, // ragdollObstacle
+        1f, // haloScaleRatio
+        1f, // thickness
+        type_.getCanShield() // active
     );
      
     this.diag_ = false;
@@ -278,13 +278,13 @@ public class MenuCreature
     var gfx = gfxObj_.Clone() as GraphicSceneObject;
     ITracker tracker = new HittableTarget((ITargetable)this);
     var anim = (new TeleportAnimation(
-        this.gfxPos_, // position
-        tracker, // hitTracker
+        this.gfxPos_, // startPos
+        tracker, // target
         SceneType.MENU, //  sceneType
-        ZGroup.PARTICLES, // particleZGroup
+        ZGroup.PARTICLES, // zGroup
         type_.getDescColor(), // color
-        false, // forcedColor
-        limboMgrRef_)); // limbo
+        false, // large
+        limboMgrRef_)); // limboMgrRef
     
     SceneMgr.Instance.addSceneObject(gfx);
 
