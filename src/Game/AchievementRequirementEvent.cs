@@ -35,10 +35,10 @@ namespace Game
 			req.type_ = type;
 		}
 
-		private static void SetReqCount(object target, uint reqType)
+		private static void SetReqCount(object target, uint reqCount)
 		{
 			var req = target as AchievementRequirementEvent;
-			req.reqCount_ = reqType;
+			req.reqCount_ = reqCount;
 		}
 	
 		public override bool isComplete()

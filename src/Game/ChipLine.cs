@@ -252,8 +252,8 @@ namespace Game {
 			// Border vertices come in pairs per path point, which the colour and index loops below
 			// rely on (point i owns vertices 2i and 2i+1).
 			Vector2[] uvs = PolygonUtil.GetBorderVertices(vertPositions_, line_.width_, false);
-			Vector3[] tris = PolygonUtil.To3D(uvs);
-			int numVerts = tris.Length;
+			Vector3[] vertices = PolygonUtil.To3D(uvs);
+			int numVerts = vertices.Length;
 			Color32[] colors = new Color32[numVerts];
 			// Two triangles per quad between consecutive path points.
 			int[] index = new int[(vertPositions_.Count - 1) * 2 * 3];
@@ -282,7 +282,7 @@ namespace Game {
 			}
 
 			mesh_.Clear();
-			mesh_.vertices = tris;
+			mesh_.vertices = vertices;
 			mesh_.triangles = index;
 			mesh_.uv = uvs;
 			mesh_.colors32 = colors;

@@ -33,48 +33,48 @@ namespace Game {
 
 		public CreatureType getNextType() {
 			CreatureType		type = creatureTypes_[0];
-			List<CreatureType>	haveOptions = new List<CreatureType>();
 			List<CreatureType>	tooRecent = new List<CreatureType>();
+			List<CreatureType>	restedTypes = new List<CreatureType>();
 
-			// Types whose gap since last use has reached minimumBeforeReuse_ go to tooRecent, the
-			// pool for the weighted pick; the rest go to haveOptions.
+			// Types whose gap since last use has reached minimumBeforeReuse_ go to restedTypes, the
+			// pool for the weighted pick; the rest go to tooRecent.
 			foreach (CreatureType creatureType in creatureTypes_) {
 				int lastUsed = indexSinceUsed_[creatureType];
 				int spacesSinceUsed = nextIndex_ - lastUsed;
 
 				if (spacesSinceUsed >= minimumBeforeReuse_) {
-					tooRecent.Add( creatureType);
+					restedTypes.Add( creatureType);
 				}
 				else {
-					haveOptions.Add( creatureType);
+					tooRecent.Add( creatureType);
 				}
 			}
 
 			// When no type has reached the minimum, the type or types with the largest gap are
 			// taken, and ties are broken uniformly.
-			if (tooRecent.Count == 0) {
+			if (restedTypes.Count == 0) {
 				// If we don't have any creatureTypes that are new enough, we use the ones we can and
 				// take the one where the most time has passed.
-				type = haveOptions[0];
-				int charsSinceUsed = nextIndex_ - indexSinceUsed_[type];
-				int creaturesToChooseFrom = haveOptions.Count;
+				type = tooRecent[0];
+				int mostSpacesSinceUsed = nextIndex_ - indexSinceUsed_[type];
+				int creaturesToChooseFrom = tooRecent.Count;
 				List<CreatureType> options = new List<CreatureType>();
 
 				options.Add( type);
 
 				for (int ii = 1; ii < creaturesToChooseFrom; ++ii) {
-					CreatureType creatureType = haveOptions[ii];
+					CreatureType creatureType = tooRecent[ii];
 					int lastUsed = indexSinceUsed_[creatureType];
 					int spacesSinceUsed = nextIndex_ - lastUsed;
 
-					if (spacesSinceUsed > charsSinceUsed) {
-						charsSinceUsed = spacesSinceUsed;
+					if (spacesSinceUsed > mostSpacesSinceUsed) {
+						mostSpacesSinceUsed = spacesSinceUsed;
 						type = creatureType;
 
 						options.Clear();
 						options.Add( type);
 					}
-					else if (spacesSinceUsed == charsSinceUsed) {
+					else if (spacesSinceUsed == mostSpacesSinceUsed) {
 						options.Add( creatureType);
 					}
 				}
@@ -86,7 +86,7 @@ namespace Game {
 				// If we have some creatureTypes that are new enough then we use a randomizer.
 				int sum = 0;
 
-				foreach (CreatureType creatureType in tooRecent) {
+				foreach (CreatureType creatureType in restedTypes) {
 					int lastUsed = indexSinceUsed_[creatureType];
 					int spacesSinceUsed = nextIndex_ - lastUsed;
 
@@ -98,7 +98,7 @@ namespace Game {
 				// are subtracted until rand drops below 0.
 				int rand = RandomMgr.Instance.randIntUpto( sum);
 
-				foreach (CreatureType creatureType in tooRecent) {
+				foreach (CreatureType creatureType in restedTypes) {
 					int lastUsed = indexSinceUsed_[creatureType];
 					int spacesSinceUsed = nextIndex_ - lastUsed;
 				

@@ -74,13 +74,12 @@ namespace Game
                         loc = proj_.getShooterPos();
                         channelDir -= loc;
 
-                        // This holds the distance itself, not its square. It is read after
-                        // Normalize, which leaves a zero vector unchanged.
-                        float magSq = channelDir.magnitude;
+                        // It is read after Normalize, which leaves a zero vector unchanged.
+                        float shooterDist = channelDir.magnitude;
                         channelDir.Normalize();
                         // When the creature stands on the shooter, the push instead follows the
                         // projectile's orientation.
-                        if (magSq == 0)
+                        if (shooterDist == 0)
                         {
                             channelDir.x = 1;
                             float angle = proj_.getOrientationRad();

@@ -242,9 +242,8 @@ namespace Game
 					particles_.next_ = particle;
 					
 					particleDist_ = endPos_ - particle.pos_;
-					// Despite the name, this holds the plain distance to the end point, not its
-					// square. The travel speed depends on that real length.
-					float particleDistSq = particleDist_.magnitude;
+					// The travel speed depends on the real length to the end point.
+					float distToEnd = particleDist_.magnitude;
 					particleDist_.Normalize();
 					
 					// Create randomized offset for the particle.
@@ -259,7 +258,7 @@ namespace Game
 					float timeRemaining = currTime_ - lastEmit_;
 					// Speed equals the whole distance divided by the lifetime. A particle emitted
 					// 0.1 s before currTime_ on a 30-unit path moves 30 * 0.1 / (1/3) = 9 units.
-					float distToMove = particleDistSq * timeRemaining / BEAM_PARTICLE_LIFETIME;
+					float distToMove = distToEnd * timeRemaining / BEAM_PARTICLE_LIFETIME;
 					particle.pos_ += particleDist_ * distToMove;
 
 					// Calculate the drawing position using the tween value.
@@ -294,12 +293,12 @@ namespace Game
 				else
 				{					
 					particleDist_ = endPos_ - curr.pos_;
-					float particleDistSq = particleDist_.magnitude;
+					float distToEnd = particleDist_.magnitude;
 					particleDist_.Normalize();
 					
 					// Move the particle the distance it would have traveled in the rest of 
 					// this frame.
-					float distToMove = particleDistSq * elapsedTime / (BEAM_PARTICLE_LIFETIME - currTime_ + curr.startTime_ + elapsedTime);
+					float distToMove = distToEnd * elapsedTime / (BEAM_PARTICLE_LIFETIME - currTime_ + curr.startTime_ + elapsedTime);
 					curr.pos_ += particleDist_ * distToMove;
 					
 					// Calculate the drawing position using the tween value.

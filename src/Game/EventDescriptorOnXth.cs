@@ -53,10 +53,10 @@ namespace Game
 				XmlDocument doc = new XmlDocument();
 				doc.LoadXml(value);
 				XmlNode eventNode = doc.FirstChild;
-				XmlAttribute typeAttr = eventNode.Attributes["XthTime"];
-				XmlAttribute timeAttr = eventNode.Attributes["EventType"];
-				time = typeAttr != null ? uint.Parse(typeAttr.Value) : 0;
-				type = timeAttr != null ? CustomEnum<GameEventType>.Parse(timeAttr.Value) : GameEventType.TOWER;
+				XmlAttribute timeAttr = eventNode.Attributes["XthTime"];
+				XmlAttribute typeAttr = eventNode.Attributes["EventType"];
+				time = timeAttr != null ? uint.Parse(timeAttr.Value) : 0;
+				type = typeAttr != null ? CustomEnum<GameEventType>.Parse(typeAttr.Value) : GameEventType.TOWER;
 			}
 			return new EventDescriptorOnXth(type, time);
 		}

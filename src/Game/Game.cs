@@ -425,23 +425,23 @@ namespace Game
 				if(won)
 				{
 					int score = gameStats_.getScore();
-					int oldTrophyCount = 0;
+					int trophyCount = 0;
 					// Highest threshold is checked first so a score that passes several trophy
 					// levels gets the highest count.
 					if(score >= mapDataRef_.getThirdTrophyScore())
 					{
-						oldTrophyCount = 3;
+						trophyCount = 3;
 					}
 					else if(score >= mapDataRef_.getSecondTrophyScore())
 					{
-						oldTrophyCount = 2;
+						trophyCount = 2;
 					}
 					else if(score >= mapDataRef_.getFirstTrophyScore())
 					{
-						oldTrophyCount = 1;
+						trophyCount = 1;
 					}
 					isHighscore_ = mapStats.submitScore(score);
-					mapStats.setRegularTrophyCount(oldTrophyCount);
+					mapStats.setRegularTrophyCount(trophyCount);
 					mapStats.setShieldTrophy(gameStats_.getShieldsLost() == 0);
 					mapStats.setHasWon(won);
 					spawningMgr_.updateSeenCreatures();

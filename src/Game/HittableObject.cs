@@ -226,8 +226,8 @@ namespace Game
         }
         public float getCurrRes()
         {
-            float currDef = statObj_.getValue(StatType.RES, res_);
-            return currDef;
+            float currRes = statObj_.getValue(StatType.RES, res_);
+            return currRes;
         }
 
         public float getBaseHpRegen()
