@@ -130,9 +130,9 @@ namespace Game
 		{ 
 			if (drainObj_ != null)
 			{
-				Limbo.LimboMgr formerMgr = GameMgr.Instance.getLimboMgr();
+				Limbo.LimboMgr limboMgr = GameMgr.Instance.getLimboMgr();
 				this.drainObj_.finish();
-				formerMgr.sendUpdatedObj(this.drainObj_);
+				limboMgr.sendUpdatedObj(this.drainObj_);
 				this.drainObj_ = null;
 			}
 		}
@@ -189,8 +189,8 @@ namespace Game
 				// it from here so it can finish playing after the projectile is gone.
 				GraphicSceneObject gfxObj = new GraphicSceneObject(this.gfx_, SceneType.COMBAT, this.pos_, ZGroup.PARTICLES, this.pos_.y);
 				SceneMgr.Instance.addSceneObject(gfxObj);
-				Limbo.LimboMgr formerMgr = GameMgr.Instance.getLimboMgr();
-				formerMgr.sendFinishableObj(gfxObj);
+				Limbo.LimboMgr limboMgr = GameMgr.Instance.getLimboMgr();
+				limboMgr.sendFinishableObj(gfxObj);
 			}
 			proj_.forceDeath();
 		}
@@ -287,16 +287,16 @@ namespace Game
 				proj_.forceDeath();
 				if (this.sceneObj_ != null)
 				{
-					Limbo.LimboMgr formerMgr = GameMgr.Instance.getLimboMgr();
+					Limbo.LimboMgr limboMgr = GameMgr.Instance.getLimboMgr();
 					if (this.fadeOut_)
 					{
-						formerMgr.sendFadableObj(
+						limboMgr.sendFadableObj(
 							this.sceneObj_,
 							this.fadeOutTime_);
 					}
 					else
 					{
-						formerMgr.sendFinishableObj(this.sceneObj_);
+						limboMgr.sendFinishableObj(this.sceneObj_);
 					}
 					// Cleared after hand-off so free() does not also free an object the limbo
 					// manager now owns.
@@ -481,8 +481,8 @@ namespace Game
 		{ 
 			if (this.sceneObj_ != null && this.sceneObj_.inScene())
 			{
-				Limbo.LimboMgr formerMgr = GameMgr.Instance.getLimboMgr();
-				formerMgr.sendFinishableObj(this.sceneObj_);
+				Limbo.LimboMgr limboMgr = GameMgr.Instance.getLimboMgr();
+				limboMgr.sendFinishableObj(this.sceneObj_);
 			}
 			else if (this.sceneObj_ != null)
 			{

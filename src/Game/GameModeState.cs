@@ -317,9 +317,9 @@ namespace Game {
     private void createSurvivalHighscoreInfoWnd(AABBox btnDims) {
       // A window is only requested when there is a score above zero. It is built asynchronously in
       // onRankPercentage once the leaderboard rank arrives.
-      PlayerMapStats logic = PlayerStats.Instance.getMapStats(MapId.SURVIVAL_MAP);
+      PlayerMapStats survivalStats = PlayerStats.Instance.getMapStats(MapId.SURVIVAL_MAP);
 
-      if (logic.getScore() > 0) {
+      if (survivalStats.getScore() > 0) {
         System.Action<float, AABBox> action = onRankPercentage;
         GameUtil.LeaderboardMgr.Instance_.getRankPercentage(
             GameUtil.LeaderboardType.SURVIVAL_01, 
@@ -332,11 +332,11 @@ namespace Game {
     /// button.
     /// </summary>
     private void onRankPercentage(float rank, AABBox btnDims) {
-      PlayerMapStats logic = PlayerStats.Instance.getMapStats(MapId.SURVIVAL_MAP);
+      PlayerMapStats survivalStats = PlayerStats.Instance.getMapStats(MapId.SURVIVAL_MAP);
 
       AABBox vpDims = ViewportType.MENU.getDims();
 
-      string percentage = "HIGH SCORE\n" + logic.getScore();
+      string percentage = "HIGH SCORE\n" + survivalStats.getScore();
       Debug.Log("rank : " + rank);
 
       rank = GameUtil.LeaderboardMgr.Instance_.getRelatableRankPercentage(rank);

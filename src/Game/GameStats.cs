@@ -257,8 +257,7 @@ namespace Game
 
     public int getScore()
     {
-      int ams = GetScore(minionsKilled_, leadersKilled_, bossesKilled_, shieldsLost_, timeSkipped_);
-      return ams;
+      return GetScore(minionsKilled_, leadersKilled_, bossesKilled_, shieldsLost_, timeSkipped_);
     }
 
     public uint getShieldsLost()
@@ -319,8 +318,8 @@ namespace Game
       }
       des.Add( new Description(DescriptionType.SHIELD_MULTIPLIER, "x " + (shieldMult)) );
 
-      int ams = getScore();
-      des.Add( new Description(DescriptionType.SCORE, ams.ToString()) );
+      int score = getScore();
+      des.Add( new Description(DescriptionType.SCORE, score.ToString()) );
 
       return des;
     }

@@ -90,9 +90,9 @@ namespace Game {
     }
 
     public override void free() {
-      int _c = hitTgts_.Count;
-      for (int _i = 0; _i < _c; _i++) {
-        HittableObject tgt = hitTgts_[_i];
+      int count = hitTgts_.Count;
+      for (int i = 0; i < count; i++) {
+        HittableObject tgt = hitTgts_[i];
         tgt.removeDeathListener(onTargetDeath);
       }
       hitTgts_.Clear();
@@ -131,8 +131,8 @@ namespace Game {
       int targetCount = hitTargets_.Count;
       if (targetCount > 0) {
         float baseDmg = proj_.getValue(StatType.DMG, dmg_);
-        for (int _i = 0; _i < targetCount; _i++) {
-          HittableObject target = hitTargets_[_i];
+        for (int i = 0; i < targetCount; i++) {
+          HittableObject target = hitTargets_[i];
           float def = target.getCurrDef();
           float res = target.getCurrRes();
           float dmg = Mathf.Max(0, baseDmg - def) * Mathf.Max(0, 1 - res);
@@ -384,8 +384,8 @@ namespace Game {
     public override void update(float elapsedTime) {
       Vector2 pos = proj_.getShooterPos();
       int count = hitTgts_.Count;
-      for (int _i = 0; _i < count; _i++) {
-        HittableObject target = hitTgts_[_i];
+      for (int i = 0; i < count; i++) {
+        HittableObject target = hitTgts_[i];
         Vector2 p = target.getPosition();
         GraphicSceneObject go;
         // lastTgts_ and gfxObjs_ are parallel lists; both must be swap-removed at the same index
@@ -418,8 +418,8 @@ namespace Game {
       count = gfxObjs_.Count;
       if (count > 0) {
         LimboMgr lm = GameMgr.Instance.getLimboMgr();
-        for (int _i = 0; _i < count; _i++) {
-          GraphicSceneObject go = gfxObjs_[_i];
+        for (int i = 0; i < count; i++) {
+          GraphicSceneObject go = gfxObjs_[i];
           lm.sendFinishableObj(go);
         }
       }
@@ -450,14 +450,14 @@ namespace Game {
       LimboMgr lm = GameMgr.Instance.getLimboMgr();
 
       int count = gfxObjs_.Count;
-      for (int _i = 0; _i < count; _i++) {
-        GraphicSceneObject go = gfxObjs_[_i];
+      for (int i = 0; i < count; i++) {
+        GraphicSceneObject go = gfxObjs_[i];
         lm.sendFinishableObj(go);
       }
 
       count = nextObjs_.Count;
-      for (int _i = 0; _i < count; _i++) {
-        GraphicSceneObject go = nextObjs_[_i];
+      for (int i = 0; i < count; i++) {
+        GraphicSceneObject go = nextObjs_[i];
         lm.sendFinishableObj(go);
       }
 
