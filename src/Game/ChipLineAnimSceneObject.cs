@@ -156,12 +156,12 @@ namespace Game
 				int triIndex = -1;
 				for (int i = 0; i < count; i += 4)
 				{
-					triangles[++triIndex] = (int)(i + 2);
-					triangles[++triIndex] = (int)(i + 3);
-					triangles[++triIndex] = (int)(i + 1);
-					triangles[++triIndex] = (int)(i + 2);
-					triangles[++triIndex] = (int)(i + 0);
-					triangles[++triIndex] = (int)(i + 1);
+					triangles[++triIndex] = i + 2;
+					triangles[++triIndex] = i + 3;
+					triangles[++triIndex] = i + 1;
+					triangles[++triIndex] = i + 2;
+					triangles[++triIndex] = i;
+					triangles[++triIndex] = i + 1;
 				}
 				mesh_.Clear();
 				mesh_.vertices = vertices;

@@ -102,7 +102,7 @@ namespace Game {
             CollisionPoly boundWindow = new CollisionPoly(bounds);
             boundWindow.move(newPos);
             InputGroup group = InputGroup.GAMEPLAY;
-            interObj_ = new InteractiveObject((CollisionShape)boundWindow, sType, zGroup, z, group.flag_, true, null, onHover, onHoverOut); 
+            interObj_ = new InteractiveObject(boundWindow, sType, zGroup, z, group.flag_, true, null, onHover, onHoverOut); 
             InputMgr.Instance.addInteractiveObject(interObj_);
             show_ = true;
             // Both parts start transparent and fade in from update.
