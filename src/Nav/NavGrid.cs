@@ -78,68 +78,68 @@ namespace Nav
             this.cellShape_ = new CollisionPoly(Vector2Util.ZERO, this.cellExtents_);
             // Bottom-left corner of the grid (minimum x, minimum y). It is the centre minus half
             // the grid's width and height.
-            Vector2 vector = new Vector2(centerPos.x - (float)colCount * this.halfSize_, centerPos.y - (float)rowCount * this.halfSize_);
+            Vector2 minCorner = new Vector2(centerPos.x - colCount * this.halfSize_, centerPos.y - rowCount * this.halfSize_);
             this.center_.x = centerPos.x;
             this.center_.y = centerPos.y;
             // For now these hold the centre of cell (0,0), used to place cells. They are
             // overwritten with the grid's minimum corner after the loop.
-            this.minPosX_ = vector.x + this.halfSize_;
-            this.minPosY_ = vector.y + this.halfSize_;
+            this.minPosX_ = minCorner.x + this.halfSize_;
+            this.minPosY_ = minCorner.y + this.halfSize_;
             this.layers_ = 0;
-            this.dims_.reset(vector.x, vector.x + cellSize * (float)colCount, vector.y, vector.y + cellSize * (float)rowCount);
+            this.dims_.reset(minCorner.x, minCorner.x + cellSize * colCount, minCorner.y, minCorner.y + cellSize * rowCount);
             this.clampingDims_ = this.dims_;
             // Slightly shrunk copy of the bounds, so clamped positions fall inside the last row or
             // column instead of exactly on the far edge.
             this.clampingDims_.scale(0.999999f);
             this.cellCount_ = this.rows_ * this.cols_;
             this.cells_.Capacity = this.cellCount_;
-            int num = 0;
+            int cellIndex = 0;
             for (int i = 0; i < this.rows_; i++)
             {
-                CellPos.y = this.minPosY_ + (float)i * this.cellSize_;
+                CellPos.y = this.minPosY_ + i * this.cellSize_;
                 for (int j = 0; j < this.cols_; j++)
                 {
-                    CellPos.x = this.minPosX_ + (float)j * this.cellSize_;
+                    CellPos.x = this.minPosX_ + j * this.cellSize_;
                     NavGridCell navGridCell = new NavGridCell(this, CellPos, j, i);
                     // Rows are built in order, so the cell one row above already sits cols entries
                     // back. Both directions of each link are set here.
                     if (i > 0)
                     {
-                        navGridCell.up_ = this.cells_[num - this.cols_];
+                        navGridCell.up_ = this.cells_[cellIndex - this.cols_];
                         navGridCell.up_.down_ = navGridCell;
                     }
                     if (j > 0)
                     {
-                        navGridCell.left_ = this.cells_[num - 1];
+                        navGridCell.left_ = this.cells_[cellIndex - 1];
                         navGridCell.left_.right_ = navGridCell;
                     }
                     this.cells_.Add(navGridCell);
-                    num++;
+                    cellIndex++;
                 }
             }
             // Walks the outer ring clockwise from cell 0: right along row 0, down the last column,
             // left along the last row, then up column 0. The last upward step marks cell 0 itself.
             // updatePaths relies on isEdge_ to know which cells may lack a neighbour.
-            NavGridCell navGridCell2 = this.cells_[0];
-            while (navGridCell2.right_ != null)
+            NavGridCell edgeCell = this.cells_[0];
+            while (edgeCell.right_ != null)
             {
-                navGridCell2.right_.isEdge_ = true;
-                navGridCell2 = navGridCell2.right_;
+                edgeCell.right_.isEdge_ = true;
+                edgeCell = edgeCell.right_;
             }
-            while (navGridCell2.down_ != null)
+            while (edgeCell.down_ != null)
             {
-                navGridCell2.down_.isEdge_ = true;
-                navGridCell2 = navGridCell2.down_;
+                edgeCell.down_.isEdge_ = true;
+                edgeCell = edgeCell.down_;
             }
-            while (navGridCell2.left_ != null)
+            while (edgeCell.left_ != null)
             {
-                navGridCell2.left_.isEdge_ = true;
-                navGridCell2 = navGridCell2.left_;
+                edgeCell.left_.isEdge_ = true;
+                edgeCell = edgeCell.left_;
             }
-            while (navGridCell2.up_ != null)
+            while (edgeCell.up_ != null)
             {
-                navGridCell2.up_.isEdge_ = true;
-                navGridCell2 = navGridCell2.up_;
+                edgeCell.up_.isEdge_ = true;
+                edgeCell = edgeCell.up_;
             }
             // From here on, minPosX_ and minPosY_ are the grid's minimum corner, not the first
             // cell's centre. getCell then floors (pos - min) / cellSize directly.
@@ -201,8 +201,7 @@ namespace Nav
 
         public NavGridNoWallObject createNoWallObject(Vector2 pos)
         {
-            NavGridNoWallObject result = new NavGridNoWallObject(pos, this);
-            return result;
+            return new NavGridNoWallObject(pos, this);
         }
 
         /// <summary>
@@ -216,8 +215,8 @@ namespace Nav
             int i;
             for (i = 0; i < this.layers_; i++)
             {
-                NavGridGoalObject navGridGoalObject2 = this.goals_[i];
-                if (navGridGoalObject2.precedable_)
+                NavGridGoalObject otherGoal = this.goals_[i];
+                if (otherGoal.precedable_)
                 {
                     break;
                 }
@@ -230,8 +229,8 @@ namespace Nav
             // i starts one past the inserted goal, so every goal behind it has its layer_ bumped.
             for (i++; i < this.layers_; i++)
             {
-                NavGridGoalObject navGridGoalObject2 = this.goals_[i];
-                navGridGoalObject2.layer_++;
+                NavGridGoalObject otherGoal = this.goals_[i];
+                otherGoal.layer_++;
             }
             // Every cell gets one more path-info entry. The appended entry does not line up with
             // the inserted layer, but updatePaths below recomputes every layer, so the values are
@@ -263,8 +262,8 @@ namespace Nav
         internal void removeGoalObject(NavGridGoalObject goalObject)
         {
             this.layers_--;
-            int num = this.goals_.IndexOf(goalObject);
-            this.goals_.RemoveAt(num);
+            int goalIndex = this.goals_.IndexOf(goalObject);
+            this.goals_.RemoveAt(goalIndex);
             for (int i = 0; i < this.cellCount_; i++)
             {
                 NavGridCell navGridCell = this.cells_[i];
@@ -272,21 +271,21 @@ namespace Nav
             }
             for (NavGridPath navGridPath = this.paths_.next_; navGridPath != this.paths_; navGridPath = navGridPath.next_)
             {
-                navGridPath.removeGoal(num);
+                navGridPath.removeGoal(goalIndex);
             }
             int count = this.goalListeners_.Count;
             for (int j = 0; j < count; j++)
             {
                 INavGridGoalListener navGridGoalListener = this.goalListeners_[j];
-                navGridGoalListener.onGoalRemoved(num);
+                navGridGoalListener.onGoalRemoved(goalIndex);
             }
-            // num is the removed goal's old index, which now holds the goal that followed it.
+            // goalIndex is the removed goal's old index, which now holds the goal that followed it.
             // Every goal from there on moves down one layer.
-            while (num < this.layers_)
+            while (goalIndex < this.layers_)
             {
-                NavGridGoalObject navGridGoalObject = this.goals_[num];
+                NavGridGoalObject navGridGoalObject = this.goals_[goalIndex];
                 navGridGoalObject.layer_--;
-                num++;
+                goalIndex++;
             }
             updatePaths();
         }
@@ -322,22 +321,22 @@ namespace Nav
             }
             NavGridCell cell = this.getCell(pos);
             NavGridCellPathInfo navGridCellPathInfo = cell.pathInfos_[currentGoal];
-            float num = pos.x - navGridCellPathInfo.toGoal_.halfPos_.x - cell.halfPos_.x;
-            float num2 = pos.y - navGridCellPathInfo.toGoal_.halfPos_.y - cell.halfPos_.y;
-            float num3 = num * num + num2 * num2;
+            float dx = pos.x - navGridCellPathInfo.toGoal_.halfPos_.x - cell.halfPos_.x;
+            float dy = pos.y - navGridCellPathInfo.toGoal_.halfPos_.y - cell.halfPos_.y;
+            float cost = dx * dx + dy * dy;
             // Euclidean distance divided by cellSize and multiplied by the cell weight, so it is
             // in the same units as g (one cell step costs one move weight).
-            num3 = Mathf.Sqrt(num3) * cell.moveWeight_ / this.cellSize_;
-            num3 += navGridCellPathInfo.g_;
-            int num4 = this.layers_ - 1;
-            while (currentGoal < num4)
+            cost = Mathf.Sqrt(cost) * cell.moveWeight_ / this.cellSize_;
+            cost += navGridCellPathInfo.g_;
+            int lastLayer = this.layers_ - 1;
+            while (currentGoal < lastLayer)
             {
                 NavGridGoalObject navGridGoalObject = this.goals_[currentGoal];
                 currentGoal++;
                 navGridCellPathInfo = navGridGoalObject.cell_.pathInfos_[currentGoal];
-                num3 += navGridCellPathInfo.g_;
+                cost += navGridCellPathInfo.g_;
             }
-            return num3;
+            return cost;
         }
 
         public void addGoalListener(INavGridGoalListener listener)
@@ -356,19 +355,18 @@ namespace Nav
         /// </summary>
         public NavGridCell getCell(Vector2 pos)
         {
-            float num = pos.x - this.minPosX_;
-            float num2 = pos.y - this.minPosY_;
-            int num3 = Mathf.FloorToInt(num / this.cellSize_);
-            int num4 = Mathf.FloorToInt(num2 / this.cellSize_);
-            int num5 = num4 * this.cols_ + num3;
+            float offsetX = pos.x - this.minPosX_;
+            float offsetY = pos.y - this.minPosY_;
+            int col = Mathf.FloorToInt(offsetX / this.cellSize_);
+            int row = Mathf.FloorToInt(offsetY / this.cellSize_);
+            int index = row * this.cols_ + col;
             // The column is checked separately because an out-of-range column would otherwise wrap
             // into a neighbouring row while the flat index still looked valid.
-            if (num5 < 0 || num5 >= this.cellCount_ || num3 >= this.cols_ || num3 < 0)
+            if (index < 0 || index >= this.cellCount_ || col >= this.cols_ || col < 0)
             {
                 return null;
             }
-            NavGridCell result = this.cells_[num5];
-            return result;
+            return this.cells_[index];
         }
 
         /// <summary>
@@ -377,13 +375,12 @@ namespace Nav
         /// </summary>
         public NavGridCell getCell(int row, int col)
         {
-            int num = row * this.cols_ + col;
-            if (num < 0 || num >= this.cellCount_ || col >= this.cols_ || col < 0)
+            int index = row * this.cols_ + col;
+            if (index < 0 || index >= this.cellCount_ || col >= this.cols_ || col < 0)
             {
                 return null;
             }
-            NavGridCell result = this.cells_[num];
-            return result;
+            return this.cells_[index];
         }
 
         /// <summary>
@@ -445,18 +442,18 @@ namespace Nav
                 NavGridCellGatherer navGridCellGatherer = area.cellGatherers_[i];
                 CellPos.x = pos.x + navGridCellGatherer.xDiff_ * this.cellSize_;
                 CellPos.y = pos.y + navGridCellGatherer.yDiff_ * this.cellSize_;
-                float num = CellPos.x - this.minPosX_;
-                float num2 = CellPos.y - this.minPosY_;
-                int num3 = Mathf.FloorToInt(num / this.cellSize_);
-                int num4 = Mathf.FloorToInt(num2 / this.cellSize_);
-                int num5 = num4 * this.cols_ + num3;
-                if (num5 < 0 || num5 >= this.cellCount_ || num3 >= this.cols_ || num3 < 0)
+                float offsetX = CellPos.x - this.minPosX_;
+                float offsetY = CellPos.y - this.minPosY_;
+                int col = Mathf.FloorToInt(offsetX / this.cellSize_);
+                int row = Mathf.FloorToInt(offsetY / this.cellSize_);
+                int index = row * this.cols_ + col;
+                if (index < 0 || index >= this.cellCount_ || col >= this.cols_ || col < 0)
                 {
                     result = false;
                 }
                 else
                 {
-                    NavGridCell item = this.cells_[num5];
+                    NavGridCell item = this.cells_[index];
                     cellsOut.Add(item);
                 }
             }
@@ -469,28 +466,28 @@ namespace Nav
         /// </summary>
         public Vector2 getAreaCenter(Vector2 pos, NavGridCellObjectAreaType area)
         {
-            Vector2 vector;
-            vector = new Vector2();
+            Vector2 center;
+            center = new Vector2();
             int count = area.cellGatherers_.Count;
             for (int i = 0; i < count; i++)
             {
                 NavGridCellGatherer navGridCellGatherer = area.cellGatherers_[i];
                 CellPos.x = pos.x + navGridCellGatherer.xDiff_ * this.cellSize_;
                 CellPos.y = pos.y + navGridCellGatherer.yDiff_ * this.cellSize_;
-                float num = CellPos.x - this.minPosX_;
-                float num2 = CellPos.y - this.minPosY_;
-                int num3 = Mathf.FloorToInt(num / this.cellSize_);
-                int num4 = Mathf.FloorToInt(num2 / this.cellSize_);
+                float offsetX = CellPos.x - this.minPosX_;
+                float offsetY = CellPos.y - this.minPosY_;
+                int col = Mathf.FloorToInt(offsetX / this.cellSize_);
+                int row = Mathf.FloorToInt(offsetY / this.cellSize_);
                 // minPos + index * cellSize + halfSize snaps the offset position to its cell
                 // centre.
-                vector.x += this.minPosX_ + num3 * this.cellSize_ + this.halfSize_;
-                vector.y += this.minPosY_ + num4 * this.cellSize_ + this.halfSize_;
+                center.x += this.minPosX_ + col * this.cellSize_ + this.halfSize_;
+                center.y += this.minPosY_ + row * this.cellSize_ + this.halfSize_;
             }
             if (count > 0)
             {
-                vector.x /= (float)count;
-                vector.y /= (float)count;
-                return vector;
+                center.x /= count;
+                center.y /= count;
+                return center;
             }
             return pos;
         }
@@ -506,32 +503,32 @@ namespace Nav
             AABBox bounds = shape.getBounds();
             // t_ is the smaller y and b_ the larger, so this is the last row. Ceil keeps a cell
             // that the bounds only touch.
-            int num = Mathf.CeilToInt((bounds.b_ - this.dims_.t_) / this.cellSize_);
-            int num2 = Mathf.CeilToInt((bounds.r_ - this.dims_.l_) / this.cellSize_);
+            int lastRow = Mathf.CeilToInt((bounds.b_ - this.dims_.t_) / this.cellSize_);
+            int lastCol = Mathf.CeilToInt((bounds.r_ - this.dims_.l_) / this.cellSize_);
             int i = Mathf.FloorToInt((bounds.t_ - this.dims_.t_) / this.cellSize_);
-            int num3 = Mathf.FloorToInt((bounds.l_ - this.dims_.l_) / this.cellSize_);
-            if (num >= this.rows_)
+            int firstCol = Mathf.FloorToInt((bounds.l_ - this.dims_.l_) / this.cellSize_);
+            if (lastRow >= this.rows_)
             {
-                num = this.rows_ - 1;
+                lastRow = this.rows_ - 1;
             }
-            if (num2 >= this.cols_)
+            if (lastCol >= this.cols_)
             {
-                num2 = this.cols_ - 1;
+                lastCol = this.cols_ - 1;
             }
             if (i < 0)
             {
                 i = 0;
             }
-            if (num3 < 0)
+            if (firstCol < 0)
             {
-                num3 = 0;
+                firstCol = 0;
             }
-            while (i <= num)
+            while (i <= lastRow)
             {
-                int num4 = i * this.cols_;
-                for (int j = num3; j <= num2; j++)
+                int rowStart = i * this.cols_;
+                for (int j = firstCol; j <= lastCol; j++)
                 {
-                    int index = num4 + j;
+                    int index = rowStart + j;
                     NavGridCell navGridCell = this.cells_[index];
                     // cellShape_ is one reused square, moved onto each cell before the test.
                     this.cellShape_.moveTo(navGridCell.pos_);
@@ -571,7 +568,7 @@ namespace Nav
                     for (int j = 0; j < this.layers_; j++)
                     {
                         NavGridCellPathInfo navGridCellPathInfo = navGridCell.pathInfos_[j];
-                        if (navGridCellPathInfo.g_ > 350000f)
+                        if (navGridCellPathInfo.g_ > NavGridCellPathInfo.MIN_WALLED_OFF_G_VALUE)
                         {
                             result = true;
                             break;
@@ -607,7 +604,7 @@ namespace Nav
                 return true;
             }
             NavGridCellPathInfo navGridCellPathInfo = cell.pathInfos_[currentGoal];
-            return navGridCellPathInfo.g_ >= 350000f;
+            return navGridCellPathInfo.g_ >= NavGridCellPathInfo.MIN_WALLED_OFF_G_VALUE;
         }
 
         /// <summary>
@@ -637,13 +634,13 @@ namespace Nav
             bool result = false;
             for (int j = 0; j < this.cellCount_; j++)
             {
-                NavGridCell navGridCell2 = this.cells_[j];
-                if (navGridCell2.noWallObjs_.next_ != navGridCell2.noWallObjs_)
+                NavGridCell cell = this.cells_[j];
+                if (cell.noWallObjs_.next_ != cell.noWallObjs_)
                 {
                     for (int k = 0; k < this.layers_; k++)
                     {
-                        NavGridCellPathInfo navGridCellPathInfo = navGridCell2.pathInfos_[k];
-                        if (navGridCellPathInfo.g_ > 350000f)
+                        NavGridCellPathInfo navGridCellPathInfo = cell.pathInfos_[k];
+                        if (navGridCellPathInfo.g_ > NavGridCellPathInfo.MIN_WALLED_OFF_G_VALUE)
                         {
                             result = true;
                             break;
@@ -682,7 +679,7 @@ namespace Nav
                 navGridCell.adjustPathCellWeight(currentLayer);
                 // The goal's neighbours start at half the goal's weight, because cost is measured
                 // from the goal's centre to its edge.
-                float num = navGridCell.adjustedMoveWeight_ * 0.5f;
+                float firstStepG = navGridCell.adjustedMoveWeight_ * 0.5f;
                 // A goal on a teleport link seeds its neighbours from the linked cell. The
                 // neighbours still step toward that cell.
                 if (navGridCell.teleportLink_ != null)
@@ -691,7 +688,7 @@ namespace Nav
                 }
                 if (navGridCell.up_ != null)
                 {
-                    navGridCell.up_.currPathInfo_.g_ = num;
+                    navGridCell.up_.currPathInfo_.g_ = firstStepG;
                     navGridCell.up_.currPathInfo_.horizontal_ = false;
                     navGridCell.up_.currPathInfo_.toGoal_ = navGridCell;
                     openCellsEnd_.next_ = navGridCell.up_;
@@ -699,7 +696,7 @@ namespace Nav
                 }
                 if (navGridCell.down_ != null)
                 {
-                    navGridCell.down_.currPathInfo_.g_ = num;
+                    navGridCell.down_.currPathInfo_.g_ = firstStepG;
                     navGridCell.down_.currPathInfo_.horizontal_ = false;
                     navGridCell.down_.currPathInfo_.toGoal_ = navGridCell;
                     openCellsEnd_.next_ = navGridCell.down_;
@@ -707,7 +704,7 @@ namespace Nav
                 }
                 if (navGridCell.left_ != null)
                 {
-                    navGridCell.left_.currPathInfo_.g_ = num;
+                    navGridCell.left_.currPathInfo_.g_ = firstStepG;
                     navGridCell.left_.currPathInfo_.horizontal_ = true;
                     navGridCell.left_.currPathInfo_.toGoal_ = navGridCell;
                     openCellsEnd_.next_ = navGridCell.left_;
@@ -715,7 +712,7 @@ namespace Nav
                 }
                 if (navGridCell.right_ != null)
                 {
-                    navGridCell.right_.currPathInfo_.g_ = num;
+                    navGridCell.right_.currPathInfo_.g_ = firstStepG;
                     navGridCell.right_.currPathInfo_.horizontal_ = true;
                     navGridCell.right_.currPathInfo_.toGoal_ = navGridCell;
                     openCellsEnd_.next_ = navGridCell.right_;
@@ -723,227 +720,227 @@ namespace Nav
                 }
                 while (openCells_.next_ != null)
                 {
-                    NavGridCell navGridCell2 = openCells_.next_;
-                    navGridCell2.adjustPathCellWeight(currentLayer);
-                    float num2;
-                    float num3;
-                    if (navGridCell2.teleportLink_ == null)
+                    NavGridCell cell = openCells_.next_;
+                    cell.adjustPathCellWeight(currentLayer);
+                    float straightG;
+                    float turnG;
+                    if (cell.teleportLink_ == null)
                     {
-                        // num2 is the cost of continuing on the axis the cell was reached along.
-                        // num3 is the cost of turning onto the other axis.
-                        num2 = navGridCell2.currPathInfo_.g_ + navGridCell2.adjustedMoveWeight_;
-                        num3 = navGridCell2.currPathInfo_.g_ + navGridCell2.adjustedDiagWeight_;
+                        // straightG is the cost of continuing on the axis the cell was reached along.
+                        // turnG is the cost of turning onto the other axis.
+                        straightG = cell.currPathInfo_.g_ + cell.adjustedMoveWeight_;
+                        turnG = cell.currPathInfo_.g_ + cell.adjustedDiagWeight_;
                     }
                     else
                     {
                         // Queue entries for the start side of a link are dropped without expanding
                         // them.
-                        if (navGridCell2.isTeleportLinkStart_)
+                        if (cell.isTeleportLinkStart_)
                         {
                             openCells_.next_ = openCells_.next_.next_;
-                            navGridCell2.next_ = null;
+                            cell.next_ = null;
                             continue;
                         }
-                        navGridCell2.teleportLink_.adjustPathCellWeight(currentLayer);
+                        cell.teleportLink_.adjustPathCellWeight(currentLayer);
                         // A linked cell expands from its partner. Crossing costs the average of
                         // both cells' move weights, whether the next step continues or turns.
-                        num3 = navGridCell2.currPathInfo_.g_ + (navGridCell2.teleportLink_.adjustedMoveWeight_ + navGridCell2.adjustedMoveWeight_) * 0.5f;
-                        num2 = navGridCell2.currPathInfo_.g_ + (navGridCell2.teleportLink_.adjustedMoveWeight_ + navGridCell2.adjustedMoveWeight_) * 0.5f;
-                        navGridCell2 = navGridCell2.teleportLink_;
+                        turnG = cell.currPathInfo_.g_ + (cell.teleportLink_.adjustedMoveWeight_ + cell.adjustedMoveWeight_) * 0.5f;
+                        straightG = cell.currPathInfo_.g_ + (cell.teleportLink_.adjustedMoveWeight_ + cell.adjustedMoveWeight_) * 0.5f;
+                        cell = cell.teleportLink_;
                     }
                     // Only border cells can have missing neighbours, so only they need null
                     // checks. Interior cells use the unchecked branches below.
-                    if (navGridCell2.isEdge_)
+                    if (cell.isEdge_)
                     {
-                        if (navGridCell2.currPathInfo_.horizontal_)
+                        if (cell.currPathInfo_.horizontal_)
                         {
-                            if (navGridCell2.up_ != null && navGridCell2.up_.currPathInfo_.g_ > num3)
+                            if (cell.up_ != null && cell.up_.currPathInfo_.g_ > turnG)
                             {
-                                navGridCell2.up_.currPathInfo_.g_ = num3;
-                                navGridCell2.up_.currPathInfo_.toGoal_ = navGridCell2;
-                                navGridCell2.up_.currPathInfo_.horizontal_ = false;
+                                cell.up_.currPathInfo_.g_ = turnG;
+                                cell.up_.currPathInfo_.toGoal_ = cell;
+                                cell.up_.currPathInfo_.horizontal_ = false;
                                 // A cell is already queued if it has a next_ or is the tail. The
                                 // tail's next_ is null, so it needs the explicit check to avoid
                                 // being linked twice.
-                                if (navGridCell2.up_.next_ == null && navGridCell2.up_ != openCellsEnd_)
+                                if (cell.up_.next_ == null && cell.up_ != openCellsEnd_)
                                 {
-                                    openCellsEnd_.next_ = navGridCell2.up_;
-                                    openCellsEnd_ = navGridCell2.up_;
+                                    openCellsEnd_.next_ = cell.up_;
+                                    openCellsEnd_ = cell.up_;
                                 }
                             }
-                            if (navGridCell2.down_ != null && navGridCell2.down_.currPathInfo_.g_ > num3)
+                            if (cell.down_ != null && cell.down_.currPathInfo_.g_ > turnG)
                             {
-                                navGridCell2.down_.currPathInfo_.g_ = num3;
-                                navGridCell2.down_.currPathInfo_.toGoal_ = navGridCell2;
-                                navGridCell2.down_.currPathInfo_.horizontal_ = false;
-                                if (navGridCell2.down_.next_ == null && navGridCell2.down_ != openCellsEnd_)
+                                cell.down_.currPathInfo_.g_ = turnG;
+                                cell.down_.currPathInfo_.toGoal_ = cell;
+                                cell.down_.currPathInfo_.horizontal_ = false;
+                                if (cell.down_.next_ == null && cell.down_ != openCellsEnd_)
                                 {
-                                    openCellsEnd_.next_ = navGridCell2.down_;
-                                    openCellsEnd_ = navGridCell2.down_;
+                                    openCellsEnd_.next_ = cell.down_;
+                                    openCellsEnd_ = cell.down_;
                                 }
                             }
-                            if (navGridCell2.left_ != null && navGridCell2.left_.currPathInfo_.g_ > num2)
+                            if (cell.left_ != null && cell.left_.currPathInfo_.g_ > straightG)
                             {
-                                navGridCell2.left_.currPathInfo_.g_ = num2;
-                                navGridCell2.left_.currPathInfo_.toGoal_ = navGridCell2;
-                                navGridCell2.left_.currPathInfo_.horizontal_ = true;
-                                if (navGridCell2.left_.next_ == null && navGridCell2.left_ != openCellsEnd_)
+                                cell.left_.currPathInfo_.g_ = straightG;
+                                cell.left_.currPathInfo_.toGoal_ = cell;
+                                cell.left_.currPathInfo_.horizontal_ = true;
+                                if (cell.left_.next_ == null && cell.left_ != openCellsEnd_)
                                 {
-                                    openCellsEnd_.next_ = navGridCell2.left_;
-                                    openCellsEnd_ = navGridCell2.left_;
+                                    openCellsEnd_.next_ = cell.left_;
+                                    openCellsEnd_ = cell.left_;
                                 }
                             }
-                            if (navGridCell2.right_ != null && navGridCell2.right_.currPathInfo_.g_ > num2)
+                            if (cell.right_ != null && cell.right_.currPathInfo_.g_ > straightG)
                             {
-                                navGridCell2.right_.currPathInfo_.g_ = num2;
-                                navGridCell2.right_.currPathInfo_.toGoal_ = navGridCell2;
-                                navGridCell2.right_.currPathInfo_.horizontal_ = true;
-                                if (navGridCell2.right_.next_ == null && navGridCell2.right_ != openCellsEnd_)
+                                cell.right_.currPathInfo_.g_ = straightG;
+                                cell.right_.currPathInfo_.toGoal_ = cell;
+                                cell.right_.currPathInfo_.horizontal_ = true;
+                                if (cell.right_.next_ == null && cell.right_ != openCellsEnd_)
                                 {
-                                    openCellsEnd_.next_ = navGridCell2.right_;
-                                    openCellsEnd_ = navGridCell2.right_;
+                                    openCellsEnd_.next_ = cell.right_;
+                                    openCellsEnd_ = cell.right_;
                                 }
                             }
                         }
                         else
                         {
-                            if (navGridCell2.up_ != null && navGridCell2.up_.currPathInfo_.g_ > num2)
+                            if (cell.up_ != null && cell.up_.currPathInfo_.g_ > straightG)
                             {
-                                navGridCell2.up_.currPathInfo_.g_ = num2;
-                                navGridCell2.up_.currPathInfo_.toGoal_ = navGridCell2;
-                                navGridCell2.up_.currPathInfo_.horizontal_ = false;
-                                if (navGridCell2.up_.next_ == null && navGridCell2.up_ != openCellsEnd_)
+                                cell.up_.currPathInfo_.g_ = straightG;
+                                cell.up_.currPathInfo_.toGoal_ = cell;
+                                cell.up_.currPathInfo_.horizontal_ = false;
+                                if (cell.up_.next_ == null && cell.up_ != openCellsEnd_)
                                 {
-                                    openCellsEnd_.next_ = navGridCell2.up_;
-                                    openCellsEnd_ = navGridCell2.up_;
+                                    openCellsEnd_.next_ = cell.up_;
+                                    openCellsEnd_ = cell.up_;
                                 }
                             }
-                            if (navGridCell2.down_ != null && navGridCell2.down_.currPathInfo_.g_ > num2)
+                            if (cell.down_ != null && cell.down_.currPathInfo_.g_ > straightG)
                             {
-                                navGridCell2.down_.currPathInfo_.g_ = num2;
-                                navGridCell2.down_.currPathInfo_.toGoal_ = navGridCell2;
-                                navGridCell2.down_.currPathInfo_.horizontal_ = false;
-                                if (navGridCell2.down_.next_ == null && navGridCell2.down_ != openCellsEnd_)
+                                cell.down_.currPathInfo_.g_ = straightG;
+                                cell.down_.currPathInfo_.toGoal_ = cell;
+                                cell.down_.currPathInfo_.horizontal_ = false;
+                                if (cell.down_.next_ == null && cell.down_ != openCellsEnd_)
                                 {
-                                    openCellsEnd_.next_ = navGridCell2.down_;
-                                    openCellsEnd_ = navGridCell2.down_;
+                                    openCellsEnd_.next_ = cell.down_;
+                                    openCellsEnd_ = cell.down_;
                                 }
                             }
-                            if (navGridCell2.left_ != null && navGridCell2.left_.currPathInfo_.g_ > num3)
+                            if (cell.left_ != null && cell.left_.currPathInfo_.g_ > turnG)
                             {
-                                navGridCell2.left_.currPathInfo_.g_ = num3;
-                                navGridCell2.left_.currPathInfo_.toGoal_ = navGridCell2;
-                                navGridCell2.left_.currPathInfo_.horizontal_ = true;
-                                if (navGridCell2.left_.next_ == null && navGridCell2.left_ != openCellsEnd_)
+                                cell.left_.currPathInfo_.g_ = turnG;
+                                cell.left_.currPathInfo_.toGoal_ = cell;
+                                cell.left_.currPathInfo_.horizontal_ = true;
+                                if (cell.left_.next_ == null && cell.left_ != openCellsEnd_)
                                 {
-                                    openCellsEnd_.next_ = navGridCell2.left_;
-                                    openCellsEnd_ = navGridCell2.left_;
+                                    openCellsEnd_.next_ = cell.left_;
+                                    openCellsEnd_ = cell.left_;
                                 }
                             }
-                            if (navGridCell2.right_ != null && navGridCell2.right_.currPathInfo_.g_ > num3)
+                            if (cell.right_ != null && cell.right_.currPathInfo_.g_ > turnG)
                             {
-                                navGridCell2.right_.currPathInfo_.g_ = num3;
-                                navGridCell2.right_.currPathInfo_.toGoal_ = navGridCell2;
-                                navGridCell2.right_.currPathInfo_.horizontal_ = true;
-                                if (navGridCell2.right_.next_ == null && navGridCell2.right_ != openCellsEnd_)
+                                cell.right_.currPathInfo_.g_ = turnG;
+                                cell.right_.currPathInfo_.toGoal_ = cell;
+                                cell.right_.currPathInfo_.horizontal_ = true;
+                                if (cell.right_.next_ == null && cell.right_ != openCellsEnd_)
                                 {
-                                    openCellsEnd_.next_ = navGridCell2.right_;
-                                    openCellsEnd_ = navGridCell2.right_;
+                                    openCellsEnd_.next_ = cell.right_;
+                                    openCellsEnd_ = cell.right_;
                                 }
                             }
                         }
                     }
-                    else if (navGridCell2.currPathInfo_.horizontal_)
+                    else if (cell.currPathInfo_.horizontal_)
                     {
-                        if (navGridCell2.up_.currPathInfo_.g_ > num3)
+                        if (cell.up_.currPathInfo_.g_ > turnG)
                         {
-                            navGridCell2.up_.currPathInfo_.g_ = num3;
-                            navGridCell2.up_.currPathInfo_.toGoal_ = navGridCell2;
-                            navGridCell2.up_.currPathInfo_.horizontal_ = false;
-                            if (navGridCell2.up_.next_ == null && navGridCell2.up_ != openCellsEnd_)
+                            cell.up_.currPathInfo_.g_ = turnG;
+                            cell.up_.currPathInfo_.toGoal_ = cell;
+                            cell.up_.currPathInfo_.horizontal_ = false;
+                            if (cell.up_.next_ == null && cell.up_ != openCellsEnd_)
                             {
-                                openCellsEnd_.next_ = navGridCell2.up_;
-                                openCellsEnd_ = navGridCell2.up_;
+                                openCellsEnd_.next_ = cell.up_;
+                                openCellsEnd_ = cell.up_;
                             }
                         }
-                        if (navGridCell2.down_.currPathInfo_.g_ > num3)
+                        if (cell.down_.currPathInfo_.g_ > turnG)
                         {
-                            navGridCell2.down_.currPathInfo_.g_ = num3;
-                            navGridCell2.down_.currPathInfo_.toGoal_ = navGridCell2;
-                            navGridCell2.down_.currPathInfo_.horizontal_ = false;
-                            if (navGridCell2.down_.next_ == null && navGridCell2.down_ != openCellsEnd_)
+                            cell.down_.currPathInfo_.g_ = turnG;
+                            cell.down_.currPathInfo_.toGoal_ = cell;
+                            cell.down_.currPathInfo_.horizontal_ = false;
+                            if (cell.down_.next_ == null && cell.down_ != openCellsEnd_)
                             {
-                                openCellsEnd_.next_ = navGridCell2.down_;
-                                openCellsEnd_ = navGridCell2.down_;
+                                openCellsEnd_.next_ = cell.down_;
+                                openCellsEnd_ = cell.down_;
                             }
                         }
-                        if (navGridCell2.left_.currPathInfo_.g_ > num2)
+                        if (cell.left_.currPathInfo_.g_ > straightG)
                         {
-                            navGridCell2.left_.currPathInfo_.g_ = num2;
-                            navGridCell2.left_.currPathInfo_.toGoal_ = navGridCell2;
-                            navGridCell2.left_.currPathInfo_.horizontal_ = true;
-                            if (navGridCell2.left_.next_ == null && navGridCell2.left_ != openCellsEnd_)
+                            cell.left_.currPathInfo_.g_ = straightG;
+                            cell.left_.currPathInfo_.toGoal_ = cell;
+                            cell.left_.currPathInfo_.horizontal_ = true;
+                            if (cell.left_.next_ == null && cell.left_ != openCellsEnd_)
                             {
-                                openCellsEnd_.next_ = navGridCell2.left_;
-                                openCellsEnd_ = navGridCell2.left_;
+                                openCellsEnd_.next_ = cell.left_;
+                                openCellsEnd_ = cell.left_;
                             }
                         }
-                        if (navGridCell2.right_.currPathInfo_.g_ > num2)
+                        if (cell.right_.currPathInfo_.g_ > straightG)
                         {
-                            navGridCell2.right_.currPathInfo_.g_ = num2;
-                            navGridCell2.right_.currPathInfo_.toGoal_ = navGridCell2;
-                            navGridCell2.right_.currPathInfo_.horizontal_ = true;
-                            if (navGridCell2.right_.next_ == null && navGridCell2.right_ != openCellsEnd_)
+                            cell.right_.currPathInfo_.g_ = straightG;
+                            cell.right_.currPathInfo_.toGoal_ = cell;
+                            cell.right_.currPathInfo_.horizontal_ = true;
+                            if (cell.right_.next_ == null && cell.right_ != openCellsEnd_)
                             {
-                                openCellsEnd_.next_ = navGridCell2.right_;
-                                openCellsEnd_ = navGridCell2.right_;
+                                openCellsEnd_.next_ = cell.right_;
+                                openCellsEnd_ = cell.right_;
                             }
                         }
                     }
                     else
                     {
-                        if (navGridCell2.up_.currPathInfo_.g_ > num2)
+                        if (cell.up_.currPathInfo_.g_ > straightG)
                         {
-                            navGridCell2.up_.currPathInfo_.g_ = num2;
-                            navGridCell2.up_.currPathInfo_.toGoal_ = navGridCell2;
-                            navGridCell2.up_.currPathInfo_.horizontal_ = false;
-                            if (navGridCell2.up_.next_ == null && navGridCell2.up_ != openCellsEnd_)
+                            cell.up_.currPathInfo_.g_ = straightG;
+                            cell.up_.currPathInfo_.toGoal_ = cell;
+                            cell.up_.currPathInfo_.horizontal_ = false;
+                            if (cell.up_.next_ == null && cell.up_ != openCellsEnd_)
                             {
-                                openCellsEnd_.next_ = navGridCell2.up_;
-                                openCellsEnd_ = navGridCell2.up_;
+                                openCellsEnd_.next_ = cell.up_;
+                                openCellsEnd_ = cell.up_;
                             }
                         }
-                        if (navGridCell2.down_.currPathInfo_.g_ > num2)
+                        if (cell.down_.currPathInfo_.g_ > straightG)
                         {
-                            navGridCell2.down_.currPathInfo_.g_ = num2;
-                            navGridCell2.down_.currPathInfo_.toGoal_ = navGridCell2;
-                            navGridCell2.down_.currPathInfo_.horizontal_ = false;
-                            if (navGridCell2.down_.next_ == null && navGridCell2.down_ != openCellsEnd_)
+                            cell.down_.currPathInfo_.g_ = straightG;
+                            cell.down_.currPathInfo_.toGoal_ = cell;
+                            cell.down_.currPathInfo_.horizontal_ = false;
+                            if (cell.down_.next_ == null && cell.down_ != openCellsEnd_)
                             {
-                                openCellsEnd_.next_ = navGridCell2.down_;
-                                openCellsEnd_ = navGridCell2.down_;
+                                openCellsEnd_.next_ = cell.down_;
+                                openCellsEnd_ = cell.down_;
                             }
                         }
-                        if (navGridCell2.left_.currPathInfo_.g_ > num3)
+                        if (cell.left_.currPathInfo_.g_ > turnG)
                         {
-                            navGridCell2.left_.currPathInfo_.g_ = num3;
-                            navGridCell2.left_.currPathInfo_.toGoal_ = navGridCell2;
-                            navGridCell2.left_.currPathInfo_.horizontal_ = true;
-                            if (navGridCell2.left_.next_ == null && navGridCell2.left_ != openCellsEnd_)
+                            cell.left_.currPathInfo_.g_ = turnG;
+                            cell.left_.currPathInfo_.toGoal_ = cell;
+                            cell.left_.currPathInfo_.horizontal_ = true;
+                            if (cell.left_.next_ == null && cell.left_ != openCellsEnd_)
                             {
-                                openCellsEnd_.next_ = navGridCell2.left_;
-                                openCellsEnd_ = navGridCell2.left_;
+                                openCellsEnd_.next_ = cell.left_;
+                                openCellsEnd_ = cell.left_;
                             }
                         }
-                        if (navGridCell2.right_.currPathInfo_.g_ > num3)
+                        if (cell.right_.currPathInfo_.g_ > turnG)
                         {
-                            navGridCell2.right_.currPathInfo_.g_ = num3;
-                            navGridCell2.right_.currPathInfo_.toGoal_ = navGridCell2;
-                            navGridCell2.right_.currPathInfo_.horizontal_ = true;
-                            if (navGridCell2.right_.next_ == null && navGridCell2.right_ != openCellsEnd_)
+                            cell.right_.currPathInfo_.g_ = turnG;
+                            cell.right_.currPathInfo_.toGoal_ = cell;
+                            cell.right_.currPathInfo_.horizontal_ = true;
+                            if (cell.right_.next_ == null && cell.right_ != openCellsEnd_)
                             {
-                                openCellsEnd_.next_ = navGridCell2.right_;
-                                openCellsEnd_ = navGridCell2.right_;
+                                openCellsEnd_.next_ = cell.right_;
+                                openCellsEnd_ = cell.right_;
                             }
                         }
                     }
@@ -951,13 +948,13 @@ namespace Nav
                     // Pop the head. The next_ of the cell actually expanded (the partner for a
                     // link) is cleared, so it can be queued again if its g improves later.
                     openCells_.next_ = openCells_.next_.next_;
-                    if (navGridCell2.teleportLink_ == null)
+                    if (cell.teleportLink_ == null)
                     {
-                        navGridCell2.next_ = null;
+                        cell.next_ = null;
                     }
                     else
                     {
-                        navGridCell2.teleportLink_.next_ = null;
+                        cell.teleportLink_.next_ = null;
                     }
                 }
             }
@@ -969,15 +966,15 @@ namespace Nav
         /// </summary>
         private void setPathInfosToLayer(int layer)
         {
-            NavGridCell navGridCell = this.cells_[0];
-            while (navGridCell != null)
+            NavGridCell rowStart = this.cells_[0];
+            while (rowStart != null)
             {
-                for (NavGridCell navGridCell2 = navGridCell; navGridCell2 != null; navGridCell2 = navGridCell2.right_)
+                for (NavGridCell cell = rowStart; cell != null; cell = cell.right_)
                 {
-                    navGridCell2.currPathInfo_ = navGridCell2.pathInfos_[layer];
-                    navGridCell2.currPathInfo_.g_ = NavGrid.DEFAULT_G;
+                    cell.currPathInfo_ = cell.pathInfos_[layer];
+                    cell.currPathInfo_.g_ = NavGrid.DEFAULT_G;
                 }
-                navGridCell = navGridCell.down_;
+                rowStart = rowStart.down_;
             }
         }
 
@@ -989,27 +986,27 @@ namespace Nav
         /// </summary>
         public bool hitObstacle(Vector2 start, Vector2 end)
         {
-            float num = end.x - start.x;
-            float num2 = end.y - start.y;
+            float dx = end.x - start.x;
+            float dy = end.y - start.y;
             NavGridCell navGridCell = this.getCell(start);
-            if (navGridCell.weight_ >= 1000f)
+            if (navGridCell.weight_ >= NavGridCellObject.OBSTACLE_WEIGHT)
             {
                 return true;
             }
-            if (num == 0f && num2 == 0f)
+            if (dx == 0f && dy == 0f)
             {
-                return navGridCell.weight_ >= 1000f;
+                return navGridCell.weight_ >= NavGridCellObject.OBSTACLE_WEIGHT;
             }
             NavGridCell cell = this.getCell(end);
             // Negative dy means decreasing y, which is the up_ direction in this grid.
-            if (num == 0f)
+            if (dx == 0f)
             {
-                if (num2 < 0f)
+                if (dy < 0f)
                 {
                     while (navGridCell != cell)
                     {
                         navGridCell = navGridCell.up_;
-                        if (navGridCell.weight_ >= 1000f)
+                        if (navGridCell.weight_ >= NavGridCellObject.OBSTACLE_WEIGHT)
                         {
                             return true;
                         }
@@ -1020,21 +1017,21 @@ namespace Nav
                     while (navGridCell != cell)
                     {
                         navGridCell = navGridCell.down_;
-                        if (navGridCell.weight_ >= 1000f)
+                        if (navGridCell.weight_ >= NavGridCellObject.OBSTACLE_WEIGHT)
                         {
                             return true;
                         }
                     }
                 }
             }
-            else if (num2 == 0f)
+            else if (dy == 0f)
             {
-                if (num < 0f)
+                if (dx < 0f)
                 {
                     while (navGridCell != cell)
                     {
                         navGridCell = navGridCell.left_;
-                        if (navGridCell.weight_ >= 1000f)
+                        if (navGridCell.weight_ >= NavGridCellObject.OBSTACLE_WEIGHT)
                         {
                             return true;
                         }
@@ -1045,7 +1042,7 @@ namespace Nav
                     while (navGridCell != cell)
                     {
                         navGridCell = navGridCell.right_;
-                        if (navGridCell.weight_ >= 1000f)
+                        if (navGridCell.weight_ >= NavGridCellObject.OBSTACLE_WEIGHT)
                         {
                             return true;
                         }
@@ -1054,39 +1051,39 @@ namespace Nav
             }
             else
             {
-                // lastIntersection is the point where the segment entered the current cell. num3
-                // and num4 are the next vertical and horizontal boundary in the direction of
+                // lastIntersection is the point where the segment entered the current cell. nextX
+                // and nextY are the next vertical and horizontal boundary in the direction of
                 // travel.
                 lastIntersection.x = start.x;
                 lastIntersection.y = start.y;
-                if (num < 0f)
+                if (dx < 0f)
                 {
-                    if (num2 < 0f)
+                    if (dy < 0f)
                     {
-                        float num3 = navGridCell.pos_.x - this.halfSize_;
-                        float num4 = navGridCell.pos_.y - this.halfSize_;
+                        float nextX = navGridCell.pos_.x - this.halfSize_;
+                        float nextY = navGridCell.pos_.y - this.halfSize_;
                         while (navGridCell != cell)
                         {
-                            // num5 and num6 are how far along the segment, as a fraction of its
+                            // tX and tY are how far along the segment, as a fraction of its
                             // length, the next vertical and next horizontal boundary lie. The
                             // smaller one is crossed first. On a tie the vertical step is taken.
-                            float num5 = (num3 - lastIntersection.x) / num;
-                            float num6 = (num4 - lastIntersection.y) / num2;
-                            if (num5 < num6)
+                            float tX = (nextX - lastIntersection.x) / dx;
+                            float tY = (nextY - lastIntersection.y) / dy;
+                            if (tX < tY)
                             {
                                 navGridCell = navGridCell.left_;
-                                lastIntersection.x = num3;
-                                lastIntersection.y += num5 * num2;
-                                num3 -= this.cellSize_;
+                                lastIntersection.x = nextX;
+                                lastIntersection.y += tX * dy;
+                                nextX -= this.cellSize_;
                             }
                             else
                             {
                                 navGridCell = navGridCell.up_;
-                                lastIntersection.x += num6 * num;
-                                lastIntersection.y = num4;
-                                num4 -= this.cellSize_;
+                                lastIntersection.x += tY * dx;
+                                lastIntersection.y = nextY;
+                                nextY -= this.cellSize_;
                             }
-                            if (navGridCell.weight_ >= 1000f)
+                            if (navGridCell.weight_ >= NavGridCellObject.OBSTACLE_WEIGHT)
                             {
                                 return true;
                             }
@@ -1094,56 +1091,56 @@ namespace Nav
                     }
                     else
                     {
-                        float num3 = navGridCell.pos_.x - this.halfSize_;
-                        float num4 = navGridCell.pos_.y + this.halfSize_;
+                        float nextX = navGridCell.pos_.x - this.halfSize_;
+                        float nextY = navGridCell.pos_.y + this.halfSize_;
                         while (navGridCell != cell)
                         {
-                            float num5 = (num3 - lastIntersection.x) / num;
-                            float num6 = (num4 - lastIntersection.y) / num2;
-                            if (num5 < num6)
+                            float tX = (nextX - lastIntersection.x) / dx;
+                            float tY = (nextY - lastIntersection.y) / dy;
+                            if (tX < tY)
                             {
                                 navGridCell = navGridCell.left_;
-                                lastIntersection.x = num3;
-                                lastIntersection.y += num5 * num2;
-                                num3 -= this.cellSize_;
+                                lastIntersection.x = nextX;
+                                lastIntersection.y += tX * dy;
+                                nextX -= this.cellSize_;
                             }
                             else
                             {
                                 navGridCell = navGridCell.down_;
-                                lastIntersection.x += num6 * num;
-                                lastIntersection.y = num4;
-                                num4 += this.cellSize_;
+                                lastIntersection.x += tY * dx;
+                                lastIntersection.y = nextY;
+                                nextY += this.cellSize_;
                             }
-                            if (navGridCell.weight_ >= 1000f)
+                            if (navGridCell.weight_ >= NavGridCellObject.OBSTACLE_WEIGHT)
                             {
                                 return true;
                             }
                         }
                     }
                 }
-                else if (num2 < 0f)
+                else if (dy < 0f)
                 {
-                    float num3 = navGridCell.pos_.x + this.halfSize_;
-                    float num4 = navGridCell.pos_.y - this.halfSize_;
+                    float nextX = navGridCell.pos_.x + this.halfSize_;
+                    float nextY = navGridCell.pos_.y - this.halfSize_;
                     while (navGridCell != cell)
                     {
-                        float num5 = (num3 - lastIntersection.x) / num;
-                        float num6 = (num4 - lastIntersection.y) / num2;
-                        if (num5 < num6)
+                        float tX = (nextX - lastIntersection.x) / dx;
+                        float tY = (nextY - lastIntersection.y) / dy;
+                        if (tX < tY)
                         {
                             navGridCell = navGridCell.right_;
-                            lastIntersection.x = num3;
-                            lastIntersection.y += num5 * num2;
-                            num3 += this.cellSize_;
+                            lastIntersection.x = nextX;
+                            lastIntersection.y += tX * dy;
+                            nextX += this.cellSize_;
                         }
                         else
                         {
                             navGridCell = navGridCell.up_;
-                            lastIntersection.x += num6 * num;
-                            lastIntersection.y = num4;
-                            num4 -= this.cellSize_;
+                            lastIntersection.x += tY * dx;
+                            lastIntersection.y = nextY;
+                            nextY -= this.cellSize_;
                         }
-                        if (navGridCell.weight_ >= 1000f)
+                        if (navGridCell.weight_ >= NavGridCellObject.OBSTACLE_WEIGHT)
                         {
                             return true;
                         }
@@ -1151,27 +1148,27 @@ namespace Nav
                 }
                 else
                 {
-                    float num3 = navGridCell.pos_.x + this.halfSize_;
-                    float num4 = navGridCell.pos_.y + this.halfSize_;
+                    float nextX = navGridCell.pos_.x + this.halfSize_;
+                    float nextY = navGridCell.pos_.y + this.halfSize_;
                     while (navGridCell != cell)
                     {
-                        float num5 = (num3 - lastIntersection.x) / num;
-                        float num6 = (num4 - lastIntersection.y) / num2;
-                        if (num5 < num6)
+                        float tX = (nextX - lastIntersection.x) / dx;
+                        float tY = (nextY - lastIntersection.y) / dy;
+                        if (tX < tY)
                         {
                             navGridCell = navGridCell.right_;
-                            lastIntersection.x = num3;
-                            lastIntersection.y += num5 * num2;
-                            num3 += this.cellSize_;
+                            lastIntersection.x = nextX;
+                            lastIntersection.y += tX * dy;
+                            nextX += this.cellSize_;
                         }
                         else
                         {
                             navGridCell = navGridCell.down_;
-                            lastIntersection.x += num6 * num;
-                            lastIntersection.y = num4;
-                            num4 += this.cellSize_;
+                            lastIntersection.x += tY * dx;
+                            lastIntersection.y = nextY;
+                            nextY += this.cellSize_;
                         }
-                        if (navGridCell.weight_ >= 1000f)
+                        if (navGridCell.weight_ >= NavGridCellObject.OBSTACLE_WEIGHT)
                         {
                             return true;
                         }

@@ -69,11 +69,11 @@ namespace Nav
             // Tiny row and column terms make every base weight distinct, so equal-cost ties break
             // the same way each time. Example: row 2, col 3 gives 1 - 2e-12 - 3e-7, about
             // 0.9999997. In float the row term is too small to change the result.
-            this.weight_ = (1f - (row * 1E-12f)) - (col * 1E-07f);
+            this.weight_ = (DEFAULT_WEIGHT - (row * ROW_DELTA)) - (col * COL_DELTA);
             // Diagonal cost is the move cost scaled by DIAG_MULTIPLYER, so diagWeight_ must be
             // recomputed whenever moveWeight_ changes.
             this.diagWeight_ = this.weight_ * this.DIAG_MULTIPLYER;
-            this.weightModifier_ = 1f;
+            this.weightModifier_ = DEFAULT_WEIGHT_MODIFIER;
             this.moveWeight_ = this.weight_;
         }
 
@@ -105,20 +105,20 @@ namespace Nav
                 for (int i = 0; i < count; i++)
                 {
                     NavGridCellPathAdjustment adjustment = this.attachedPathAdjustmentRefs_[i];
-                    int num4 = adjustment.layers_.Count;
-                    bool flag = false;
-                    for (int j = 0; j < num4; j++)
+                    int layerCount = adjustment.layers_.Count;
+                    bool listsLayer = false;
+                    for (int j = 0; j < layerCount; j++)
                     {
                         if (adjustment.layers_[j].layer_ == layer)
                         {
-                            flag = true;
+                            listsLayer = true;
                             break;
                         }
                     }
                     // An inclusive adjustment applies only to the layers it lists, and an
                     // exclusive one applies to every other layer. With an empty list, inclusive
                     // applies to no layer and exclusive applies to all of them.
-                    if (adjustment.inclusive_ == flag)
+                    if (adjustment.inclusive_ == listsLayer)
                     {
                         weight += adjustment.moveWeight_;
                         weightModifier *= adjustment.moveWeightModifier_;
@@ -138,10 +138,10 @@ namespace Nav
         internal void attachCellObject(NavGridCellObject obj)
         {
             this.attachedObjRefs_.Add(obj);
-            if ((this.weight_ == 1000f) || (obj.moveWeight_ == 1000f))
+            if ((this.weight_ == NavGridCellObject.OBSTACLE_WEIGHT) || (obj.moveWeight_ == NavGridCellObject.OBSTACLE_WEIGHT))
             {
-                this.weight_ = 1000f;
-                this.weightModifier_ = 1000f;
+                this.weight_ = NavGridCellObject.OBSTACLE_WEIGHT;
+                this.weightModifier_ = NavGridCellObject.OBSTACLE_WEIGHT_MODIFIER;
             }
             else
             {
@@ -217,7 +217,7 @@ namespace Nav
         /// </summary>
         public bool isObstacle()
         {
-            return (1000f <= this.moveWeight_);
+            return (NavGridCellObject.OBSTACLE_WEIGHT <= this.moveWeight_);
         }
 
         internal void removeCellObject(NavGridCellObject obj)
@@ -228,11 +228,11 @@ namespace Nav
                 ListUtil.RemoveAtWithLastSwap<NavGridCellObject>(this.attachedObjRefs_, index);
                 // Removing an obstacle cannot be undone by subtraction, so the weight is rebuilt
                 // from every object still attached.
-                if (obj.moveWeight_ == 1000f)
+                if (obj.moveWeight_ == NavGridCellObject.OBSTACLE_WEIGHT)
                 {
                     this.updateCellWeight();
                 }
-                else if (this.weight_ != 1000f)
+                else if (this.weight_ != NavGridCellObject.OBSTACLE_WEIGHT)
                 {
                     this.weight_ -= obj.moveWeight_;
                     // This reverses the multiply done on attach, so it assumes the object's
@@ -257,20 +257,20 @@ namespace Nav
         /// </summary>
         internal void updateCellWeight()
         {
-            this.weight_ = (1f - (this.row_ * 1E-12f)) - (this.col_ * 1E-07f);
-            this.weightModifier_ = 1f;
+            this.weight_ = (DEFAULT_WEIGHT - (this.row_ * ROW_DELTA)) - (this.col_ * COL_DELTA);
+            this.weightModifier_ = DEFAULT_WEIGHT_MODIFIER;
             int count = this.attachedObjRefs_.Count;
             for (int i = 0; i < count; i++)
             {
-                NavGridCellObject obj2 = this.attachedObjRefs_[i];
-                if (obj2.moveWeight_ == 1000f)
+                NavGridCellObject attachedObj = this.attachedObjRefs_[i];
+                if (attachedObj.moveWeight_ == NavGridCellObject.OBSTACLE_WEIGHT)
                 {
-                    this.weight_ = 1000f;
-                    this.weightModifier_ = 1000f;
+                    this.weight_ = NavGridCellObject.OBSTACLE_WEIGHT;
+                    this.weightModifier_ = NavGridCellObject.OBSTACLE_WEIGHT_MODIFIER;
                     break;
                 }
-                this.weight_ += obj2.moveWeight_;
-                this.weightModifier_ *= obj2.moveWeightModifier_;
+                this.weight_ += attachedObj.moveWeight_;
+                this.weightModifier_ *= attachedObj.moveWeightModifier_;
             }
             this.moveWeight_ = this.weightModifier_ * this.weight_;
             this.diagWeight_ = this.DIAG_MULTIPLYER * this.moveWeight_;

@@ -48,10 +48,10 @@ namespace Nav
             for (int i = 0; i < count; i++)
             {
                 CellDirection direction = this.dirs_[i];
-                CellDirection direction2 = rotationAngle.rotations_[direction.val_];
-                gatherer.xDiff_ += direction2.xDiff_;
-                gatherer.yDiff_ += direction2.yDiff_;
-                gatherer.dirs_.Add(direction2);
+                CellDirection rotated = rotationAngle.rotations_[direction.val_];
+                gatherer.xDiff_ += rotated.xDiff_;
+                gatherer.yDiff_ += rotated.yDiff_;
+                gatherer.dirs_.Add(rotated);
             }
             return gatherer;
         }

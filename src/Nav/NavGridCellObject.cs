@@ -116,7 +116,7 @@ namespace Nav
             {
                 v += this.cells_[i].getPosition();
             }
-            return (v / ((float) count));
+            return (v / count);
         }
 
         public List<CollisionShape> getCollisionShapes()

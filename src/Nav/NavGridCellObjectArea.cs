@@ -9,7 +9,7 @@ namespace Nav
     {
         private NavGridCellObjectAreaType shape_;
 
-        public NavGridCellObjectArea(NavGrid grid, Vector2 pos, NavGridCellObjectAreaType area) : this(grid, pos, area, 0f, 1f)
+        public NavGridCellObjectArea(NavGrid grid, Vector2 pos, NavGridCellObjectAreaType area) : this(grid, pos, area, DEFAULT_WEIGHT, DEFAULT_WEIGHT_MODIFIER)
         {
         }
 
@@ -26,7 +26,7 @@ namespace Nav
 
         public static NavGridCellObjectArea CreateObstacle(NavGrid grid, Vector2 pos)
         {
-            return new NavGridCellObjectArea(grid, pos, NavGridCellObjectAreaType.ONE_BY_ONE, 1000f, 1000f);
+            return new NavGridCellObjectArea(grid, pos, NavGridCellObjectAreaType.ONE_BY_ONE, OBSTACLE_WEIGHT, OBSTACLE_WEIGHT_MODIFIER);
         }
 
         protected override void updateShape()
@@ -49,11 +49,11 @@ namespace Nav
                 // A disabled object still records its footprint but adds no cost.
                 if (this.enabled_)
                 {
-                    int num2 = this.cells_.Count;
-                    for (int j = 0; j < num2; j++)
+                    int count = this.cells_.Count;
+                    for (int j = 0; j < count; j++)
                     {
-                        NavGridCell cell2 = this.cells_[j];
-                        cell2.attachCellObject(this);
+                        NavGridCell cell = this.cells_[j];
+                        cell.attachCellObject(this);
                     }
                 }
             }

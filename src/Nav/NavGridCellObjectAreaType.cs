@@ -35,7 +35,7 @@ namespace Nav
                 this.angle_ = 0f;
                 // An empty description, as used by ZERO, splits to a single empty entry.
                 // cellCount_ is then 1, but no gatherer is added.
-                string[] strArray = Regex.Split(shapeDesc, ";");
+                string[] strArray = Regex.Split(shapeDesc, SEP);
                 this.cellCount_ = strArray.Length;
                 for (int i = 0; i < this.cellCount_; i++)
                 {
@@ -84,11 +84,11 @@ namespace Nav
         {
             List<NavGridCellObjectAreaType> list = new List<NavGridCellObjectAreaType>();
             list.Add(this);
-            NavGridCellObjectAreaType rotatedShape_ = this.rotatedShape_;
-            while (rotatedShape_ != this)
+            NavGridCellObjectAreaType rotation = this.rotatedShape_;
+            while (rotation != this)
             {
-                list.Add(rotatedShape_);
-                rotatedShape_ = rotatedShape_.rotatedShape_;
+                list.Add(rotation);
+                rotation = rotation.rotatedShape_;
             }
             return list;
         }

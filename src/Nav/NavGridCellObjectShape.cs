@@ -11,7 +11,7 @@ namespace Nav
     {
         private CollisionShape shape_;
 
-        public NavGridCellObjectShape(NavGrid grid, CollisionShape shape) : this(grid, shape, 0f, 1f)
+        public NavGridCellObjectShape(NavGrid grid, CollisionShape shape) : this(grid, shape, DEFAULT_WEIGHT, DEFAULT_WEIGHT_MODIFIER)
         {
         }
 
@@ -28,7 +28,7 @@ namespace Nav
 
         public static NavGridCellObjectShape CreateObstacle(NavGrid grid, CollisionShape shape)
         {
-            return new NavGridCellObjectShape(grid, shape, 1000f, 1000f);
+            return new NavGridCellObjectShape(grid, shape, OBSTACLE_WEIGHT, OBSTACLE_WEIGHT_MODIFIER);
         }
 
         public CollisionShape getShape()
@@ -57,11 +57,11 @@ namespace Nav
                 this.cells_ = this.grid_.getCellsInShape(this.shape_);
                 if (this.enabled_)
                 {
-                    int num2 = this.cells_.Count;
-                    for (int j = 0; j < num2; j++)
+                    int count = this.cells_.Count;
+                    for (int j = 0; j < count; j++)
                     {
-                        NavGridCell cell2 = this.cells_[j];
-                        cell2.attachCellObject(this);
+                        NavGridCell cell = this.cells_[j];
+                        cell.attachCellObject(this);
                     }
                 }
             }

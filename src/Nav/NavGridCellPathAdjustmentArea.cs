@@ -34,11 +34,11 @@ namespace Nav
                 this.grid_.getCellsInArea(this.pos_, this.area_, ref this.cells_);
                 if (this.enabled_)
                 {
-                    int num2 = this.cells_.Count;
-                    for (int j = 0; j < num2; j++)
+                    int count = this.cells_.Count;
+                    for (int j = 0; j < count; j++)
                     {
-                        NavGridCell cell2 = this.cells_[j];
-                        cell2.attachPathAdjustmentObject(this);
+                        NavGridCell cell = this.cells_[j];
+                        cell.attachPathAdjustmentObject(this);
                     }
                 }
             }

@@ -35,11 +35,11 @@ namespace Nav
                 this.cells_ = this.grid_.getCellsInShape(this.shape_);
                 if (this.enabled_)
                 {
-                    int num2 = this.cells_.Count;
-                    for (int j = 0; j < num2; j++)
+                    int count = this.cells_.Count;
+                    for (int j = 0; j < count; j++)
                     {
-                        NavGridCell cell2 = this.cells_[j];
-                        cell2.attachPathAdjustmentObject(this);
+                        NavGridCell cell = this.cells_[j];
+                        cell.attachPathAdjustmentObject(this);
                     }
                 }
             }

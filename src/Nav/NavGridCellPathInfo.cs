@@ -7,7 +7,7 @@ namespace Nav
     {
         internal bool horizontal_;
         internal NavGridCell toGoal_;
-        internal float g_ = 3.40282347E+38f;
+        internal float g_ = float.MaxValue;
         /// <summary>
         /// A g value at or above this marks the cell as walled off from the goal.
         /// </summary>
