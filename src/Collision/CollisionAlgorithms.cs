@@ -64,9 +64,7 @@ namespace Collision{
 			float circleDistance = Vector2Util.Dot(lhs.pos_, axis);
 			SPAN.x = circleDistance - lhs.r_;
 			SPAN.y = circleDistance + lhs.r_;
-            bool flag = (!seperated(polyRadius, SPAN));
-
-			return flag;
+            return (!seperated(polyRadius, SPAN));
 		}
 
 		/// <summary>
@@ -89,9 +87,7 @@ namespace Collision{
             DIST.x -= rhs.dir_.x * dot;
             DIST.y -= rhs.dir_.y * dot;
             // Strict less-than: a circle that only touches the segment does not collide.
-            bool flag = DIST.sqrMagnitude < lhs.r_ * lhs.r_;
-
-			return flag;
+            return DIST.sqrMagnitude < lhs.r_ * lhs.r_;
 		}
 
 		/// <summary>
@@ -129,9 +125,7 @@ namespace Collision{
 			circleDistance = Vector2Util.Dot(lhs.pos_, closestAxis);
 			SPAN.x = circleDistance - lhs.r_;
 			SPAN.y = circleDistance + lhs.r_;
-            bool flag = (!seperated(polyRadius, SPAN));
-
-			return flag;
+            return (!seperated(polyRadius, SPAN));
 
 
 		}
@@ -443,9 +437,7 @@ namespace Collision{
 			float dot = Vector2Util.Dot(DIST, lhs.dir_);
 
             // Strict bounds, so the segment's end points themselves are not counted.
-            bool flag = dot > 0.0f && dot < lhs.length_;
-
-			return flag;
+            return dot > 0.0f && dot < lhs.length_;
 		}
 
 		/// <summary>

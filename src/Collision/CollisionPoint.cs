@@ -45,12 +45,12 @@ namespace Collision {
 		/// the point lies strictly inside the other's bounding radius.
 		/// </summary>
 		public override bool collidesWith(CollisionShape o) {
-			float num = pos_.x - o.pos_.x;
-			float num2 = pos_.y - o.pos_.y;
-			float num3 = num * num + num2 * num2;
+			float dx = pos_.x - o.pos_.x;
+			float dy = pos_.y - o.pos_.y;
+			float distSq = dx * dx + dy * dy;
 			// Strict less-than, so a point exactly on the other shape's bounding circle never
 			// collides.
-			return	num3 < o.r_ * o.r_ &&
+			return	distSq < o.r_ * o.r_ &&
 					o.collidesWithPoint(this);
 		}
 

@@ -142,8 +142,8 @@ namespace Limbo {
             if (finishable.isFinished()) {
                 finishable.free();
             } else {
-                LimboFinisher fader = new LimboFinisher(finishable);
-                limboObjs_.Add(fader);
+                LimboFinisher finisher = new LimboFinisher(finishable);
+                limboObjs_.Add(finisher);
             }
         }
 

@@ -110,32 +110,32 @@ namespace Scene
                 orderedObjects_.Clear();
                 while (cleanCounter < cleanEnd && dirtyCounter < dirtyEnd)
                 {
-                    SceneObject so1 = cleanObjs_[cleanCounter];
-                    SceneObject so2 = dirtyObjs_[dirtyCounter];
+                    SceneObject cleanObj = cleanObjs_[cleanCounter];
+                    SceneObject dirtyObj = dirtyObjs_[dirtyCounter];
                     // Ties on z go to the lower ticket, so the more recently dirtied object draws
                     // on top.
-                    if (so1.zIndex_ < so2.zIndex_)
+                    if (cleanObj.zIndex_ < dirtyObj.zIndex_)
                     {
-                        orderedObjects_.Add(so1);
-                        so1.currIndex_ = i;
+                        orderedObjects_.Add(cleanObj);
+                        cleanObj.currIndex_ = i;
                         cleanCounter++;
                     }
-                    else if (so2.zIndex_ < so1.zIndex_)
+                    else if (dirtyObj.zIndex_ < cleanObj.zIndex_)
                     {
-                        orderedObjects_.Add(so2);
-                        so2.currIndex_ = i;
+                        orderedObjects_.Add(dirtyObj);
+                        dirtyObj.currIndex_ = i;
                         dirtyCounter++;
                     }
-                    else if (so1.tIndex_ < so2.tIndex_)
+                    else if (cleanObj.tIndex_ < dirtyObj.tIndex_)
                     {
-                        orderedObjects_.Add(so1);
-                        so1.currIndex_ = i;
+                        orderedObjects_.Add(cleanObj);
+                        cleanObj.currIndex_ = i;
                         cleanCounter++;
                     }
                     else
                     {
-                        orderedObjects_.Add(so2);
-                        so2.currIndex_ = i;
+                        orderedObjects_.Add(dirtyObj);
+                        dirtyObj.currIndex_ = i;
                         dirtyCounter++;
                     }
                     i++;

@@ -48,11 +48,11 @@ namespace Sound
 			LoadableSoundObj ret = new LoadableSoundObj();
 			ret.param_ = new SoundObj();
 			ret.setName(data["N"]);
-			string triggerPath = data["P"];
+			string clipPath = data["P"];
 			// An empty path means no clip, so the asset load is skipped.
-			if (triggerPath != string.Empty)
+			if (clipPath != string.Empty)
 			{
-				ret.param_.snd_ = EditorUtilWrapper.LoadAssetAtPath<AudioClip>(triggerPath);
+				ret.param_.snd_ = EditorUtilWrapper.LoadAssetAtPath<AudioClip>(clipPath);
 			}
 			return ret;
 		}
