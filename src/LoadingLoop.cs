@@ -261,7 +261,7 @@ public class LoadingLoop : MonoBehaviour
     /// </summary>
     private IEnumerator showSplashScreen()
     {
-        splashScreenInstance_ = (GameObject)Instantiate(splashScreenPrefab_);
+        splashScreenInstance_ = Instantiate(splashScreenPrefab_);
 
         Renderer r = splashScreenInstance_.GetComponent<Renderer>();
         Color splashColor = r.material.color;
@@ -293,7 +293,7 @@ public class LoadingLoop : MonoBehaviour
         string jsonAssetPath = LoadableUtil.GetDefaultJsonPath(typeof(Gfx.GraphicMgr));
         TextAsset jsonAsset = EditorUtilWrapper.LoadNecessaryTextAsset(jsonAssetPath);
 
-        GameObject test = (GameObject)EditorUtilWrapper.LoadAssetAtPath<GameObject>("Assets/Resources/Prefabs/Fast.prefab");
+        GameObject test = EditorUtilWrapper.LoadAssetAtPath<GameObject>("Assets/Resources/Prefabs/Fast.prefab");
 
         TextAsset map = (TextAsset)Resources.Load("Maps/Survival", typeof(TextAsset));
 

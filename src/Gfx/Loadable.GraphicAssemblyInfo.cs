@@ -255,16 +255,16 @@ public class LoadableResDependentGameObject : Loadable {
     override protected JsonNode doToJson() {
         JsonNode jsonData = Json.Create();
         jsonData["N"] = getName();
-        jsonData["LP"] = (lowParam_ == null ? string.Empty : lowParam_);
-        jsonData["HP"] = (highParam_ == null ? string.Empty : highParam_);
+        jsonData[ResDependentConstants.LOW_PARAM_KEY] = (lowParam_ == null ? string.Empty : lowParam_);
+        jsonData[ResDependentConstants.HIGH_PARAM_KEY] = (highParam_ == null ? string.Empty : highParam_);
         return jsonData;
     }
     
     public static Loadable FromJson(JsonNode data, bool loadForEditor) {
         LoadableResDependentGameObject loadable = new LoadableResDependentGameObject();
         loadable.setName((string)data["N"]);
-        loadable.lowParam_ = (string)data["LP"];
-        loadable.highParam_ = (string)data["HP"];
+        loadable.lowParam_ = (string)data[ResDependentConstants.LOW_PARAM_KEY];
+        loadable.highParam_ = (string)data[ResDependentConstants.HIGH_PARAM_KEY];
         return loadable;
     }
 }
@@ -348,16 +348,16 @@ public class LoadableResDependentSprite : Loadable {
     override protected JsonNode doToJson() {
         JsonNode jsonData = Json.Create();
         jsonData["N"] = getName();
-        jsonData["LP"] = (lowParam_ == null ? string.Empty : lowParam_);
-        jsonData["HP"] = (highParam_ == null ? string.Empty : highParam_);
+        jsonData[ResDependentConstants.LOW_PARAM_KEY] = (lowParam_ == null ? string.Empty : lowParam_);
+        jsonData[ResDependentConstants.HIGH_PARAM_KEY] = (highParam_ == null ? string.Empty : highParam_);
         return jsonData;
     }
     
     public static Loadable FromJson(JsonNode data, bool loadForEditor) {
         LoadableResDependentSprite loadable = new LoadableResDependentSprite();
         loadable.setName((string)data["N"]);
-        loadable.lowParam_ = (string)data["LP"];
-        loadable.highParam_ = (string)data["HP"];
+        loadable.lowParam_ = (string)data[ResDependentConstants.LOW_PARAM_KEY];
+        loadable.highParam_ = (string)data[ResDependentConstants.HIGH_PARAM_KEY];
         return loadable;
     }
 }

@@ -79,8 +79,8 @@ namespace Scene
             pixelRect.t_ = ViewportType.DEFAULT_DIMS.height_ - pixelRect.b_;
             pixelRect.b_ = swap;
 
-            float hRatio = (float)Screen.width / ViewportType.DEFAULT_DIMS.width_;
-            float vRatio = (float)Screen.height / ViewportType.DEFAULT_DIMS.height_;
+            float hRatio = Screen.width / ViewportType.DEFAULT_DIMS.width_;
+            float vRatio = Screen.height / ViewportType.DEFAULT_DIMS.height_;
             float fitRatio = Mathf.Min(hRatio, vRatio);
 
             Vector2 usedResolutionOffset = new Vector2((Screen.width - ViewportType.DEFAULT_DIMS.width_ * fitRatio) / 2, (Screen.height - ViewportType.DEFAULT_DIMS.height_ * fitRatio) / 2);
