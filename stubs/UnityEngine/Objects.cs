@@ -32,11 +32,6 @@ namespace UnityEngine
 			}
 		}
 
-		public static Object Instantiate(Object original)
-		{
-			return original.cloneObject();
-		}
-
 		public static T Instantiate<T>(T original) where T : Object
 		{
 			return (T)original.cloneObject();
@@ -70,8 +65,6 @@ namespace UnityEngine
 
 		public static bool operator !=(Object a, Object b) { return !(a == b); }
 
-		public static implicit operator bool(Object o) { return !IsNull(o); }
-
 		public override bool Equals(object other) { return ReferenceEquals(this, other) || (other == null && destroyed_); }
 		public override int GetHashCode() { return RuntimeHelpers.GetHashCode(this); }
 		public override string ToString() { return name_ + " (" + GetType().FullName + ")"; }
@@ -93,8 +86,6 @@ namespace UnityEngine
 		private Transform transform_;
 		/// <summary>Assets (prefabs from Resources, the boot scene's templates) are not in the scene.</summary>
 		internal bool isAsset_;
-
-		public GameObject() : this("New Game Object") { }
 
 		public GameObject(string name) : this(name, false) { }
 
@@ -118,7 +109,6 @@ namespace UnityEngine
 		}
 
 		public Transform transform { get { return transform_; } }
-		public GameObject gameObject { get { return this; } }
 		public bool activeSelf { get { return activeSelf_; } }
 
 		public bool activeInHierarchy
@@ -265,11 +255,6 @@ namespace UnityEngine
 			return gameObject_.GetComponent<T>();
 		}
 
-		public Component GetComponent(Type type)
-		{
-			return gameObject_.GetComponent(type);
-		}
-
 		internal override Object cloneObject()
 		{
 			GameObject copy = (GameObject)gameObject_.cloneObject();
@@ -404,14 +389,12 @@ namespace UnityEngine
 	public sealed class Coroutine : YieldInstruction
 	{
 		internal readonly Stack<IEnumerator> stack_ = new Stack<IEnumerator>();
-		internal readonly MonoBehaviour owner_;
 		internal object waitFor_;
 		internal bool finished_;
 		internal int lastStep_ = -1;
 
-		internal Coroutine(MonoBehaviour owner, IEnumerator routine)
+		internal Coroutine(IEnumerator routine)
 		{
-			owner_ = owner;
 			stack_.Push(routine);
 		}
 	}
@@ -425,7 +408,7 @@ namespace UnityEngine
 
 		public Coroutine StartCoroutine(IEnumerator routine)
 		{
-			Coroutine co = new Coroutine(this, routine);
+			Coroutine co = new Coroutine(routine);
 			coroutines_.Add(co);
 			Host.StepCoroutine(co);
 			return co;

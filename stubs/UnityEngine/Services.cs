@@ -104,7 +104,6 @@ namespace UnityEngine
 				}
 				return projectDir_;
 			}
-			set { projectDir_ = value; }
 		}
 
 		/// <summary>GAME_DATA_DIR, else &lt;project root&gt;/PlayerData.</summary>
@@ -118,7 +117,6 @@ namespace UnityEngine
 				}
 				return dataDir_;
 			}
-			set { dataDir_ = value; }
 		}
 
 		internal static RuntimePlatform platform_ = RuntimePlatform.LinuxPlayer;
@@ -265,11 +263,7 @@ namespace UnityEngine
 
 	public sealed class ResourceRequest : AsyncOperation
 	{
-		private readonly Object asset_;
-
-		internal ResourceRequest(Object asset) : base(1) { asset_ = asset; }
-
-		internal Object asset { get { return asset_; } }
+		internal ResourceRequest() : base(1) { }
 	}
 
 	/// <summary>Loads files under &lt;project root&gt;/Assets/Resources by name without extension; the same file gives the same object.</summary>
@@ -279,7 +273,7 @@ namespace UnityEngine
 
 		public static T Load<T>(string path) where T : Object { return Load(path, typeof(T)) as T; }
 
-		public static ResourceRequest LoadAsync(string path, Type type) { return new ResourceRequest(Load(path, type)); }
+		public static ResourceRequest LoadAsync(string path, Type type) { Load(path, type); return new ResourceRequest(); }
 
 		public static AsyncOperation UnloadUnusedAssets() { return new AsyncOperation(1); }
 
