@@ -177,12 +177,12 @@ namespace Game
             SceneMgr.Instance.addSceneObject(trophyTxt_);
             trophyTxt.free();
 
-            List<TowerType> previousTypes = TowerTypeGroup.UTILITY.getTypes();
-            List<TowerType> currentTypes = TowerTypeGroup.SLOWING.getTypes();
-            List<TowerType> nextTypes = TowerTypeGroup.RAPID.getTypes();
-            List<TowerType> nextTypes2 = TowerTypeGroup.STATUS.getTypes();
-            List<TowerType> nextTypes3 = TowerTypeGroup.HEAVY.getTypes();
-            List<TowerType> nextTypes4 = TowerTypeGroup.SPELL.getTypes();
+            List<TowerType> utilityTypes = TowerTypeGroup.UTILITY.getTypes();
+            List<TowerType> slowingTypes = TowerTypeGroup.SLOWING.getTypes();
+            List<TowerType> rapidTypes = TowerTypeGroup.RAPID.getTypes();
+            List<TowerType> statusTypes = TowerTypeGroup.STATUS.getTypes();
+            List<TowerType> heavyTypes = TowerTypeGroup.HEAVY.getTypes();
+            List<TowerType> spellTypes = TowerTypeGroup.SPELL.getTypes();
 
             // Height left once borders, title, subtitle, two spacers and the nav bar are taken
             // off; it is split across five tier rows and floored so rows land on whole units.
@@ -250,7 +250,7 @@ namespace Game
 
                     // Each group's list is indexed by tier, so every group must hold at least five
                     // types. The column order places STATUS before RAPID.
-                    TowerType type = previousTypes[i];
+                    TowerType type = utilityTypes[i];
                     bool selected = PlayerStats.Instance.isSelected(type);
 
                     ResearchTowerButton btn = new ResearchTowerButton(pos, type, selected, btnBounds, this, price, locked);
@@ -261,7 +261,7 @@ namespace Game
 
                     pos.x += ResearchTowerButton.BTN_WIDTH + BTN_SPACER;
 
-                    type = currentTypes[i];
+                    type = slowingTypes[i];
                     selected = PlayerStats.Instance.isSelected(type);
                     btn = new ResearchTowerButton(pos, type, selected, btnBounds, this, price, locked);
                     towerBtns_.Add(btn);
@@ -269,7 +269,7 @@ namespace Game
 
                     pos.x += ResearchTowerButton.BTN_WIDTH + BTN_SPACER; ;
 
-                    type = nextTypes2[i];
+                    type = statusTypes[i];
                     selected = PlayerStats.Instance.isSelected(type);
                     btn = new ResearchTowerButton(pos, type, selected, btnBounds, this, price, locked);
                     towerBtns_.Add(btn);
@@ -277,7 +277,7 @@ namespace Game
 
                     pos.x += ResearchTowerButton.BTN_WIDTH + BTN_SPACER;
 
-                    type = nextTypes[i];
+                    type = rapidTypes[i];
                     selected = PlayerStats.Instance.isSelected(type);
                     btn = new ResearchTowerButton(pos, type, selected, btnBounds, this, price, locked);
                     towerBtns_.Add(btn);
@@ -285,7 +285,7 @@ namespace Game
 
                     pos.x += ResearchTowerButton.BTN_WIDTH + BTN_SPACER;
 
-                    type = nextTypes3[i];
+                    type = heavyTypes[i];
                     selected = PlayerStats.Instance.isSelected(type);
                     btn = new ResearchTowerButton(pos, type, selected, btnBounds, this, price, locked);
                     towerBtns_.Add(btn);
@@ -293,7 +293,7 @@ namespace Game
 
                     pos.x += ResearchTowerButton.BTN_WIDTH + BTN_SPACER;
 
-                    type = nextTypes4[i];
+                    type = spellTypes[i];
                     selected = PlayerStats.Instance.isSelected(type);
                     btn = new ResearchTowerButton(pos, type, selected, btnBounds, this, price, locked);
                     towerBtns_.Add(btn);
