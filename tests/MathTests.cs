@@ -1,6 +1,7 @@
 // The rules that collision, paths and art rest on: rotation direction and units, triangulation of
 // a concave polygon, Range.getValue, reading back the vector and range text forms, and goals that
-// paths head for.
+// paths head for, off-grid positions and trial walls.
+using System.Collections.Generic;
 using System.Linq;
 using Math;
 using UnityEngine;
@@ -91,6 +92,24 @@ public class MathTests
 		Nav.NavGridPath last = single.createPathIgnoreCollisions(goal.getPosition(), 0);
 		bool teleported = false;
 		Assert.True(last.move(1f, ref teleported));
+	}
+
+	[Fact]
+	public void AnOffGridPathIsClampedAndATrialWallLeavesNoObstacle()
+	{
+		// A path that may not be walled off, started and moved just outside the grid, stands on
+		// the nearest edge cell and protects it.
+		Nav.NavGrid grid = new Nav.NavGrid(2f, 5, 5);
+		grid.createGoalObject(new Vector2(-4, 0), true);
+		Nav.NavGridPath path = grid.createPath(new Vector2(5.5f, 0), 0, false, 0f);
+		path.setPosition(new Vector2(4, 5.5f));
+		Assert.Same(grid.getCell(new Vector2(4, 4)), grid.getCell(path.getPosition()));
+		Assert.True(grid.wallsOff(new List<Nav.NavGridCell> { grid.getCell(new Vector2(4, 4)) }));
+
+		// Trying a wall elsewhere removes its trial obstacles again.
+		Nav.NavGridCell cell = grid.getCell(new Vector2(0, -4));
+		Assert.False(grid.wallsOff(new List<Nav.NavGridCell> { cell }));
+		Assert.False(cell.isObstacle());
 	}
 
 	private static bool InTriangle(Vector2 p, Vector2 a, Vector2 b, Vector2 c)

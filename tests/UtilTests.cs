@@ -1,5 +1,5 @@
 // The rules the loading rests on: the JSON a LoadableData writes reads back as the same tree,
-// CustomEnum numbering and lookup, an absent data file, an entry of no type, and vector digits.
+// CustomEnum numbering and lookup, an absent data file, an entry of no type, and vector and double digits.
 using System.Linq;
 using Game;
 using Loading;
@@ -44,7 +44,7 @@ public class UtilTests
 	}
 
 	[Fact]
-	public void AnEntryOfNoTypeIsPassedOverAndVectorsKeepEveryDigit()
+	public void AnEntryOfNoTypeIsPassedOverAndVectorsAndDoublesKeepEveryDigit()
 	{
 		// An entry with no type reads as null; the merge with the defaults passes over it.
 		string text = EditorUtilWrapper.LoadNecessaryTextAsset(typeof(GameUtil.AchievementMgr).GetDefaultJsonPath()).text;
@@ -56,6 +56,11 @@ public class UtilTests
 		UnityEngine.Vector2 vector = new UnityEngine.Vector2(0.25f, -1e-7f);
 		Loadable read = Loadable.FromJson(LoadableVector2.CreateInstance("P", vector, null).toJson(), false);
 		Assert.Equal(vector, (UnityEngine.Vector2)read.getValue());
+
+		// A double setting drawn in the editor and not edited keeps its digits.
+		LoadableDouble setting = LoadableDouble.CreateInstance("D", 0.1, null);
+		setting.OnGUI();
+		Assert.Equal(0.1, (double)setting.getValue());
 	}
 
 	[Fact]

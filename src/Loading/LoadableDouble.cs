@@ -25,7 +25,8 @@ namespace Loading
 			EditorUtilWrapper.IndentedPrefixLabel( name_);
 			EditorUtilWrapper.BeginTempIndent();
 			
-			param_ = EditorUtilWrapper.FloatField( name_, (float)param_);
+			float edited = EditorUtilWrapper.FloatField( name_, (float)param_);
+			if (edited != (float)param_) param_ = edited;
 			
 			EditorUtilWrapper.EndTempIndent();
 			EditorUtilWrapper.EndHorizontal();

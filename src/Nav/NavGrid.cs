@@ -652,7 +652,7 @@ namespace Nav
                     }
                 }
             }
-            TempObstacles.Clear();
+            TempObstacles.ClearAndFree();
             return result;
         }
 

@@ -39,18 +39,16 @@ public class NavGridPathCollisions : NavGridPath
 		goalLayer_ = startLayer;
 		teleported_ = false;
 
-		if (!allowWalling)
-			noWallObj_ = new NavGridNoWallObject(startPos, grid);
-
 		setPosition(startPos);
+
+		if (!allowWalling)
+			noWallObj_ = new NavGridNoWallObject(pos_, grid);
 	}
 
 	public override void setPosition(Vector2 pos)
 	{
 		pos_.x = pos.x;
 		pos_.y = pos.y;
-
-		if (noWallObj_ != null) noWallObj_.setPosition(pos_);
 
 		// A position off the grid yields no cell, so it is clamped inside the grid dimensions and
 		// looked up again.
@@ -60,6 +58,8 @@ public class NavGridPathCollisions : NavGridPath
 			grid_.dims_.clampPosInside(ref pos_);
 			cell = grid_.getCell(pos_);
 		}
+
+		if (noWallObj_ != null) noWallObj_.setPosition(pos_);
 		
 		// Entering a different cell re-arms its teleport link; staying in the same cell keeps a
 		// used link from firing again.
